@@ -1,0 +1,7 @@
+namespace Mirorel.Net
+{
+    public interface IMessageFormatter
+    {
+        object Deserialize(FormatArgs args);
+    }
+}

@@ -1,0 +1,39 @@
+using System.Runtime.Caching;
+using System;
+
+namespace Mirorel.Enterprise
+{
+    public class ObjectFactory
+    {
+        public static BusinessType CreateBusinessObject<BusinessType>(bool enableCache = true) where BusinessType : class, new()
+        {
+            BusinessType businessObject = default(BusinessType);
+            if (enableCache)
+            {
+                Type type = typeof(BusinessType);
+                object d = MemoryCache.Default.Get(type.FullName);
+                if (d == null)
+                {
+                    businessObject = ObjectFactory.CreateBusinessObjectHelper<BusinessType>();
+                    CacheItemPolicy policy = new CacheItemPolicy();
+                    policy.Priority = CacheItemPriority.Default;
+                    policy.SlidingExpiration = new TimeSpan(0, 30, 0);
+                    MemoryCache.Default.Add(type.FullName, (BusinessType)businessObject, policy);
+                }
+                else businessObject = (BusinessType)d;
+                return businessObject;
+            }
+            else
+            {
+                businessObject = ObjectFactory.CreateBusinessObjectHelper<BusinessType>();
+                return businessObject;
+            }
+        }
+
+        private static BusinessType CreateBusinessObjectHelper<BusinessType>() where BusinessType : class, new()
+        {
+            Type type = typeof(BusinessType);
+            return (BusinessType)Activator.CreateInstance(Type.GetType(type.Namespace + "." + type.Name.Substring(1) + "," + type.Namespace));
+        }
+    }
+}

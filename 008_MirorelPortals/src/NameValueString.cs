@@ -1,0 +1,9 @@
+namespace Mirorel.Portals
+{
+    /// <summary>
+    /// 表示字符串的名值对象
+    /// </summary>
+    public class NameValueString : NameValueObject<string>
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Mirorel.Portals
+{
+    /// <summary>
+    /// OBD配置
+    /// </summary>
+    public class OBDProperty : ECUDataProperty
+    {
+    }
+}

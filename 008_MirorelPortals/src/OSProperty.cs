@@ -1,0 +1,9 @@
+namespace Mirorel.Portals
+{
+    /// <summary>
+    /// 指导流程配置
+    /// </summary>
+    public class OSProperty : DisplayProperty
+    {
+    }
+}

@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+
+namespace Mirorel.RPC
+{
+    /// <summary>
+    /// Base for handlers whose replies arrive later: a sent request is kept by ID until SetResult
+    /// matches a result to it.
+    /// </summary>
+    public abstract class AsyncRequestHandler : IRequestHandler
+    {
+        private object syncroot;
+        /// <summary>
+        /// Holds only requests whose send succeeded; an entry is removed when its result, or a
+        /// timeout result, is delivered.
+        /// </summary>
+        private Dictionary<uint, Request> requestions;//解耦装载池
+        private uint reqid;
+        /// <summary>
+        /// A separate lock for ID generation, so taking a new ID never waits on the request table
+        /// lock.
+        /// </summary>
+        private object reqidSyncroot;
+
+        protected abstract SendRequestStatus DoSendRequest(Request request);
+
+        protected AsyncRequestHandler()
+        {
+            this.syncroot = new object();
+            this.requestions = new Dictionary<uint, Request>();
+            this.reqid = 0;
+            this.reqidSyncroot = new object();
+        }
+
+        #region tool
+        protected Request GetRequest(uint id)
+        {
+            lock (this.syncroot)
+            {
+                if (this.requestions.ContainsKey(id))
+                    return this.requestions[id];
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// Returns false and leaves the existing entry alone when the ID is already registered.
+        /// </summary>
+        protected bool AddRequest(uint id, Request request)
+        {
+            lock (this.syncroot)
+            {
+                if (this.requestions.ContainsKey(id))
+                    return false;
+
+                this.requestions.Add(id, request);
+
+                return true;
+            }
+        }
+
+        protected void RemoveRequest(uint id)
+        {
+            lock (this.syncroot)
+            {
+                if (this.requestions.ContainsKey(id))
+                    this.requestions.Remove(id);
+            }
+        }
+        #endregion
+
+        #region public method
+        /// <summary>
+        /// 本方法作为模板方法存在，实际功能交由子类实现
+        /// </summary>
+        /// <param name="request"></param>
+        /// <returns></returns>
+        public SendRequestStatus SendRequest(Request request)
+        {
+            SendRequestStatus s = null;
+            if (null == request || string.IsNullOrEmpty(request.RemoteMethod))
+            {
+                s = new SendRequestStatus(false, false, null, new ArgumentException());
+            }
+            else
+            {
+                // A caller-chosen ID is rejected while another request with that ID is still
+                // pending.
+                if (request.ID > 0 && null != GetRequest(request.ID))
+                {
+                    s = new SendRequestStatus(false, false, null, new ArgumentException("reqeust id is exists"));
+                }
+                else
+                {
+                    // ID 0 means unassigned; SetResult ignores ID 0, so every async request must
+                    // carry a nonzero ID.
+                    if (request.ID <= 0)
+                        request.ID = this.NextId();
+
+                    // An exception from the subclass is turned into a failed status, so callers
+                    // always get a status back.
+                    try
+                    {
+                        s = this.DoSendRequest(request);
+                    }
+                    catch (Exception ex)
+                    {
+                        s = new SendRequestStatus(false, false, null, ex);
+                    }
+
+                    // The request is registered only after a successful send, so a failed send
+                    // leaves nothing in the table.
+                    if (s.IsSuccessed)
+                        this.AddRequest(request.ID, request);
+                }
+            }
+
+            return s;
+        }
+
+        public void SetResult(RequestResult result)
+        {
+            // A result for ID 0 or for an ID that is no longer pending is dropped; a late reply
+            // after a timeout is ignored this way.
+            if (null == result || result.RequestID == 0)
+                return;
+
+            Request r = this.GetRequest(result.RequestID);
+            if (null == r)
+                return;
+
+            // The result is delivered before the entry is removed.
+            r.GetResponse().SetResult(result);
+            this.RemoveRequest(result.RequestID);
+        }
+        #endregion
+
+        #region tool
+        /// <summary>
+        /// Wraps from uint.MaxValue back to 1, never to 0, because 0 means unassigned.
+        /// </summary>
+        protected uint NextId()
+        {
+            lock (this.reqidSyncroot)
+            {
+                if (this.reqid < uint.MaxValue)
+                    this.reqid++;
+                else
+                    this.reqid = 1;
+
+                return this.reqid;
+            }
+        }
+        #endregion
+    }
+}

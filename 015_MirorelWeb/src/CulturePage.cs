@@ -1,0 +1,79 @@
+using System;
+using System.Threading;
+using System.Globalization;
+using System.Web;
+using System.Web.UI;
+using Mirorel.Enterprise;
+using Mirorel.Enterprise.Localization;
+
+namespace Mirorel.Web
+{
+    public  class CulturePage : Page
+    {
+        public string CurrentCulture { get; set; }
+        private string innerCookieName = "xtweb_infos";
+        protected virtual void SetCultureCookieName(string name) {
+
+            if (!string.IsNullOrEmpty(name)) innerCookieName = name;
+        }
+        protected virtual string GetCultureCookieName() { return innerCookieName; }
+
+        protected override void InitializeCulture()
+        {
+            base.InitializeCulture();
+
+            SetCultureCookieName(GetCultureCookieName());
+
+            string Culture = Request.Params["culture"];
+            if (string.IsNullOrEmpty(Culture))
+            {
+                var cookie = Request.Cookies.Get(innerCookieName);
+                if(cookie!=null) Culture = cookie.Values["cultureInfo"];
+            }
+            else
+            {
+                HttpCookie cook = new HttpCookie(innerCookieName);
+                cook.Expires = DateTime.Now.AddMonths(1);
+                cook.Path = "/";
+                cook.Values.Add("cultureInfo", Culture);
+                Response.Cookies.Add(cook);
+            }
+
+            if (!string.IsNullOrEmpty(Culture))
+            {
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo(Culture);
+                Thread.CurrentThread.CurrentCulture = CultureInfo.CreateSpecificCulture(Culture);
+            }
+
+            this.CurrentCulture = Thread.CurrentThread.CurrentUICulture.Name;
+        }
+
+        protected NameValuePair[] Localize(string[] source)
+        {
+            using (var localManager = LocalizationManagerFactory.CreateInstance(Server.MapPath("~/Localization")))
+            {
+                NameValuePair[] res = new NameValuePair[source.Length];
+                for (int i = 0; i < res.Length; i++)
+                {
+                    res[i] = new NameValuePair { Name = source[i], Value = localManager.Text(source[i]) };
+                }
+                return res;
+            }
+        }
+
+        protected void BadRequest(bool endresp = false)
+        {
+            this.Response.Clear();
+            try
+            {
+                HttpHelper.BadRequest(this.Request, this.Response, endresp);
+            }
+            catch { }
+        }
+
+        protected void RedirectTo(string url)
+        {
+            HttpHelper.RedirectTo(url, this.Request, this.Response);
+        }
+    }
+}
