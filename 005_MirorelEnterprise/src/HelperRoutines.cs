@@ -81,7 +81,7 @@ namespace Mirorel.Enterprise
             return str;
         }
 
-        public static void DoActionSecurity(Action action, Action<Exception> catchRoutine)
+        public static void DoActionSecurity(Action action, Action<Exception> catchRoutine = null)
         {
             try
             {
@@ -451,25 +451,32 @@ namespace Mirorel.Enterprise
 
         #region $ ConvertAndDeconvert $
 
-        public static string SerializeToJSONEx(object source, bool removeRN = true, bool ignoreRefLoop = false)
+        /// <summary>
+        /// 序列化为JSON（includeNull为false时不输出值为null的成员；unescaped为false时非ASCII字符输出为\uXXXX）
+        /// </summary>
+        public static string SerializeToJSONEx(this object source, bool removeRN = true, bool ignoreRefLoop = false, bool includeNull = true, bool unescaped = true)
         {
             var dateTimeConverter = new IsoDateTimeConverter {DateTimeFormat = DateTimeFormatString};
+            var settings = new JsonSerializerSettings
+                {
+                    NullValueHandling = includeNull ? NullValueHandling.Include : NullValueHandling.Ignore,
+                    StringEscapeHandling = unescaped ? StringEscapeHandling.Default : StringEscapeHandling.EscapeNonAscii
+                };
             string returnValue = null;
             if (!ignoreRefLoop)
             {
-                returnValue = JsonConvert.SerializeObject(source, Newtonsoft.Json.Formatting.Indented, dateTimeConverter);
+                settings.Converters.Add(dateTimeConverter);
+                returnValue = JsonConvert.SerializeObject(source, Newtonsoft.Json.Formatting.Indented, settings);
             }
             else
             {
-                returnValue = JsonConvert.SerializeObject(source, Newtonsoft.Json.Formatting.Indented, new JsonSerializerSettings
-                    {
-                        ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
-                        DateFormatString = DateTimeFormatString
-                    });
+                settings.ReferenceLoopHandling = ReferenceLoopHandling.Ignore;
+                settings.DateFormatString = DateTimeFormatString;
+                returnValue = JsonConvert.SerializeObject(source, Newtonsoft.Json.Formatting.Indented, settings);
             }
             if (removeRN)
             {
-                returnValue = returnValue.Replace("\r\n", "");
+                returnValue = returnValue.Replace(Environment.NewLine, "");
             }
             return returnValue;
         }
@@ -517,7 +524,7 @@ namespace Mirorel.Enterprise
             return format.Replace("{0}", source.Count.ToString()).Replace("{1}", listValue);
         }
 
-        public static targetType DeserializeFromJSONEx<targetType>(string jsonString)
+        public static targetType DeserializeFromJSONEx<targetType>(this string jsonString)
         {
             return string.IsNullOrEmpty(jsonString)
                        ? default(targetType)
@@ -898,7 +905,7 @@ namespace Mirorel.Enterprise
             return Convert.ToBase64String(bytes);
         }
 
-        public static string CalculateHashWithMD5(string source)
+        public static string CalculateHashWithMD5(this string source)
         {
             var md5 = MD5.Create();
             byte[] bytes = md5.ComputeHash(Encoding.UTF8.GetBytes(source));

@@ -2,7 +2,6 @@ using MongoDB.Bson;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Mirorel.NoSqlHigher;
 
 namespace Mirorel.Portals
 {

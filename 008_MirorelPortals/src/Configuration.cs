@@ -1,5 +1,4 @@
 using System;
-using Mirorel.NoSqlHigher;
 using MongoDB.Bson;
 
 namespace Mirorel.Portals

@@ -257,7 +257,7 @@ namespace Mirorel.Web
             string callback = context.Request[callbackKey];
             if (string.IsNullOrEmpty(callback))
             {
-                ResponseStateResult(resp, context.Response);
+                ResponseStateResult(resp, context.Response, false);
             }
             else
             {

@@ -322,7 +322,7 @@ namespace Mirorel.Enterprise.Caching
         /// <param name="policy">Refresh指定刷新方式，Interval指明缓存时间</param>
         /// <param name="callback">当从缓存中移除插入的缓存项时调用的委托</param>
         /// <returns>如果添加成功返回true，反之返回false</returns>
-        public bool Add(object key, object value, TimeoutCacheItemPolicy policy, TimeoutCacheItemRemovedCallback callback)
+        public bool Add(object key, object value, TimeoutCacheItemPolicy policy, TimeoutCacheItemRemovedCallback callback = null)
         {
             return innerProvider.Add(key, value, policy, callback);
         }

@@ -1,6 +1,5 @@
 using System.Collections.Specialized;
 using Mirorel.Enterprise;
-using Mirorel.MongoExtension;
 using Mirorel.Enterprise.Data;
 using MongoDB.Driver;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Specialized;
 using Mirorel.Enterprise;
-using Mirorel.MongoExtension;
 using Mirorel.Enterprise.Data;
 using MongoDB.Driver;
 

@@ -30,6 +30,10 @@ namespace Mirorel.Portals.Data.Sql.Material
         public System.String mt_cate { get; set; }
         [System.ComponentModel.DataAnnotations.DataType(System.ComponentModel.DataAnnotations.DataType.DateTime)]
         public System.Nullable<System.DateTime> build_date { get; set; }
+        /// <summary>
+        /// 尺寸
+        /// </summary>
+        public System.String size { get; set; }
         public System.String weight { get; set; }
         public System.String consumption { get; set; }
         public System.String manufact { get; set; }

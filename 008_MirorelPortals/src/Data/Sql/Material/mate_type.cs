@@ -11,7 +11,7 @@ namespace Mirorel.Portals.Data.Sql.Material
     /// </summary>
     [Serializable]
     [ModelAttribute(TableName = TableName, Keys = "mt_id")]
-    public class mate_type : MySqlModel<mate_type>
+    public partial class mate_type : MySqlModel<mate_type>
     {
         /// <summary>
         /// 表名。

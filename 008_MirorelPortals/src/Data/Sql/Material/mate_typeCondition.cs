@@ -15,10 +15,6 @@ namespace Mirorel.Portals.Data.Sql.Material
     {
         public FieldCondition<String> mt_id { get; set; }
         public FieldCondition<String> mt_cate { get; set; }
-        /// <summary>
-        /// This filter has no matching property on mate_type, and ToNameValueCollection still
-        /// writes it under "size".
-        /// </summary>
         public FieldCondition<String> size { get; set; }
         public FieldCondition<String> weight { get; set; }
         public FieldCondition<String> manufact { get; set; }

@@ -1,0 +1,4 @@
+namespace Mirorel.TP200.UpgraderLauncher
+{
+    internal delegate void NonParameterOperation();
+}

@@ -1,0 +1,79 @@
+using System;
+using System.CodeDom.Compiler;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Ionic.Zip;
+using Xunit;
+
+namespace Mirorel.Tests.Launcher
+{
+    public class LauncherTests
+    {
+        [Fact]
+        public void AppliesPendingOtaZipThenStartsTheEntry()
+        {
+            string bin = Path.GetDirectoryName(typeof(LauncherTests).Assembly.Location);
+            string dir = Path.Combine(Path.GetTempPath(), "launcher-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            foreach (var f in new[] { "Mirorel.TP200.UpgraderLauncher.exe", "Mirorel.TP200.UpgraderLauncher.exe.config", "DotNetZip.dll" })
+                File.Copy(Path.Combine(bin, f), Path.Combine(dir, f));
+            foreach (var f in Directory.GetFiles(bin, "System.*.dll"))
+                File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
+            File.WriteAllText(Path.Combine(dir, "old.txt"), "old");
+            // the entry the launcher starts: a small exe that writes down its arguments
+            var result = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(
+                new CompilerParameters { GenerateExecutable = true, OutputAssembly = Path.Combine(dir, "Mirorel.TP200.Upgrader.exe") },
+                "class P { static void Main(string[] a) { System.IO.File.WriteAllText(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, \"started.txt\"), string.Join(\" \", a)); } }");
+            Assert.False(result.Errors.HasErrors);
+            using (var zip = new ZipFile())
+            {
+                zip.AddEntry("old.txt", "new");
+                zip.AddEntry("sub/added.txt", "added");
+                zip.Save(Path.Combine(dir, "ota.zip"));
+            }
+
+            var p = Process.Start(new ProcessStartInfo("mono", "Mirorel.TP200.UpgraderLauncher.exe") { WorkingDirectory = dir, UseShellExecute = false });
+            Assert.True(p.WaitForExit(60000));
+            string started = Path.Combine(dir, "started.txt");
+            for (int i = 0; i < 100 && !File.Exists(started); i++) System.Threading.Thread.Sleep(200);
+
+            Assert.Equal("fromLauncher", File.ReadAllText(started));
+            Assert.Equal("new", File.ReadAllText(Path.Combine(dir, "old.txt")));
+            Assert.Equal("added", File.ReadAllText(Path.Combine(dir, "sub", "added.txt")));
+            Assert.False(File.Exists(Path.Combine(dir, "ota.zip")));
+            Assert.Empty(Directory.GetFileSystemEntries(Path.Combine(dir, "unzip")));
+            string backup = Directory.GetFiles(Path.Combine(dir, "backup"), "*.zip").Single();
+            using (var zip = ZipFile.Read(backup))
+            {
+                var old = zip.Entries.Single(e => e.FileName.EndsWith("old.txt"));
+                using (var s = new StreamReader(old.OpenReader())) Assert.Equal("old", s.ReadToEnd());
+                Assert.Contains(zip.Entries, e => e.FileName.EndsWith("ota.zip"));
+                Assert.DoesNotContain(zip.Entries, e => e.FileName.Contains("unzip") || e.FileName.Contains("backup"));
+            }
+        }
+
+        [Fact]
+        public void WithoutOtaZipStartsTheEntryAndExits()
+        {
+            string bin = Path.GetDirectoryName(typeof(LauncherTests).Assembly.Location);
+            string dir = Path.Combine(Path.GetTempPath(), "launcher-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            foreach (var f in new[] { "Mirorel.TP200.UpgraderLauncher.exe", "Mirorel.TP200.UpgraderLauncher.exe.config", "DotNetZip.dll" })
+                File.Copy(Path.Combine(bin, f), Path.Combine(dir, f));
+            foreach (var f in Directory.GetFiles(bin, "System.*.dll"))
+                File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
+            var result = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(
+                new CompilerParameters { GenerateExecutable = true, OutputAssembly = Path.Combine(dir, "Mirorel.TP200.Upgrader.exe") },
+                "class P { static void Main(string[] a) { System.IO.File.WriteAllText(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, \"started.txt\"), string.Join(\" \", a)); } }");
+            Assert.False(result.Errors.HasErrors);
+
+            var p = Process.Start(new ProcessStartInfo("mono", "Mirorel.TP200.UpgraderLauncher.exe") { WorkingDirectory = dir, UseShellExecute = false });
+            Assert.True(p.WaitForExit(60000));
+            string started = Path.Combine(dir, "started.txt");
+            for (int i = 0; i < 100 && !File.Exists(started); i++) System.Threading.Thread.Sleep(200);
+            Assert.Equal("fromLauncher", File.ReadAllText(started));
+            Assert.Empty(Directory.GetFiles(Path.Combine(dir, "backup")));
+        }
+    }
+}
