@@ -1,5 +1,5 @@
 #!/usr/bin/env bash
-# Builds everything and runs all tests. Extra arguments go to xunit.console (e.g. -class 'Mirorel.Tests.Sql.*').
+# Builds everything and runs all tests. Extra arguments go to xunit.console (e.g. -namespace Mirorel.Tests.Sql).
 set -euo pipefail
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
@@ -8,6 +8,14 @@ flock /tmp/mirorel-build.lock dotnet build "$target" -nologo -v q -clp:ErrorsOnl
 out=$(mktemp -d)
 cp -r tests/Mirorel.Tests/bin/Debug/net48/. "$out/"
 tests/mariadb.sh start
-trap '[ "${CI:-}" = true ] && tests/mariadb.sh stop; rm -rf "$out"' EXIT
+# the stand-in remote service (stubs/ServiceStub) on 127.0.0.1:18089
+(cd "$out" && exec mono Mirorel.ServiceStub.exe 18089 >"$out/servicestub.log" 2>&1) & stub=$!
+trap 'kill $stub 2>/dev/null; [ "${CI:-}" = true ] && tests/mariadb.sh stop; rm -rf "$out"' EXIT
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
-xvfb-run -a mono "$runner" "$out/Mirorel.Tests.dll" -parallel none -noshadow "$@"
+set +e
+xvfb-run -a mono "$runner" "$out/Mirorel.Tests.dll" -parallel none -noshadow "$@" 2>&1 | tee "$out/log"
+rc=${PIPESTATUS[0]}
+set -e
+sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\), Skipped: \([0-9]*\).*/\1 \2 \3 \4/p' "$out/log" | tail -1 |
+  while read -r t e f s; do echo "$((t - e - f - s)) passed, $((e + f)) failed, $s skipped"; done
+exit "$rc"

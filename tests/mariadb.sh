@@ -13,6 +13,6 @@ rm -rf "$DIR"; mkdir -p "$DIR/data"
 mariadb-install-db --no-defaults --datadir="$DIR/data" --user=root >"$DIR/install.log" 2>&1
 setsid mariadbd --no-defaults --datadir="$DIR/data" --user=root --port=3307 --bind-address=127.0.0.1 \
   --socket="$DIR/sock" --pid-file="$DIR/pid" --skip-grant-tables --skip-name-resolve \
-  --character-set-server=utf8mb4 --collation-server=utf8mb4_general_ci </dev/null >"$DIR/server.log" 2>&1 &
+  --character-set-server=utf8mb4 --collation-server=utf8mb4_general_ci --old-mode=UTF8_IS_UTF8MB3,NO_NULL_COLLATION_IDS </dev/null >"$DIR/server.log" 2>&1 &
 for i in $(seq 1 60); do ping && exit 0; sleep 0.5; done
 echo "MariaDB did not start: see $DIR/server.log" >&2; exit 1

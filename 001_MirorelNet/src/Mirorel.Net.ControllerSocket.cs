@@ -59,7 +59,7 @@ namespace Mirorel.Net
         void sessionManager_OnSessionEnd(SessionManager sender, SessionEndEventArgs args)
         {
             ControllerSession sess = args.Session as ControllerSession;
-            if (sess != null && args.Reason != SessionEndReason.EndDuplicateID)
+            if (sess != null && args.Reason != SessionEndReason.DuplicatedID)
             {
                 //shutdown client session
                 sess.Client.Close();

@@ -6,7 +6,6 @@ using System.Net.Sockets;
 using System.Threading;
 using Mirorel.Enterprise;
 using Mirorel.RPC;
-using Mirorel.Enterprise.Threading;
 using System.Xml.Serialization;
 using System.Runtime.Serialization;
 
@@ -180,15 +179,16 @@ namespace Mirorel.Net
             pack.MsgId = MonitorTransportProtocol.REGISTER_REQ;
             pack.MsgNo = this.NextUint32SerialNo();
 
+            this.registerOk = false;
+            this.mre = new System.Threading.ManualResetEvent(false);
+            this.mre.Reset();
+
             //register
             if (!SendPackage(connecter.Session, pack))
             {
                 return false;
             }
 
-            this.registerOk = false;
-            this.mre = new System.Threading.ManualResetEvent(false);
-            this.mre.Reset();
             if (this.WaitSignal(10000))
             {
                 //超时
@@ -210,8 +210,6 @@ namespace Mirorel.Net
                 try
                 {
                     mre.Set();
-                    mre.Dispose();
-                    mre = null;
                 }
                 catch { }
             }
@@ -219,8 +217,6 @@ namespace Mirorel.Net
 
         private bool WaitSignal(int timeout)
         {
-            this.mre = new System.Threading.ManualResetEvent(false);
-            this.mre.Reset();
             bool ret = !this.mre.WaitOne(timeout);
 
             if (mre != null)

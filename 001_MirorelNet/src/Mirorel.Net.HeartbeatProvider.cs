@@ -1,5 +1,4 @@
 using System;
-using Mirorel.Enterprise.Threading;
 using System.Threading;
 
 

@@ -163,15 +163,16 @@ namespace Mirorel.Net {
             pack.MsgId = MonitorTransportProtocol.REGISTER_REQ;
             pack.MsgNo = this.NextUint32SerialNo();
 
+            this.registerOk = false;
+            this.mre = new System.Threading.ManualResetEvent(false);
+            this.mre.Reset();
+
             //register
             if (!SendPackage(connecter.Session, pack))
             {
                 return false;
             }
 
-            this.registerOk = false;
-            this.mre = new System.Threading.ManualResetEvent(false);
-            this.mre.Reset();
             if (this.WaitSignal(10000))
             {
                 //超时
@@ -193,8 +194,6 @@ namespace Mirorel.Net {
                 try
                 {
                     mre.Set();
-                    mre.Dispose();
-                    mre = null;
                 }
                 catch { }
             }
@@ -202,8 +201,6 @@ namespace Mirorel.Net {
 
         private bool WaitSignal(int timeout)
         {
-            this.mre = new System.Threading.ManualResetEvent(false);
-            this.mre.Reset();
             bool ret = !this.mre.WaitOne(timeout);
 
             if (mre != null)
@@ -246,14 +243,15 @@ namespace Mirorel.Net {
             pack.MsgId = MonitorTransportProtocol.MONITOR_REQ;
             pack.MsgNo = this.NextUint32SerialNo();
 
+            this.optok = false;
+            this.mre = new System.Threading.ManualResetEvent(false);
+            this.mre.Reset();
+
             if (!SendPackage(connecter.Session, pack))
             {
                 return false;
             }
 
-            this.optok = false;
-            this.mre = new System.Threading.ManualResetEvent(false);
-            this.mre.Reset();
             if (this.WaitSignal(10000))
             {
                 //超时

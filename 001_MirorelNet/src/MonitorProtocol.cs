@@ -11,6 +11,15 @@ namespace Mirorel.Net
         public const byte MSG_CTRL_REPLY = 4;
         public const byte MSG_REPORT = 5;
 
+        public const byte REGISTER_REQ = MSG_REGISTER;
+        public const byte REGISTER_RESP = MSG_REGISTER_REPLY;
+        public const byte MONITOR_REQ = MSG_CTRL;
+        public const byte MONITOR_REPLY = MSG_CTRL_REPLY;
+        public const byte MONITOR_REPORT = MSG_REPORT;
+        public const byte CONTROLLER_REQ = 6;
+        public const byte CONTROLLER_REPLY = 7;
+        public const byte CONTROLLER_REPORT_STATUS = 8;
+
         public const byte DATA_ERROR = 0;
         public const byte DATA_CONNECT = 1;
         public const byte DATA_SESSION_BEGIN = 2;

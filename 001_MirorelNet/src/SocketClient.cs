@@ -72,14 +72,10 @@ namespace Mirorel.Net
                             this.Available = 0;
                             this.Offset = 0;
                             if (this.StatisticsContext != null) { this.StatisticsContext.Decrease(STATISTICS_CLIENTS_NAME, 1); }
-
-                            GC.WaitForFullGCComplete();
                         }
                         catch
                         {
                             if (this.StatisticsContext != null) { this.StatisticsContext.Decrease(STATISTICS_CLIENTS_NAME, 1); }
-
-                            GC.WaitForFullGCComplete();
                         }
                     }
                 }

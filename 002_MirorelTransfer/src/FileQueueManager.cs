@@ -112,10 +112,6 @@ namespace Mirorel.Transfer
             {
                 return false;
             }
-            if (!File.Exists(QueueFile))
-            {
-                return false;
-            }
             // Loading only happens into an empty queue, so items already in memory are never
             // replaced.
             if (Queue != null && Queue.Size > 0)
@@ -124,6 +120,10 @@ namespace Mirorel.Transfer
             }
             Queue queue = new Queue();
             BuildQueue(queue);
+            if (!File.Exists(QueueFile))
+            {
+                return false;
+            }
 
             using (var sr = new StreamReader(QueueFile, Encoding.UTF8))
             {

@@ -1,5 +1,3 @@
-using Mirorel.Data.Tables;
-using Mirorel.Queue;
 
 namespace Mirorel.Transfer
 {

@@ -91,7 +91,7 @@ namespace Mirorel.Transfer
         }
 
         /// <summary>
-        /// Only stored fields are copied; ID, Error and FileStream stay unset.
+        /// Only stored fields are copied; Error and FileStream stay unset.
         /// </summary>
         private QueueItem FromDocLibTemp(DocLibTemp record)
         {
@@ -108,7 +108,8 @@ namespace Mirorel.Transfer
                 LocalPath = record.LocalPath,
                 Progress = record.Progress,
                 RemotePath = record.RemotePath,
-                State = record.State
+                State = record.State,
+                ID = record.ID
             };
         }
 
@@ -127,7 +128,8 @@ namespace Mirorel.Transfer
                 LocalPath = record.LocalPath,
                 Progress = record.Progress,
                 RemotePath = record.RemotePath,
-                State = record.State
+                State = record.State,
+                ID = record.ID
             };
         }
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Mirorel.Data.Tables;
 
 namespace Mirorel.Transfer
 {

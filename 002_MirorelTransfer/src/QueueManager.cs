@@ -3,7 +3,6 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using Mirorel.Enterprise;
-using Mirorel.Enterprise.Logging;
 using Mirorel.Net;
 
 namespace Mirorel.Transfer
@@ -115,6 +114,10 @@ namespace Mirorel.Transfer
             if (string.IsNullOrEmpty(item.ID))
             {
                 item.ID = Guid.NewGuid().ToString().Replace("-", "");
+            }
+            if (!item.CreateTime.HasValue)
+            {
+                item.CreateTime = DateTime.Now;
             }
             QueueItem old = Queue.Get(item.ID);
             // A finished item with the same ID is replaced. An active one makes the add fail.

@@ -1,8 +1,6 @@
 using Mirorel.Enterprise;
 using Mirorel.Portals.Data;
-using Mirorel.Portals.Data.Tables;
 using Mirorel.Net;
-using Mirorel.Queue;
 
 namespace Mirorel.Transfer
 {

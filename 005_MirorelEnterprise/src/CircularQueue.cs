@@ -54,6 +54,8 @@ namespace Mirorel.Enterprise {
 		/// 将数据写入队列尾。
 		/// </summary>
 		public void Enqueue(T data) {
+			// When full, the oldest item is overwritten and head moves past it.
+			if (this.IsFull) { this.head = (this.head + 1) % this.size; }
 			this.innerHeap[this.tail] = data;
 			this.tail = (this.tail + 1) % this.size;
 			if (this.tail == this.head) { this.tag = 1; }

@@ -35,13 +35,13 @@ namespace Mirorel.Enterprise {
 			this.SyncAction(() =>
 			{
 					if (this.Cachable) {
-						// Keys hold only the index, not the file path, so every cachable splitter
-						// shares the same entries in MemoryCache.Default.
-						var obj = MemoryCache.Default.Get(FileSpliter.KEY_PREFIX + index.ToString(), null);
+						// Keys hold the file path and the index, so splitters of other files do not
+						// share entries in MemoryCache.Default.
+						var obj = MemoryCache.Default.Get(FileSpliter.KEY_PREFIX + this.FilePath + "#" + index.ToString(), null);
 						if (obj == null) {
 							result = this.ReadBlock(index);
 							// An entry expires after 30 minutes without access.
-							MemoryCache.Default.Set(FileSpliter.KEY_PREFIX + index.ToString(), result, new CacheItemPolicy() { SlidingExpiration = new TimeSpan(0, 30, 0) }, null);
+							MemoryCache.Default.Set(FileSpliter.KEY_PREFIX + this.FilePath + "#" + index.ToString(), result, new CacheItemPolicy() { SlidingExpiration = new TimeSpan(0, 30, 0) }, null);
 						}
 						else {
 							result = obj as byte[];

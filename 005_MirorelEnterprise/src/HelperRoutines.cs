@@ -277,25 +277,25 @@ namespace Mirorel.Enterprise
             ulong iRet;
             if (bigend)
             {
-                iRet = (ulong) (((source[0] & 0xFF) << 3*8)
-                                | ((source[1] & 0xFF) << 2*8)
-                                | ((source[2] & 0xFF) << 1*8)
-                                | (source[3] & 0xFF)
-                                | ((source[4] & 0xFF) << 3*8)
-                                | ((source[5] & 0xFF) << 2*8)
-                                | ((source[6] & 0xFF) << 1*8)
-                                | (source[7] & 0xFF));
+                iRet = ((ulong) source[0] << 7*8)
+                       | ((ulong) source[1] << 6*8)
+                       | ((ulong) source[2] << 5*8)
+                       | ((ulong) source[3] << 4*8)
+                       | ((ulong) source[4] << 3*8)
+                       | ((ulong) source[5] << 2*8)
+                       | ((ulong) source[6] << 1*8)
+                       | (ulong) source[7];
             }
             else
             {
-                iRet = (ulong) (((source[7] & 0xFF) << 3*8)
-                                | ((source[6] & 0xFF) << 2*8)
-                                | ((source[5] & 0xFF) << 1*8)
-                                | (source[4] & 0xFF)
-                                | ((source[3] & 0xFF) << 3*8)
-                                | ((source[2] & 0xFF) << 2*8)
-                                | ((source[1] & 0xFF) << 1*8)
-                                | (source[0] & 0xFF));
+                iRet = ((ulong) source[7] << 7*8)
+                       | ((ulong) source[6] << 6*8)
+                       | ((ulong) source[5] << 5*8)
+                       | ((ulong) source[4] << 4*8)
+                       | ((ulong) source[3] << 3*8)
+                       | ((ulong) source[2] << 2*8)
+                       | ((ulong) source[1] << 1*8)
+                       | (ulong) source[0];
             }
             return iRet;
         }
@@ -305,25 +305,25 @@ namespace Mirorel.Enterprise
             ulong iRet;
             if (bigend)
             {
-                iRet = (ulong) (((source[index + 0] & 0xFF) << 3*8)
-                                | ((source[1 + index] & 0xFF) << 2*8)
-                                | ((source[2 + index] & 0xFF) << 1*8)
-                                | (source[3 + index] & 0xFF)
-                                | ((source[4 + index] & 0xFF) << 3*8)
-                                | ((source[5 + index] & 0xFF) << 2*8)
-                                | ((source[6 + index] & 0xFF) << 1*8)
-                                | (source[7 + index] & 0xFF));
+                iRet = ((ulong) source[0 + index] << 7*8)
+                       | ((ulong) source[1 + index] << 6*8)
+                       | ((ulong) source[2 + index] << 5*8)
+                       | ((ulong) source[3 + index] << 4*8)
+                       | ((ulong) source[4 + index] << 3*8)
+                       | ((ulong) source[5 + index] << 2*8)
+                       | ((ulong) source[6 + index] << 1*8)
+                       | (ulong) source[7 + index];
             }
             else
             {
-                iRet = (ulong) (((source[index + 7] & 0xFF) << 3*8)
-                                | ((source[6 + index] & 0xFF) << 2*8)
-                                | ((source[5 + index] & 0xFF) << 1*8)
-                                | (source[4 + index] & 0xFF)
-                                | ((source[3 + index] & 0xFF) << 3*8)
-                                | ((source[2 + index] & 0xFF) << 2*8)
-                                | ((source[1 + index] & 0xFF) << 1*8)
-                                | (source[0 + index] & 0xFF));
+                iRet = ((ulong) source[7 + index] << 7*8)
+                       | ((ulong) source[6 + index] << 6*8)
+                       | ((ulong) source[5 + index] << 5*8)
+                       | ((ulong) source[4 + index] << 4*8)
+                       | ((ulong) source[3 + index] << 3*8)
+                       | ((ulong) source[2 + index] << 2*8)
+                       | ((ulong) source[1 + index] << 1*8)
+                       | (ulong) source[0 + index];
             }
             return iRet;
         }

@@ -64,7 +64,7 @@ namespace Mirorel.Enterprise
 
         public bool IsDie()
         {
-            return !(this.TriggerNum <= 0 || !(this.TriggerNum > this.TriggeredNum));
+            return !(this.TriggerNum <= 0 || this.TriggerNum > this.TriggeredNum);
         }
     }//TickerItem class   
 }

@@ -149,6 +149,8 @@ namespace Mirorel.Enterprise
                 lock (this.innerSyncroot)
                 {
                     count = this.innerCache.Count;
+                    // Reset while the queue is seen empty, so a QueueWork after this point Sets again.
+                    if (count == 0) { this.innerWaitHandler.Reset(); }
                 }
 
                 //如果外部没有新提交的工作任务，且此时uDCS处于正常工作状态
@@ -157,11 +159,8 @@ namespace Mirorel.Enterprise
                 {
                     try
                     {
-                        // Reset after waking can drop a Set that arrives between WaitOne returning
-                        // and Reset. An item queued at that moment waits until the next QueueWork.
                         // The catch covers a handle disposed during shutdown.
                         this.innerWaitHandler.WaitOne();
-                        this.innerWaitHandler.Reset();
                     }
                     catch { }                    
                 }

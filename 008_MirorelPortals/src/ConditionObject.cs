@@ -399,13 +399,13 @@ namespace Mirorel.Portals
                             case ConditionType.OR:
                             case ConditionType.AND:
                             case ConditionType.EQ:
-                                // The result is the data values minus those this side excludes,
-                                // expressed as IN.
-                                newObj.Cond = ConditionType.IN;
-                                if (data.Expr != null)
+                                // The exclusion still holds except for the values data includes,
+                                // as in the mirrored branch: NIN ["a","b"] with IN ["a"] gives NIN ["b"].
+                                newObj.Cond = ConditionType.NIN;
+                                if (Expr != null)
                                 {
-                                    arr.AddRange(data.Expr);
-                                    foreach (var item in Expr)
+                                    arr.AddRange(Expr);
+                                    foreach (var item in data.Expr)
                                     {
                                         if (arr.Contains(item))
                                         {

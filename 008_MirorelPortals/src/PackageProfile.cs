@@ -254,7 +254,7 @@ namespace Mirorel.Portals
                 ret.PackageLangs = new NameValueObject<ConditionObject>[this.PackageLangs.Length];
                 for (int i = 0; i < this.PackageLangs.Length; i++)
                 {
-                    ret.PackageLangs[i] = new NameValueObject<ConditionObject>() { name = this.PackageLangs[i].name, value = this.PackageLangs[i].value.Clone() };
+                    ret.PackageLangs[i] = new NameValueObject<ConditionObject>() { name = this.PackageLangs[i].name, value = (this.PackageLangs[i].value == null) ? null : this.PackageLangs[i].value.Clone() };
                 }
             }
             if (this.PackageVers != null)
@@ -262,7 +262,7 @@ namespace Mirorel.Portals
                 ret.PackageVers = new NameValueObject<ConditionObject>[this.PackageVers.Length];
                 for (int i = 0; i < this.PackageVers.Length; i++)
                 {
-                    ret.PackageVers[i] = new NameValueObject<ConditionObject>() { name = this.PackageVers[i].name, value = this.PackageVers[i].value.Clone() };
+                    ret.PackageVers[i] = new NameValueObject<ConditionObject>() { name = this.PackageVers[i].name, value = (this.PackageVers[i].value == null) ? null : this.PackageVers[i].value.Clone() };
                 }
             }
             if (this.List != null)

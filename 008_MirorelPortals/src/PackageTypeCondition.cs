@@ -38,6 +38,7 @@ namespace Mirorel.Portals
             { string item = data["Zones"]; if (!string.IsNullOrEmpty(item)) { condition.Zones = HelperRoutines.DeserializeFromJSONEx<FieldCondition<string>>(item); } }
             { string item = data["Package"]; if (!string.IsNullOrEmpty(item)) { condition.Package = HelperRoutines.DeserializeFromJSONEx<FieldCondition<string>>(item); } }
             { string item = data["Category"]; if (!string.IsNullOrEmpty(item)) { condition.Category = HelperRoutines.DeserializeFromJSONEx<FieldCondition<string>>(item); } }
+            { string item = data["Folder"]; if (!string.IsNullOrEmpty(item)) { condition.Folder = HelperRoutines.DeserializeFromJSONEx<FieldCondition<string>>(item); } }
 
 
             return condition;
@@ -116,6 +117,11 @@ namespace Mirorel.Portals
             if (this.Category != null)
             {
                 parameters.Add("Category", this.Category.SerializeToJSONEx(true));
+            }
+
+            if (this.Folder != null)
+            {
+                parameters.Add("Folder", this.Folder.SerializeToJSONEx(true));
             }
 
             return parameters;

@@ -153,7 +153,7 @@ namespace Mirorel.Portals
                                 //不存在add
                                 var list = new List<Property>(p2);
                                 list.Add(subp1);
-                                prop2.value = list.ToArray();
+                                prop2.value = p2 = list.ToArray();
                             }
                             else
                             {
@@ -183,10 +183,10 @@ namespace Mirorel.Portals
                         prop2.value = prop1.value;
                     }
                 }
-                else
+                else if (forceOverride && (prop2.value is Property[] || prop2.value is Property))
                 {
-                    // For a scalar parent value the parent wins outright, whatever the child held.
-                    // This is the opposite of the child-overrides rule in the summary.
+                    // A scalar parent value keeps the child's own scalar (the child overrides, as
+                    // the summary says); only a child of another type is replaced when forced.
                     prop2.value = prop1.value;
                 }
 

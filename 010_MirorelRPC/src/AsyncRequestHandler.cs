@@ -11,7 +11,7 @@ namespace Mirorel.RPC
     {
         private object syncroot;
         /// <summary>
-        /// Holds only requests whose send succeeded; an entry is removed when its result, or a
+        /// Holds requests being sent or awaiting a result (a failed send is taken out); an entry is removed when its result, or a
         /// timeout result, is delivered.
         /// </summary>
         private Dictionary<uint, Request> requestions;//解耦装载池
@@ -98,6 +98,10 @@ namespace Mirorel.RPC
                     if (request.ID <= 0)
                         request.ID = this.NextId();
 
+                    // The request is registered before the send, so a reply that arrives at once
+                    // finds it; a failed send takes it out again and leaves nothing in the table.
+                    this.AddRequest(request.ID, request);
+
                     // An exception from the subclass is turned into a failed status, so callers
                     // always get a status back.
                     try
@@ -109,10 +113,8 @@ namespace Mirorel.RPC
                         s = new SendRequestStatus(false, false, null, ex);
                     }
 
-                    // The request is registered only after a successful send, so a failed send
-                    // leaves nothing in the table.
-                    if (s.IsSuccessed)
-                        this.AddRequest(request.ID, request);
+                    if (!s.IsSuccessed)
+                        this.RemoveRequest(request.ID);
                 }
             }
 

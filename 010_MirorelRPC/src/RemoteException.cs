@@ -18,5 +18,10 @@ namespace Mirorel.RPC
 		{
 			Code = code;
 		}
+
+		public RemoteException(int code, string message)
+			: this(code, message, null)
+		{
+		}
 	}
 }

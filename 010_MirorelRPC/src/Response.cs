@@ -22,6 +22,8 @@ namespace Mirorel.RPC
 
         public RequestResult WaitForResult(int timeoutDuration)
         {
+            // The event exists before the send, so a result delivered during the send always finds it.
+            this.mre = new ManualResetEvent(false);
             // The send happens here, so calling WaitForResult performs the request.
             SendRequestStatus status = this.Request.Handler.SendRequest(this.Request);
             if (!status.IsSuccessed)
@@ -35,8 +37,6 @@ namespace Mirorel.RPC
             // A result set during the send skips the wait.
             if (null == this.requestResult)
             {
-                this.mre = new ManualResetEvent(false);
-                this.mre.Reset();
                 // On timeout a timed-out result goes through the handler, which also removes the
                 // pending entry; if the request is no longer pending, nothing is set and null is
                 // returned.
@@ -59,12 +59,10 @@ namespace Mirorel.RPC
                     return;
 
                 this.requestResult = result;
-                // The event exists only once a waiter has started waiting; otherwise the waiter
-                // sees the stored result.
+                // The event is left to the collector: a waiter may still be about to wait on it.
                 if (this.mre != null)
                 {
                     this.mre.Set();
-                    this.mre.Dispose();
                 }
             }
         }

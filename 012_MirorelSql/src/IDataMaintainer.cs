@@ -2,6 +2,12 @@ using System;
 namespace Mirorel.Sql
 {
 	/// <summary>
+	/// 数据维护者（非泛型，供工厂创建与释放）
+	/// </summary>
+	public interface IDataMaintainer : IDisposable
+	{
+	}
+	/// <summary>
 	/// 数据维护者
 	/// </summary>
 	public interface IDataMaintainer<ModelType> : IDataMaintainer, IDisposable

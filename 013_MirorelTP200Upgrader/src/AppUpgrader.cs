@@ -6,6 +6,8 @@ using System.IO;
 using Mirorel.Enterprise;
 using System.Net;
 using Mirorel.RPC;
+using DownloadProgressChangedEventArgs = Mirorel.File.DownloadProgressChangedEventArgs;
+using DownloadProgressChangedEventHandler = Mirorel.File.DownloadProgressChangedEventHandler;
 
 namespace Mirorel.TP200.Upgrader
 {
@@ -17,7 +19,7 @@ namespace Mirorel.TP200.Upgrader
         private Thread t;
         public AppUpgrader(string targetPath)
         {
-            string temp = Workspace.EnsureAppDownloadWorkspace();
+            string temp = Workspace.EnsureAppDownloadWorkspace(null);
             downloader = new Downloader(5, temp);
             downloader.BlockSize = 8192;
             downloader.KeepAlive = true;

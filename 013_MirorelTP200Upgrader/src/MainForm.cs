@@ -1,5 +1,4 @@
 using System.Windows.Forms;
-using Mirorel.Log;
 using System.Security.Cryptography;
 using System.Collections.Concurrent;
 using Mirorel.TP200.Upgrader;

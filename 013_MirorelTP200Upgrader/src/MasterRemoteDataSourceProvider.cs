@@ -5,6 +5,7 @@ using System.Collections.Specialized;
 
 using Mirorel.RPC;
 using Mirorel.Enterprise;
+using Mirorel.TP200.Upgrader.download;
 using System.IO;
 
 namespace Mirorel.TP200.Upgrader

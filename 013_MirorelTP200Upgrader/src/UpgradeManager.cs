@@ -231,7 +231,7 @@ namespace Mirorel.TP200.Upgrader
                         string transposedPath = hashFiles[0].Substring(0, hashFiles[0].Length - 7).Replace(
                             tempDir.TrimEnd('\\'), targetDir.TrimEnd('\\'));
                         // re-parser them
-                        DAL.LocalDataSourceProvider.RemoveLowerVersions(transposedPath, Thread.CurrentThread.CurrentCulture.Name);
+                        LocalDataSourceProvider.RemoveLowerVersions(transposedPath, Thread.CurrentThread.CurrentCulture.Name);
                     }
                 } finally {
                     DeleteDir(tempDir, false);

@@ -42,6 +42,9 @@ namespace Mirorel.TP200.Upgrader
             data.Add(new KeyValuePair<string, string>("ru", "русский"));
             data.Add(new KeyValuePair<string, string>("pl", "Polski"));
             data.Add(new KeyValuePair<string, string>("it", "Italiano"));
+            // Mono binds a ToolStripComboBox's DataSource only at the first layout; give both combos the form's BindingContext now.
+            this.cbxLanguages.ComboBox.BindingContext = this.BindingContext;
+            this.cmbDrivers.ComboBox.BindingContext = this.BindingContext;
             this.cbxLanguages.ComboBox.DataSource = data;
             this.cbxLanguages.ComboBox.DisplayMember = "Value";
             this.cbxLanguages.ComboBox.ValueMember = "Key";

@@ -50,7 +50,7 @@ namespace Mirorel.Web
 
             }  catch (Exception ex)
             {
-                HttpHelper.ResponseErrorStateResult<object>(500, "Internal error:" + ex.Message, Response);
+                HttpHelper.ResponseErrorStateResult<object>(500, "Internal error:" + (ex.InnerException == null ? ex.Message : ex.InnerException.Message), Response);
             }
         }
 

@@ -219,12 +219,11 @@ namespace Mirorel.Enterprise.Caching
                 if (!item.IsFree)
                 {
                     #region //将忙碌链条上的实例移动到空闲链条,忙碌上的相应实例为item
-                    // Unlinks by resetting the busy root's Next to item.Next, which splices
-                    // correctly only when item is the busy list's first node.
-                    innerBusyRoot.Next = item.Next;
+                    // Unlinks item from wherever it stands in the busy list.
+                    item.Prev.Next = item.Next;
                     if (item.Next != null)
                     {
-                        item.Next.Prev = innerBusyRoot;
+                        item.Next.Prev = item.Prev;
                     }
                     item.IsFree = true;
                     item.Next = null;

@@ -394,10 +394,10 @@ namespace Mirorel.Enterprise.Caching
         /// <returns>返回被移除缓存项的数量</returns>
         public long Clear(Action<TimeoutCacheItem> beforeRemove, Action<TimeoutCacheItem> afterRemove)
         {
-            // The caller's afterRemove is not passed on; only the ItemRemoved event runs after
-            // each item.
+            // The caller's afterRemove runs after each item, then the ItemRemoved event.
             return innerProvider.Clear(beforeRemove, item =>
             {
+                if (afterRemove != null) afterRemove(item);
                 PostItemRemoved(item.Key, item, TimeoutCacheItemRemovedReason.Manual);
             });
         }

@@ -17,6 +17,15 @@ namespace Mirorel.Enterprise.Data
             Serializer = new MySqlModelSerializer<TModel>();
         }
 
+        /// <summary>
+        /// 主表显示列名，用于指示该表对外 UI 显示的内容
+        /// </summary>
+        [Newtonsoft.Json.JsonIgnore]
+        public virtual String ShowColumn
+        {
+            get { return null; }
+        }
+
         #region Implement IModel
         public virtual String ToInsertSQLString()
         {
@@ -96,7 +105,7 @@ namespace Mirorel.Enterprise.Data
 
                 if (valueItem != null)
                 {
-                    jsonBuilder.AppendFormat("\"{0}\":\"{1}\",", property.Name, valueItem);
+                    jsonBuilder.AppendFormat("\"{0}\":{1},", property.Name, Newtonsoft.Json.JsonConvert.ToString(valueItem));
                 }
             }
 

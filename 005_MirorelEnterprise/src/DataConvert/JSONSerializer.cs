@@ -787,9 +787,9 @@ namespace Mirorel.Enterprise.DataConvert
             // Dates use HelperRoutines.DateTimeFormatString here, not the fixed pattern used by
             // the other methods.
             if (pValue is DateTime? && pValue != null)
-                returnValue = ((DateTime?)pValue).Value.ToString(HelperRoutines.DateTimeFormatString);
+                returnValue = "\"" + ((DateTime?)pValue).Value.ToString(HelperRoutines.DateTimeFormatString) + "\"";
             else if (pValue is DateTime)
-                returnValue = ((DateTime)pValue).ToString(HelperRoutines.DateTimeFormatString);
+                returnValue = "\"" + ((DateTime)pValue).ToString(HelperRoutines.DateTimeFormatString) + "\"";
             else if (pValue == null)
                 returnValue = "null";
             else

@@ -277,6 +277,8 @@ namespace Mirorel.NoSql.MongoDB
                 return StringCondition(modelCondition as FieldCondition<string>);
             if (valueType.FullName == typeof(int).FullName)
                 return IntCondition(modelCondition as FieldCondition<int>);
+            if (valueType.FullName == typeof(long).FullName)
+                return ValueCondition<long>(modelCondition as FieldCondition<long>);
             if (valueType.FullName == typeof(float).FullName)
                 return FloatCondition(modelCondition as FieldCondition<float>);
             if (valueType.FullName == typeof(double).FullName)

@@ -59,7 +59,7 @@ namespace Mirorel.Portals.Data
 			var oldmodel = this.Collection.Find(query).FirstOrDefault();
 			
 			UpdateBuilder update=null;
-			if (oldmodel.settings==null||oldmodel.settings.Length==0)
+			if (oldmodel==null||oldmodel.settings==null||oldmodel.settings.Length==0)
 			{
 				update = Update.SetWrapped<OTASetting[]>("settings", settings);
 			}
@@ -105,8 +105,8 @@ namespace Mirorel.Portals.Data
 			{
 				return false;
 			}
-			// Plain update without upsert, so this never creates a model document.
-			var result = this.Collection.Update(query, update);
+			// Upsert, so the first settings of a model create its document.
+			var result = this.Collection.Update(query, update, new MongoUpdateOptions() { Flags = UpdateFlags.Upsert });
 			return !result.HasLastErrorMessage;
         }
 

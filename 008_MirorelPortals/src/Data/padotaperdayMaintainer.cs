@@ -18,8 +18,7 @@ namespace Mirorel.Portals.Data
         }
 		
         /// <summary>
-        /// Upserts by model only, not by day, so it can overwrite a day row for that model instead
-        /// of adding a new day. reqnum is never written here.
+        /// Upserts by model and day, the key the counters use. reqnum is never written here.
         /// </summary>
         public bool AddOrUpdate(padotaperdayModel data, bool ignoreNull = true)
         {
@@ -29,7 +28,7 @@ namespace Mirorel.Portals.Data
             }
 
 			var col = this.Collection;
-			var query = MongoDB.Driver.Builders.Query.EQ("model", data.model);
+			var query = Query.And(Query.EQ("model", data.model), Query.EQ("day", data.day));
 			var update = Update.Set("model", data.model);
 			if (data.day != null || !ignoreNull) update = update.Set("day", data.day == null ? BsonNull.Value : BsonValue.Create( data.day));
 			if (data.fnum != null || !ignoreNull) update = update.Set("fnum", data.fnum == null ? BsonNull.Value : BsonValue.Create( data.fnum));

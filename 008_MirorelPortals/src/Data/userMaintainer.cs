@@ -204,7 +204,7 @@ namespace Mirorel.Portals.Data
             }
 
             int count;
-            var sqlcWhere = SqlDataSearchConditionSerializer.ToMySql(condition, false);
+            var sqlcWhere = SqlDataSearchConditionSerializer.ToMySql(condition, false, true, false);
             // The organisation filter must go before ORDER BY, because a WHERE clause placed after
             // it would be invalid SQL.
             var pos1 = sqlcWhere.IndexOf(" ORDER BY ");

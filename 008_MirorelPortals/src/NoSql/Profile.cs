@@ -32,6 +32,8 @@ namespace Mirorel.Portals.NoSql
                 //为了解决Release模式下json串解析出错，当profile有ExtraConfigs和ProductRange参数的时候会出现问题
                 //进过对第三方库分析，解析Id为的时候会将含有父类ExtraConfigs值赋为null,此处解决方案，在html端中去得_id的值，显式的传到后台来解决
                 int idIndex = json.IndexOf("\"Id\":");
+                if (idIndex < 0)
+                    return HelperRoutines.DeserializeFromJSONEx<Profile>(json);
                 int commaIndex = json.IndexOf(',', idIndex);
                 return HelperRoutines.DeserializeFromJSONEx<Profile>(json.Substring(0, idIndex) + json.Substring(commaIndex + 1));
                 #endregion

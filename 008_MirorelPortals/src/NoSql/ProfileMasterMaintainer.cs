@@ -220,9 +220,8 @@ namespace Mirorel.Portals.NoSql
                 return false;
 
             var q = Query.EQ("Name", name);
-            // $pull matches against the fields the probe object serializes, so only the Name and
-            // any default-valued fields take part in matching.
-            var u = MongoDB.Driver.Builders.Update.PullWrapped<FirmwareProperty>("Firmwares", new FirmwareProperty { Name = firmwareName });
+            // $pull removes every element whose Name matches.
+            var u = MongoDB.Driver.Builders.Update.Pull("Firmwares", Query.EQ("Name", firmwareName));
             var result = Collection.Update(q, u);
             return !result.HasLastErrorMessage;
         }
@@ -265,7 +264,7 @@ namespace Mirorel.Portals.NoSql
                 return false;
 
             var q = Query.EQ("Name", name);
-            var u = MongoDB.Driver.Builders.Update.PullWrapped<NameValueObject<string>>("HardwareModels", new NameValueObject<string> { name = hardwareName });
+            var u = MongoDB.Driver.Builders.Update.Pull("HardwareModels", Query.EQ("name", hardwareName));
             var result = Collection.Update(q, u);
             return !result.HasLastErrorMessage;
         }
@@ -307,7 +306,7 @@ namespace Mirorel.Portals.NoSql
                 return false;
 
             var q = Query.EQ("Name", name);
-            var u = MongoDB.Driver.Builders.Update.PullWrapped<NameValueObject<string>>("Misc", new NameValueObject<string> { name = miscName });
+            var u = MongoDB.Driver.Builders.Update.Pull("Misc", Query.EQ("name", miscName));
             var result = Collection.Update(q, u);
             return !result.HasLastErrorMessage;
         }

@@ -12,6 +12,11 @@ namespace Mirorel.Portals.NoSql
         public MongoDB.Bson.ObjectId Id { get; set; }
 
         /// <summary>
+        /// 适配车型ID（PackageMaintainer 按车型查找时匹配此字段）
+        /// </summary>
+        public string Vehicle { get; set; }
+
+        /// <summary>
         /// Builds the field list for a partial update: only members that are set are written, so a
         /// null member leaves the stored field as it is. The Id is never included.
         /// </summary>

@@ -63,7 +63,7 @@ namespace Mirorel.Service.Material
             if (string.IsNullOrEmpty(p_mate)) return false;
             // Backslashes are escaped before quotes in both values to keep the hand-built JSON
             // valid.
-            string jsonargs = "{\"p_mate\":\"" + p_mate.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",\"c_mate\":\"" + (c_mate ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"}";
+            string jsonargs = "{\"p_mt\":\"" + p_mate.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",\"c_mt\":\"" + (c_mate ?? "").Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"}";
             string respJson = RPCFactory.CallFor("MaterialTypeMapRemove", jsonargs);
             if (string.IsNullOrEmpty(respJson)) return false;
             RespState<object> resp = HelperRoutines.DeserializeFromJSONEx<RespState<object>>(respJson);

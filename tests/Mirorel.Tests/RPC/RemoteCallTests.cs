@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Specialized;
+using System.Linq;
+using System.ServiceModel;
+using System.Threading;
+using Mirorel.RPC;
+using Xunit;
+
+namespace Mirorel.Tests.RPC
+{
+    [ServiceContract]
+    public interface IEchoContract
+    {
+        [OperationContract]
+        string Echo(string text);
+    }
+
+    [CollectionDefinition("service")]
+    public class ServiceCollection : ICollectionFixture<ServiceFixture> { }
+
+    /// <summary>
+    /// Issue 8 jobs 1 and 3: remote calls by name through RPCFactory's caller pools to the stand-in service.
+    /// </summary>
+    [Collection("service")]
+    public class RemoteCallTests
+    {
+        private const string Url = "http://127.0.0.1:18089/svc/MaterialNextNo";
+
+        private static NameValueCollection NextNo(string mt_id, string count)
+        {
+            var nv = new NameValueCollection();
+            if (mt_id != null) nv.Add("mt_id", mt_id);
+            nv.Add("count", count);
+            return nv;
+        }
+
+        [Fact]
+        public void CallRemoteService_ByNameThroughThePool_RaisesRemoteExceptionWithTheCode()
+        {
+            Assert.Equal("RCA000001,RCA000002", RemoteServiceHelper.CallRemoteService<string>(NextNo("RCA", "2"), "MaterialNextNo", o => o.ToString()));
+            // more calls at once than the pool holds: ForceGet waits for a caller to come back
+            var results = new string[3 * RPCFactory.PoolCapacity];
+            var threads = Enumerable.Range(0, results.Length).Select(i => new Thread(() =>
+                results[i] = RemoteServiceHelper.CallRemoteService<string>(NextNo("RCB", (i + 1).ToString()), "MaterialNextNo", o => o.ToString()))).ToList();
+            threads.ForEach(t => t.Start());
+            threads.ForEach(t => t.Join());
+            Assert.All(results, r => Assert.StartsWith("RCB000001", r));
+            var ex = Assert.Throws<RemoteException>(() => RemoteServiceHelper.CallRemoteService<string>(NextNo("RCA", "0"), "MaterialNextNo", o => o.ToString()));
+            Assert.Equal(2, ex.Code);
+            Assert.Equal("count must be a positive number", ex.Message);
+#pragma warning disable 618
+            Assert.Equal(1, Assert.Throws<RemoteException>(() => ServiceHelper.CallRemoteService<string>(NextNo(null, "1"), "MaterialNextNo", o => o.ToString())).Code);
+#pragma warning restore 618
+        }
+
+        [Fact]
+        public void CallRestService_ExplicitUrl()
+        {
+            Assert.Equal("RCC000001", RemoteServiceHelper.CallRestService<string>(Url, "mt_id=RCC&count=1", o => o.ToString()));
+            Assert.Equal(1, Assert.Throws<RemoteException>(() => RemoteServiceHelper.CallRestService<string>(Url, NextNo(null, "1"), o => o.ToString())).Code);
+            var state = RemoteServiceHelper.CallRestServiceForRespState<string>(Url, NextNo("RCC", "0"));
+            Assert.Equal(2, state.code);
+        }
+
+        [Fact]
+        public void WcfEntry_GoesToTheWcfCaller()
+        {
+            // an entry with a binding is called through WCFCaller, which has no form-field calls
+            Assert.Throws<NotImplementedException>(() => RPCFactory.CallFor("WcfEcho", new NameValueCollection()));
+            // no WCF service exists here: the call reaches the WCF client stack and fails there
+            Assert.Contains("System.ServiceModel.Channels.HttpRequestChannel", Assert.ThrowsAny<Exception>(() => RPCFactory.CallFor("WcfEcho", "hello")).ToString());
+        }
+    }
+}
