@@ -87,7 +87,7 @@ namespace Mirorel.TP200.Upgrader
         /// </summary>
         private UpgradeData ParseModel(string path)
         {
-            string[] fileinfos = path.Split(new char[] { '\\' });
+            string[] fileinfos = path.Split(new char[] { Path.DirectorySeparatorChar });
 
             if (fileinfos.Length < 4) return null;
 
@@ -241,11 +241,11 @@ namespace Mirorel.TP200.Upgrader
                 {
                     for (int j = 0; j < allDbs.Length; j++)
                     {
-                        string[] arr = allDbs[j].Split(new string[] { "\\" }, StringSplitOptions.None);
+                        string[] arr = allDbs[j].Split(new char[] { Path.DirectorySeparatorChar });
 
                         // Dropping the file name leaves the version folder, e.g.
                         // "...\V1.2\US_DATA.mdb" becomes "...\V1.2". Duplicates are skipped below.
-                        string tmp = string.Join("\\", arr, 0, arr.Length - 1);
+                        string tmp = string.Join(Path.DirectorySeparatorChar.ToString(), arr, 0, arr.Length - 1);
 
                         if (!allPaths.Contains(tmp))
                         {

@@ -292,7 +292,8 @@ namespace Mirorel.TP200.Upgrader
                 Directory.CreateDirectory(aimPath);
             }
 
-            if (osCopy) {
+            // shell32 (SHFileOperation) exists on Windows only; elsewhere the managed copy below is used
+            if (osCopy && Environment.OSVersion.Platform == PlatformID.Win32NT) {
                 DllWrapper.CopyDIRContentIntoDIR(srcPath, aimPath);
                 return;
             }

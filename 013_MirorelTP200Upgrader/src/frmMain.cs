@@ -304,7 +304,7 @@ namespace Mirorel.TP200.Upgrader
                 EnableControls(false);
                 UpgradeData[] datasource = dataGridView1.DataSource as UpgradeData[];
                 upgradeManager = new UpgradeManager(this);
-                upgradeManager.UpgradePackages(datasource, cmbDrivers.ComboBox.Text);
+                string targetDir = cmbDrivers.ComboBox.Text;
                 if (frmSummary != null)
                 {
                     // The previous summary dialog is disposed before a new one is opened for this
@@ -312,6 +312,8 @@ namespace Mirorel.TP200.Upgrader
                     frmSummary.Dispose();
                 }
                 frmSummary = new frmUpgradeSummary(lastSelectedNum);
+                // The upgrade starts once the summary is shown, so every result finds it and it closes after the last one.
+                frmSummary.Shown += (s, args) => upgradeManager.UpgradePackages(datasource, targetDir);
                 // This is modal. Progress callbacks still reach the grid through Invoke while it
                 // is open.
                 frmSummary.ShowDialog();

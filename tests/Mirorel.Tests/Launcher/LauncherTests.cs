@@ -10,8 +10,8 @@ namespace Mirorel.Tests.Launcher
 {
     public class LauncherTests
     {
-        [Fact]
-        public void AppliesPendingOtaZipThenStartsTheEntry()
+        /// <summary>A folder with the launcher and, as its entry, a small exe that writes down its arguments.</summary>
+        private static string PrepareFolder()
         {
             string bin = Path.GetDirectoryName(typeof(LauncherTests).Assembly.Location);
             string dir = Path.Combine(Path.GetTempPath(), "launcher-" + Guid.NewGuid().ToString("N"));
@@ -20,12 +20,28 @@ namespace Mirorel.Tests.Launcher
                 File.Copy(Path.Combine(bin, f), Path.Combine(dir, f));
             foreach (var f in Directory.GetFiles(bin, "System.*.dll"))
                 File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
-            File.WriteAllText(Path.Combine(dir, "old.txt"), "old");
             // the entry the launcher starts: a small exe that writes down its arguments
             var result = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(
                 new CompilerParameters { GenerateExecutable = true, OutputAssembly = Path.Combine(dir, "Mirorel.TP200.Upgrader.exe") },
                 "class P { static void Main(string[] a) { System.IO.File.WriteAllText(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, \"started.txt\"), string.Join(\" \", a)); } }");
             Assert.False(result.Errors.HasErrors);
+            return dir;
+        }
+
+        private static string RunLauncher(string dir)
+        {
+            var p = Process.Start(new ProcessStartInfo("mono", "Mirorel.TP200.UpgraderLauncher.exe") { WorkingDirectory = dir, UseShellExecute = false });
+            Assert.True(p.WaitForExit(60000));
+            string started = Path.Combine(dir, "started.txt");
+            for (int i = 0; i < 100 && !File.Exists(started); i++) System.Threading.Thread.Sleep(200);
+            return started;
+        }
+
+        [Fact]
+        public void AppliesPendingOtaZipThenStartsTheEntry()
+        {
+            string dir = PrepareFolder();
+            File.WriteAllText(Path.Combine(dir, "old.txt"), "old");
             using (var zip = new ZipFile())
             {
                 zip.AddEntry("old.txt", "new");
@@ -33,10 +49,7 @@ namespace Mirorel.Tests.Launcher
                 zip.Save(Path.Combine(dir, "ota.zip"));
             }
 
-            var p = Process.Start(new ProcessStartInfo("mono", "Mirorel.TP200.UpgraderLauncher.exe") { WorkingDirectory = dir, UseShellExecute = false });
-            Assert.True(p.WaitForExit(60000));
-            string started = Path.Combine(dir, "started.txt");
-            for (int i = 0; i < 100 && !File.Exists(started); i++) System.Threading.Thread.Sleep(200);
+            string started = RunLauncher(dir);
 
             Assert.Equal("fromLauncher", File.ReadAllText(started));
             Assert.Equal("new", File.ReadAllText(Path.Combine(dir, "old.txt")));
@@ -56,22 +69,9 @@ namespace Mirorel.Tests.Launcher
         [Fact]
         public void WithoutOtaZipStartsTheEntryAndExits()
         {
-            string bin = Path.GetDirectoryName(typeof(LauncherTests).Assembly.Location);
-            string dir = Path.Combine(Path.GetTempPath(), "launcher-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            foreach (var f in new[] { "Mirorel.TP200.UpgraderLauncher.exe", "Mirorel.TP200.UpgraderLauncher.exe.config", "DotNetZip.dll" })
-                File.Copy(Path.Combine(bin, f), Path.Combine(dir, f));
-            foreach (var f in Directory.GetFiles(bin, "System.*.dll"))
-                File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
-            var result = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(
-                new CompilerParameters { GenerateExecutable = true, OutputAssembly = Path.Combine(dir, "Mirorel.TP200.Upgrader.exe") },
-                "class P { static void Main(string[] a) { System.IO.File.WriteAllText(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, \"started.txt\"), string.Join(\" \", a)); } }");
-            Assert.False(result.Errors.HasErrors);
+            string dir = PrepareFolder();
 
-            var p = Process.Start(new ProcessStartInfo("mono", "Mirorel.TP200.UpgraderLauncher.exe") { WorkingDirectory = dir, UseShellExecute = false });
-            Assert.True(p.WaitForExit(60000));
-            string started = Path.Combine(dir, "started.txt");
-            for (int i = 0; i < 100 && !File.Exists(started); i++) System.Threading.Thread.Sleep(200);
+            string started = RunLauncher(dir);
             Assert.Equal("fromLauncher", File.ReadAllText(started));
             Assert.Empty(Directory.GetFiles(Path.Combine(dir, "backup")));
         }

@@ -41,7 +41,7 @@ class Probe {
             foreach (Form f in Application.OpenForms.Cast<Form>().ToArray()) {
                 string name = f.GetType().Name;
                 if (seen.Add(name)) Console.WriteLine(""FORM "" + name);
-                if (crash && name == ""frmLogin"") { if (seen.Add(""crashed"")) f.BeginInvoke(new Action(() => { throw new InvalidOperationException(""probe""); })); continue; }
+                if (crash && name == ""frmLogin"") { if (seen.Add(""crashed"")) { f.Paint += (x, y) => { if (seen.Add(""thrown"")) throw new InvalidOperationException(""probe""); }; f.Invalidate(); } continue; }
                 f.Close();
             }
         };
