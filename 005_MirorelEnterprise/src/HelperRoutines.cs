@@ -574,6 +574,18 @@ namespace Mirorel.Enterprise
                 bsonString = bsonString.Remove(start, 1);
             }
 
+                        while (true)
+            {
+                start = bsonString.IndexOf("NumberLong(");
+                if (start <= -1)
+                {
+                    break;
+                }
+                bsonString = bsonString.Remove(start, 11);
+                start = bsonString.IndexOf(")", start);
+                bsonString = bsonString.Remove(start, 1);
+            }
+
             var flag = false;
             while (true)
             {

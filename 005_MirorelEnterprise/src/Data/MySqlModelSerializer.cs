@@ -66,6 +66,10 @@ namespace Mirorel.Enterprise.Data
                 sets.Add("`" + column.Name + "`=" + ToSqlValue(value));
             }
 
+            // 仅有主键列的表：按主键自赋值，更新即为确认该行存在
+            if (sets.Count == 0)
+                sets.AddRange(this.keys.Select(k => "`" + k.Name + "`=`" + k.Name + "`"));
+
             return "UPDATE `" + this.tableName + "` SET " + string.Join(",", sets) + " WHERE " + this.ToKeysConditionExpr(data) + ";";
         }
 

@@ -102,10 +102,18 @@ namespace Mirorel.Tests.Portals
             Assert.Equal(new object[] { 20L, 0.5f, "down" }, new object[] { t1.FileSize, t1.Progress, t1.State });
             Assert.True(temps.Remove(new DbDocLibTemp { ID = "t2" }));
             Assert.Single(temps.Get(new DocLibTempCondition()));
+        }
 
-            // Int64 group keys come back through HelperRoutines.DeserializeFromBSON
-            var topVeh = logs.GetTop<long?>("vehSysId");
-            Assert.Equal(new object[] { 7L, 2 }, new object[] { topVeh[0]._id, topVeh[0].count });
+        [Fact]
+        public void TopByAnInt64FieldReadsBackThroughDeserializeFromBSON()
+        {
+            Clear("Diagnose", "diagnoselog");
+            var logs = new diagnoselogMaintainer();
+            Assert.True(logs.AddOrUpdate(new diagnoselogModel { rep_guid = "g1", vehSysId = 7L }));
+            Assert.True(logs.AddOrUpdate(new diagnoselogModel { rep_guid = "g2", vehSysId = 7L }));
+            Assert.True(logs.AddOrUpdate(new diagnoselogModel { rep_guid = "g3", vehSysId = 8L }));
+            var top = logs.GetTop<long?>("vehSysId");
+            Assert.Equal(new object[] { 7L, 2 }, new object[] { top[0]._id, top[0].count });
         }
     }
 }

@@ -31,6 +31,8 @@ namespace Mirorel.Tests.Portals
                     Assert.True(m.Update(change(make(2))));
                     Assert.Contains(m.Search(paged.GetType().GetConstructor(Type.EmptyTypes).Invoke(null) as DataSearchCondition), d => probe(d) == "changed");
                 }
+                else
+                    Assert.True(m.Update(make(2))); // a keys-only row: the update finds it
                 Assert.True(m.Delete(make(1)));
                 var page = m.Search(paged);
                 Assert.Equal(2, paged.Total);

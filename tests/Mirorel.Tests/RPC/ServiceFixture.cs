@@ -21,10 +21,18 @@ namespace Mirorel.Tests.RPC
         public ServiceFixture()
         {
             string dir = Path.GetDirectoryName(new Uri(typeof(ServiceFixture).Assembly.CodeBase).LocalPath);
-            using (var conn = new MySqlConnection("Server=127.0.0.1;Port=3307;Uid=root;Pwd=;CharSet=utf8mb4;SslMode=none;AllowUserVariables=true"))
+            const string server = "Server=127.0.0.1;Port=3307;Uid=root;Pwd=;CharSet=utf8mb4;SslMode=none;AllowUserVariables=true";
+            using (var conn = new MySqlConnection(server))
             {
                 conn.Open();
-                Execute(conn, "DROP DATABASE IF EXISTS `" + Database + "`; CREATE DATABASE `" + Database + "`; USE `" + Database + "`;");
+                // a DROP ... IF EXISTS of nothing gives a note, on which MySql.Data 6.9 fails against MariaDB
+                using (var cmd = new MySqlCommand("SELECT COUNT(*) FROM information_schema.schemata WHERE schema_name = '" + Database + "'", conn))
+                    if (System.Convert.ToInt32(cmd.ExecuteScalar()) > 0) Execute(conn, "DROP DATABASE `" + Database + "`");
+                Execute(conn, "CREATE DATABASE `" + Database + "`");
+            }
+            using (var conn = new MySqlConnection(server + ";Database=" + Database))
+            {
+                conn.Open();
                 foreach (var schema in SchemaFiles) Execute(conn, System.IO.File.ReadAllText(Path.Combine(dir, schema)));
             }
             if (Listening()) return;

@@ -28,7 +28,11 @@ namespace Mirorel.Tests.Sql
             using (var connection = new MySqlConnection(builder.ConnectionString))
             {
                 connection.Open();
-                new MySqlCommand("DROP DATABASE IF EXISTS `" + database + "`", connection).ExecuteNonQuery();
+                // a DROP ... IF EXISTS of nothing gives a note, on which MySql.Data 6.9 fails against MariaDB
+                var exists = new MySqlCommand("SELECT COUNT(*) FROM information_schema.schemata WHERE schema_name = @db", connection);
+                exists.Parameters.AddWithValue("@db", database);
+                if (System.Convert.ToInt32(exists.ExecuteScalar()) > 0)
+                    new MySqlCommand("DROP DATABASE `" + database + "`", connection).ExecuteNonQuery();
                 new MySqlCommand("CREATE DATABASE `" + database + "`", connection).ExecuteNonQuery();
             }
             builder.Database = database;

@@ -108,7 +108,7 @@ class Probe {
                 using (var main = new frmMain())
                 {
                     main.Show();
-                    Assert.True(UpgraderFixture.Pump(() => UpgraderFixture.Field<ToolStripStatusLabel>(main, "lblTotal").Text == "4"));
+                    Assert.True(UpgraderFixture.Pump(() => UpgraderFixture.Loaded(main) && UpgraderFixture.Field<ToolStripStatusLabel>(main, "lblTotal").Text == "4"));
                     Assert.Equal("TP200 Upgrade Tool:X300P", main.Text);
                     Assert.Equal("V1.0.0.0", UpgraderFixture.Field<ToolStripStatusLabel>(main, "toolStripStatusLabel1").Text);
                     main.Close();
@@ -127,10 +127,10 @@ class Probe {
                 {
                     main.Show();
                     var grid = UpgraderFixture.Field<DataGridView>(main, "dataGridView1");
-                    Assert.True(UpgraderFixture.Pump(() => grid.Rows.Count == 4));
+                    Assert.True(UpgraderFixture.Pump(() => UpgraderFixture.Loaded(main) && grid.Rows.Count == 4));
 
                     UpgraderFixture.Field<ToolStripComboBox>(main, "cbxLanguages").ComboBox.SelectedValue = "zh-CN";
-                    Assert.True(UpgraderFixture.Pump(() => grid.Rows.Count == 4 && (string)grid.Rows[0].Cells[1].Value == "丰田"));
+                    Assert.True(UpgraderFixture.Pump(() => UpgraderFixture.Loaded(main) && grid.Rows.Count == 4 && (string)grid.Rows[0].Cells[1].Value == "丰田"));
                     Assert.Equal("TP200 升级工具:X300P", main.Text);
                     Assert.Equal("升级", UpgraderFixture.Field<ToolStripButton>(main, "toolStripButton1").Text);
                     Assert.Equal("状态", grid.Columns[6].HeaderText);
@@ -158,7 +158,7 @@ class Probe {
                 using (var main = new frmMain())
                 {
                     main.Show();
-                    UpgraderFixture.Pump(() => UpgraderFixture.Field<ToolStripStatusLabel>(main, "lblTotal").Text == "4");
+                    Assert.True(UpgraderFixture.Pump(() => UpgraderFixture.Loaded(main) && UpgraderFixture.Field<ToolStripStatusLabel>(main, "lblTotal").Text == "4"));
                     main.Close();
                 }
                 var ex = Assert.Throws<RemoteException>(() => RemoteServiceHelper.CallRemoteService<object>(

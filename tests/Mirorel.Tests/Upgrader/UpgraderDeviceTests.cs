@@ -46,7 +46,7 @@ namespace Mirorel.Tests.Upgrader
                 {
                     main.Show();
                     var grid = F<DataGridView>(main, "dataGridView1");
-                    Assert.True(UpgraderFixture.Pump(() => grid.Rows.Count == 4));
+                    Assert.True(UpgraderFixture.Pump(() => UpgraderFixture.Loaded(main) && grid.Rows.Count == 4));
                     var drives = F<ToolStripComboBox>(main, "cmbDrivers").ComboBox;
                     Assert.Equal(fx.Device, drives.Text);
                     main.Close();
@@ -76,7 +76,7 @@ namespace Mirorel.Tests.Upgrader
                 using (var main = new frmMain())
                 {
                     main.Show();
-                    Assert.True(UpgraderFixture.Pump(() => F<DataGridView>(main, "dataGridView1").Rows.Count == 4));
+                    Assert.True(UpgraderFixture.Pump(() => UpgraderFixture.Loaded(main) && F<DataGridView>(main, "dataGridView1").Rows.Count == 4));
                     var toyota = Row(main, "Toyota");        // 1.00 on the device, 1.10 on the service
                     Assert.Equal("1.00", toyota.CurrentVersion);
                     Assert.True(toyota.Enabled && toyota.Selected);
@@ -111,7 +111,7 @@ namespace Mirorel.Tests.Upgrader
                     {
                         main.Show();
                         var grid = F<DataGridView>(main, "dataGridView1");
-                        Assert.True(UpgraderFixture.Pump(() => grid.Rows.Count == 5));
+                        Assert.True(UpgraderFixture.Pump(() => UpgraderFixture.Loaded(main) && grid.Rows.Count == 5));
                         var messages = UpgraderFixture.CloseDialogs(typeof(frmMain), typeof(frmUpgradeSummary));
 
                         UpgraderFixture.Call(main, "unselectAllToolStripMenuItem_Click", main, EventArgs.Empty);
@@ -182,7 +182,7 @@ namespace Mirorel.Tests.Upgrader
                     using (var main = new frmMain())
                     {
                         main.Show();   // checks the app version when it loads
-                        Assert.True(UpgraderFixture.Pump(() => File.Exists(ota)));
+                        Assert.True(UpgraderFixture.Pump(() => UpgraderFixture.Loaded(main) && File.Exists(ota)));
                         main.Close();
                     }
                 });

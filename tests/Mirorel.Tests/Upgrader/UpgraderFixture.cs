@@ -32,7 +32,7 @@ namespace Mirorel.Tests.Upgrader
             Copy(Path.Combine(Repo, "stubs", "ServiceStub", "upgrader-data"), Data);
             ResetDevice();
             Settings.Default.Reset();
-            var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, "Mirorel.ServiceStub.exe") + "\" " + Port) { UseShellExecute = false, RedirectStandardOutput = true };
+            var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(Bin, "Mirorel.ServiceStub.exe") + "\" " + Port) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
             psi.EnvironmentVariables["UPGRADER_DATA"] = Data;
             stub = Process.Start(psi);
             for (int i = 0; i < 100 && !Listening(); i++) Thread.Sleep(100);
@@ -122,6 +122,16 @@ namespace Mirorel.Tests.Upgrader
             };
             timer.Start();
             return seen;
+        }
+
+        /// <summary>
+        /// True once the main window's last package refresh has ended (its wait box is closed), so that no worker
+        /// thread still calls into the window when a test closes it.
+        /// </summary>
+        public static bool Loaded(frmMain main)
+        {
+            var wait = Field<frmWait>(main, "waitbox");
+            return wait != null && wait.IsDisposed;
         }
 
         public static T Field<T>(object o, string name)
