@@ -11,6 +11,8 @@ namespace Mirorel.Tests.Transfer
         [Fact]
         public void MongoDBQueueManager_keeps_every_change_and_restores_unfinished_items()
         {
+            // other tests leave their own records (without queue IDs) in the shared store
+            Mirorel.Tests.Portals.MongoKit.Clear("BaseDocLib", "doc_lib_temp");
             using (var qm = new MongoDBQueueManager())
             {
                 // The state event comes after the change is stored.
