@@ -20,17 +20,7 @@ namespace Mirorel.Tests.Portals
             lock (typeof(PortalsDatabase))
             {
                 if (created) return Name;
-                var builder = new MySqlConnectionStringBuilder(ConfigurationManager.ConnectionStrings[Name].ConnectionString);
-                string database = builder.Database;
-                builder.Database = "";
-                string schema = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Mirorel.Portals.schema.sql"));
-                using (var connection = new MySqlConnection(builder.ConnectionString))
-                {
-                    connection.Open();
-                    // Dropped only when present: the note of a DROP IF EXISTS that finds nothing breaks MySql.Data 6.9 on MariaDB.
-                    var exists = new MySqlCommand("SELECT COUNT(*) FROM information_schema.schemata WHERE schema_name='" + database + "'", connection).ExecuteScalar();
-                    new MySqlCommand((Convert.ToInt32(exists) > 0 ? "DROP DATABASE `" + database + "`; " : "") + "CREATE DATABASE `" + database + "`; USE `" + database + "`;" + schema, connection).ExecuteNonQuery();
-                }
+                TestDatabase.Create(ConfigurationManager.ConnectionStrings[Name].ConnectionString, "Mirorel.Portals.schema.sql");
                 created = true;
                 return Name;
             }

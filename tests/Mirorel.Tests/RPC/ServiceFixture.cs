@@ -21,20 +21,7 @@ namespace Mirorel.Tests.RPC
         public ServiceFixture()
         {
             string dir = Path.GetDirectoryName(new Uri(typeof(ServiceFixture).Assembly.CodeBase).LocalPath);
-            const string server = "Server=127.0.0.1;Port=3307;Uid=root;Pwd=;CharSet=utf8mb4;SslMode=none;AllowUserVariables=true";
-            using (var conn = new MySqlConnection(server))
-            {
-                conn.Open();
-                // a DROP ... IF EXISTS of nothing gives a note, on which MySql.Data 6.9 fails against MariaDB
-                using (var cmd = new MySqlCommand("SELECT COUNT(*) FROM information_schema.schemata WHERE schema_name = '" + Database + "'", conn))
-                    if (System.Convert.ToInt32(cmd.ExecuteScalar()) > 0) Execute(conn, "DROP DATABASE `" + Database + "`");
-                Execute(conn, "CREATE DATABASE `" + Database + "`");
-            }
-            using (var conn = new MySqlConnection(server + ";Database=" + Database))
-            {
-                conn.Open();
-                foreach (var schema in SchemaFiles) Execute(conn, System.IO.File.ReadAllText(Path.Combine(dir, schema)));
-            }
+            TestDatabase.Create("Server=127.0.0.1;Port=3307;Uid=root;Pwd=;CharSet=utf8mb4;SslMode=none;AllowUserVariables=true;Database=" + Database, SchemaFiles);
             if (Listening()) return;
             started = Process.Start(new ProcessStartInfo("mono", "\"" + Path.Combine(dir, "Mirorel.ServiceStub.exe") + "\" " + Port) { UseShellExecute = false, RedirectStandardOutput = true });
             for (int i = 0; i < 100 && !Listening(); i++) Thread.Sleep(100);
@@ -42,11 +29,6 @@ namespace Mirorel.Tests.RPC
 
         /// <summary>Schema files shipped with 008 and 009, copied to the test output.</summary>
         public static readonly string[] SchemaFiles = { "Mirorel.Portals.schema.sql", "Mirorel.Repository.Data.schema.sql" };
-
-        private static void Execute(MySqlConnection conn, string sql)
-        {
-            using (var cmd = new MySqlCommand(sql, conn)) cmd.ExecuteNonQuery();
-        }
 
         private static bool Listening()
         {

@@ -20,27 +20,7 @@ namespace Mirorel.Tests.Sql
 
         public RepoDatabase()
         {
-            var builder = new MySqlConnectionStringBuilder(ConfigurationManager.ConnectionStrings[Name].ConnectionString);
-            string database = builder.Database;
-            builder.Database = "";
-            string schema = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Mirorel.Repository.Data.schema.sql"));
-
-            using (var connection = new MySqlConnection(builder.ConnectionString))
-            {
-                connection.Open();
-                // a DROP ... IF EXISTS of nothing gives a note, on which MySql.Data 6.9 fails against MariaDB
-                var exists = new MySqlCommand("SELECT COUNT(*) FROM information_schema.schemata WHERE schema_name = @db", connection);
-                exists.Parameters.AddWithValue("@db", database);
-                if (System.Convert.ToInt32(exists.ExecuteScalar()) > 0)
-                    new MySqlCommand("DROP DATABASE `" + database + "`", connection).ExecuteNonQuery();
-                new MySqlCommand("CREATE DATABASE `" + database + "`", connection).ExecuteNonQuery();
-            }
-            builder.Database = database;
-            using (var connection = new MySqlConnection(builder.ConnectionString))
-            {
-                connection.Open();
-                new MySqlCommand(schema, connection).ExecuteNonQuery();
-            }
+            TestDatabase.Create(ConfigurationManager.ConnectionStrings[Name].ConnectionString, "Mirorel.Repository.Data.schema.sql");
         }
     }
 
