@@ -8,9 +8,7 @@ flock /tmp/mirorel-build.lock dotnet build "$target" -nologo -v q -clp:ErrorsOnl
 out=$(mktemp -d)
 cp -r tests/Mirorel.Tests/bin/Debug/net48/. "$out/"
 tests/mariadb.sh start
-# the stand-in remote service (stubs/ServiceStub) on 127.0.0.1:18089
-(cd "$out" && exec mono Mirorel.ServiceStub.exe 18089 >"$out/servicestub.log" 2>&1) & stub=$!
-trap 'kill $stub 2>/dev/null; [ "${CI:-}" = true ] && tests/mariadb.sh stop; rm -rf "$out"' EXIT
+trap '[ "${CI:-}" = true ] && tests/mariadb.sh stop; rm -rf "$out"' EXIT
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe)
 set +e
 xvfb-run -a mono "$runner" "$out/Mirorel.Tests.dll" -parallel none -noshadow "$@" 2>&1 | tee "$out/log"
