@@ -107,55 +107,19 @@ namespace Mirorel.ServiceStub
             if (!Directory.Exists(source))
                 return new RawReply(Encoding.UTF8.GetBytes("not found"), "text/plain", 404);
             bool prefixed = rel.StartsWith("packages/");
-            var entries = new List<KeyValuePair<string, byte[]>>();
-            foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+            using (var zip = new Ionic.Zip.ZipFile(Encoding.UTF8))
             {
-                string name = file.Substring(source.Length + 1).Replace('\\', '/');
-                int slash = name.LastIndexOf('/') + 1;
-                if (prefixed) name = name.Substring(0, slash) + Guid.NewGuid().ToString("N").Substring(0, 4) + name.Substring(slash);
-                entries.Add(new KeyValuePair<string, byte[]>(name, System.IO.File.ReadAllBytes(file)));
+                foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+                {
+                    string name = file.Substring(source.Length + 1).Replace('\\', '/');
+                    int slash = name.LastIndexOf('/') + 1;
+                    if (prefixed) name = name.Substring(0, slash) + Guid.NewGuid().ToString("N").Substring(0, 4) + name.Substring(slash);
+                    zip.AddEntry(name, System.IO.File.ReadAllBytes(file));
+                }
+                var ms = new MemoryStream();
+                zip.Save(ms);
+                return new RawReply(ms.ToArray(), "application/zip");
             }
-            return new RawReply(StoredZip(entries), "application/zip");
-        }
-
-        /// <summary>
-        /// A zip with stored (uncompressed) entries.
-        /// </summary>
-        private static byte[] StoredZip(List<KeyValuePair<string, byte[]>> entries)
-        {
-            var ms = new MemoryStream();
-            var w = new BinaryWriter(ms);
-            var central = new MemoryStream();
-            var c = new BinaryWriter(central);
-            foreach (var e in entries)
-            {
-                byte[] name = Encoding.UTF8.GetBytes(e.Key);
-                uint crc = Crc32(e.Value);
-                uint offset = (uint)ms.Position;
-                w.Write(0x04034b50u); w.Write((ushort)20); w.Write((ushort)0x0800); w.Write((ushort)0); w.Write((ushort)0); w.Write((ushort)33);
-                w.Write(crc); w.Write(e.Value.Length); w.Write(e.Value.Length); w.Write((ushort)name.Length); w.Write((ushort)0);
-                w.Write(name); w.Write(e.Value);
-                c.Write(0x02014b50u); c.Write((ushort)20); c.Write((ushort)20); c.Write((ushort)0x0800); c.Write((ushort)0); c.Write((ushort)0); c.Write((ushort)33);
-                c.Write(crc); c.Write(e.Value.Length); c.Write(e.Value.Length); c.Write((ushort)name.Length); c.Write((ushort)0); c.Write((ushort)0);
-                c.Write((ushort)0); c.Write((ushort)0); c.Write(0u); c.Write(offset); c.Write(name);
-            }
-            uint cdOffset = (uint)ms.Position;
-            w.Write(central.ToArray());
-            w.Write(0x06054b50u); w.Write((ushort)0); w.Write((ushort)0); w.Write((ushort)entries.Count); w.Write((ushort)entries.Count);
-            w.Write((uint)central.Length); w.Write(cdOffset); w.Write((ushort)0);
-            w.Flush();
-            return ms.ToArray();
-        }
-
-        private static uint Crc32(byte[] data)
-        {
-            uint crc = 0xffffffff;
-            foreach (byte b in data)
-            {
-                crc ^= b;
-                for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xedb88320 : crc >> 1;
-            }
-            return ~crc;
         }
     }
 }
