@@ -11,7 +11,7 @@ namespace Mirorel.Tests.Launcher
     public class LauncherTests
     {
         /// <summary>A folder with the launcher and, as its entry, a small exe that writes down its arguments.</summary>
-        private static string PrepareFolder()
+        internal static string PrepareFolder()
         {
             string bin = Path.GetDirectoryName(typeof(LauncherTests).Assembly.Location);
             string dir = Path.Combine(Path.GetTempPath(), "launcher-" + Guid.NewGuid().ToString("N"));
@@ -28,7 +28,7 @@ namespace Mirorel.Tests.Launcher
             return dir;
         }
 
-        private static string RunLauncher(string dir)
+        internal static string RunLauncher(string dir)
         {
             var p = Process.Start(new ProcessStartInfo("mono", "Mirorel.TP200.UpgraderLauncher.exe") { WorkingDirectory = dir, UseShellExecute = false });
             Assert.True(p.WaitForExit(60000));

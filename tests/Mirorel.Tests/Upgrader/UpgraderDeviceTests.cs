@@ -1,7 +1,5 @@
 using System;
-using System.CodeDom.Compiler;
 using System.Collections.Generic;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -193,21 +191,9 @@ namespace Mirorel.Tests.Upgrader
             }
 
             // next start: the launcher, beside a stand-in upgrader that writes down how it was started
-            string dir = Path.Combine(Path.GetTempPath(), "upgrader-ota-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(dir);
-            foreach (var f in new[] { "Mirorel.TP200.UpgraderLauncher.exe", "Mirorel.TP200.UpgraderLauncher.exe.config", "DotNetZip.dll" })
-                File.Copy(Path.Combine(fx.Bin, f), Path.Combine(dir, f));
-            foreach (var f in Directory.GetFiles(fx.Bin, "System.*.dll"))
-                File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
+            string dir = Launcher.LauncherTests.PrepareFolder();
             File.Move(ota, Path.Combine(dir, "ota.zip"));
-            var result = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(
-                new CompilerParameters { GenerateExecutable = true, OutputAssembly = Path.Combine(dir, "Mirorel.TP200.Upgrader.exe") },
-                "class P { static void Main(string[] a) { System.IO.File.WriteAllText(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, \"started.txt\"), string.Join(\" \", a)); } }");
-            Assert.False(result.Errors.HasErrors);
-            var p = Process.Start(new ProcessStartInfo("mono", "Mirorel.TP200.UpgraderLauncher.exe") { WorkingDirectory = dir, UseShellExecute = false });
-            Assert.True(p.WaitForExit(60000));
-            string started = Path.Combine(dir, "started.txt");
-            for (int i = 0; i < 100 && !File.Exists(started); i++) System.Threading.Thread.Sleep(200);
+            string started = Launcher.LauncherTests.RunLauncher(dir);
             Assert.Equal("fromLauncher", File.ReadAllText(started));
             Assert.Equal("1.0.1.0", File.ReadAllText(Path.Combine(dir, "whatsnew.txt")));
             Assert.False(File.Exists(Path.Combine(dir, "ota.zip")));
