@@ -13,18 +13,19 @@ namespace Mirorel.Enterprise.Data
     /// <typeparam name="T">模型类型</typeparam>
     public class MySqlModelSerializer<T> where T : class
     {
-        private readonly string tableName;
-        private readonly PropertyInfo[] keys;
-        private readonly PropertyInfo[] columns;
+        // 表名、主键与列只取决于类型，每个模型类型反射一次（MySqlModel 每个实例都会创建一个序列化器）
+        private static readonly string tableName;
+        private static readonly PropertyInfo[] keys;
+        private static readonly PropertyInfo[] columns;
 
-        public MySqlModelSerializer()
+        static MySqlModelSerializer()
         {
             ModelAttribute model = ModelAttribute.GetInstanceOf(typeof(T));
-            this.tableName = model.TableName;
-            this.columns = typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance)
+            tableName = model.TableName;
+            columns = typeof(T).GetProperties(BindingFlags.Public | BindingFlags.Instance)
                 .Where(p => p.CanRead && p.CanWrite && p.GetIndexParameters().Length == 0).ToArray();
-            this.keys = (model.Keys ?? "").Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
-                .Select(k => this.columns.First(p => string.Equals(p.Name, k.Trim(), StringComparison.OrdinalIgnoreCase))).ToArray();
+            keys = (model.Keys ?? "").Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(k => columns.First(p => string.Equals(p.Name, k.Trim(), StringComparison.OrdinalIgnoreCase))).ToArray();
         }
 
         /// <summary>
@@ -35,7 +36,7 @@ namespace Mirorel.Enterprise.Data
             var names = new List<string>();
             var values = new List<string>();
 
-            foreach (PropertyInfo column in this.columns)
+            foreach (PropertyInfo column in columns)
             {
                 object value = column.GetValue(data, null);
                 if (value == null)
@@ -44,7 +45,7 @@ namespace Mirorel.Enterprise.Data
                 values.Add(ToSqlValue(value));
             }
 
-            return "INSERT INTO `" + this.tableName + "` (" + string.Join(",", names) + ") VALUES (" + string.Join(",", values) + ");";
+            return "INSERT INTO `" + tableName + "` (" + string.Join(",", names) + ") VALUES (" + string.Join(",", values) + ");";
         }
 
         /// <summary>
@@ -56,9 +57,9 @@ namespace Mirorel.Enterprise.Data
         {
             var sets = new List<string>();
 
-            foreach (PropertyInfo column in this.columns)
+            foreach (PropertyInfo column in columns)
             {
-                if (this.keys.Contains(column))
+                if (keys.Contains(column))
                     continue;
                 object value = column.GetValue(data, null);
                 if (value == null && ignoreNull)
@@ -68,9 +69,9 @@ namespace Mirorel.Enterprise.Data
 
             // 仅有主键列的表：按主键自赋值，更新即为确认该行存在
             if (sets.Count == 0)
-                sets.AddRange(this.keys.Select(k => "`" + k.Name + "`=`" + k.Name + "`"));
+                sets.AddRange(keys.Select(k => "`" + k.Name + "`=`" + k.Name + "`"));
 
-            return "UPDATE `" + this.tableName + "` SET " + string.Join(",", sets) + " WHERE " + this.ToKeysConditionExpr(data) + ";";
+            return "UPDATE `" + tableName + "` SET " + string.Join(",", sets) + " WHERE " + this.ToKeysConditionExpr(data) + ";";
         }
 
         /// <summary>
@@ -78,7 +79,7 @@ namespace Mirorel.Enterprise.Data
         /// </summary>
         public string ToDeleteSql(T data)
         {
-            return "DELETE FROM `" + this.tableName + "` WHERE " + this.ToKeysConditionExpr(data) + ";";
+            return "DELETE FROM `" + tableName + "` WHERE " + this.ToKeysConditionExpr(data) + ";";
         }
 
         /// <summary>
@@ -86,7 +87,7 @@ namespace Mirorel.Enterprise.Data
         /// </summary>
         public string ToKeysConditionExpr(T data)
         {
-            return string.Join(" AND ", this.keys.Select(k =>
+            return string.Join(" AND ", keys.Select(k =>
             {
                 object value = k.GetValue(data, null);
                 return "`" + k.Name + "`" + (value == null ? " IS NULL" : "=" + ToSqlValue(value));
@@ -112,7 +113,7 @@ namespace Mirorel.Enterprise.Data
                 value is long || value is ulong || value is float || value is double || value is decimal)
                 return Convert.ToString(value, CultureInfo.InvariantCulture);
 
-            return "'" + Convert.ToString(value, CultureInfo.InvariantCulture).Replace("\\", "\\\\").Replace("'", "''") + "'";
+            return "'" + SqlDataSearchConditionSerializer.EscapeString(Convert.ToString(value, CultureInfo.InvariantCulture)) + "'";
         }
     }
 }

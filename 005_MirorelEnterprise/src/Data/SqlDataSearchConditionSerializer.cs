@@ -365,7 +365,7 @@ namespace Mirorel.Enterprise.Data
             return null;
         }
 
-        private static String EscapeString(String value)
+        internal static String EscapeString(String value)
         {
             if (value == null)
                 return null;
