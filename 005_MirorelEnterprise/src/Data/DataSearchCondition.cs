@@ -60,12 +60,8 @@ namespace Mirorel.Enterprise.Data
             data.Add("PageIndex", this.PageIndex <= 0 ? "0" : this.PageIndex.ToString());
             data.Add("PageSize", this.PageSize <= 0 ? "0" : this.PageSize.ToString());
 
-            if (this.SortFields == null)
-                data.Add("SortFields", "null");
-            else if (this.SortFields.Length == 0)
-                data.Add("SortFields", "[]");
-            else
-                data.Add("SortFields", HelperRoutines.SerializeToJSONEx(this.SortFields));
+            // null 写为 "null"，空数组写为 "[]"
+            data.Add("SortFields", HelperRoutines.SerializeToJSONEx(this.SortFields));
 
             return data;
         }
