@@ -466,14 +466,13 @@ namespace Mirorel.Enterprise
             if (!ignoreRefLoop)
             {
                 settings.Converters.Add(dateTimeConverter);
-                returnValue = JsonConvert.SerializeObject(source, Newtonsoft.Json.Formatting.Indented, settings);
             }
             else
             {
                 settings.ReferenceLoopHandling = ReferenceLoopHandling.Ignore;
                 settings.DateFormatString = DateTimeFormatString;
-                returnValue = JsonConvert.SerializeObject(source, Newtonsoft.Json.Formatting.Indented, settings);
             }
+            returnValue = JsonConvert.SerializeObject(source, Newtonsoft.Json.Formatting.Indented, settings);
             if (removeRN)
             {
                 returnValue = returnValue.Replace(Environment.NewLine, "");
@@ -574,7 +573,7 @@ namespace Mirorel.Enterprise
                 bsonString = bsonString.Remove(start, 1);
             }
 
-                        while (true)
+            while (true)
             {
                 start = bsonString.IndexOf("NumberLong(");
                 if (start <= -1)
