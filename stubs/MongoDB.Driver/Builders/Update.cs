@@ -53,11 +53,6 @@ namespace MongoDB.Driver.Builders
         {
             return new UpdateBuilder().PullAll(name, values);
         }
-
-        public static UpdateBuilder PullWrapped<T>(string name, T value)
-        {
-            return new UpdateBuilder().PullWrapped<T>(name, value);
-        }
     }
 
     /// <summary>
@@ -113,11 +108,6 @@ namespace MongoDB.Driver.Builders
         public UpdateBuilder PullAll(string name, IEnumerable<BsonValue> values)
         {
             return Add("$pullAll", name, new BsonArray(values));
-        }
-
-        public UpdateBuilder PullWrapped<T>(string name, T value)
-        {
-            return Add("$pull", name, Wrap(value));
         }
 
         public BsonDocument ToBsonDocument()
