@@ -32,8 +32,9 @@ namespace MongoDB.Driver
 
         public long Count(IMongoQuery query)
         {
+            var queryDocument = ToDocument(query);
             lock (Store.Sync)
-                return Store.Documents.Count(d => Matcher.Matches(d, ToDocument(query)));
+                return Store.Documents.Count(d => Matcher.Matches(d, queryDocument));
         }
 
         /// <summary>
@@ -124,14 +125,14 @@ namespace MongoDB.Driver
             var updateDocument = update.ToBsonDocument();
             lock (Store.Sync)
             {
-                var matches = Store.Documents.Where(d => Matcher.Matches(d, queryDocument)).ToList();
+                var matches = Enumerable.Range(0, Store.Documents.Count).Where(i => Matcher.Matches(Store.Documents[i], queryDocument)).ToList();
                 if ((flags & UpdateFlags.Multi) == 0)
                     matches = matches.Take(1).ToList();
-                foreach (var document in matches)
+                foreach (int index in matches)
                 {
-                    var changed = document.DeepClone().AsBsonDocument;
+                    var changed = Store.Documents[index].DeepClone().AsBsonDocument;
                     Updater.Apply(changed, updateDocument, queryDocument);
-                    Store.Documents[Store.Documents.IndexOf(document)] = changed;
+                    Store.Documents[index] = changed;
                 }
                 if (matches.Count == 0 && (flags & UpdateFlags.Upsert) != 0)
                 {

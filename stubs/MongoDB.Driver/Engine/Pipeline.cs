@@ -187,7 +187,7 @@ namespace MongoDB.Driver.Engine
                     {
                         if (term == null || term.IsBsonNull)
                             return BsonNull.Value;
-                        if (term.IsValidDateTime || term.IsBsonDateTime)
+                        if (term.IsBsonDateTime)
                         {
                             isDate = true;
                             sum = Updater.Add(sum, new BsonInt64(term.AsBsonDateTime.MillisecondsSinceEpoch));
