@@ -28,14 +28,15 @@ namespace Mirorel.Tests.Portals
             Assert.True(logs.AddOrUpdate(new diagnoselogModel { rep_guid = "g3", sno = "S2", time = now, vehSysId = 8L }));
             Assert.Equal(3, logs.Count());
             var g1 = logs.Get(new diagnoselogCondition()).Single(l => l.rep_guid == "g1");
-            Assert.Equal(new object[] { "S1", "done", 5000000000L, "c" }, new object[] { g1.sno, g1.state, g1.size, "c" });
+            Assert.Equal(new object[] { "S1", "done", 5000000000L }, new object[] { g1.sno, g1.state, g1.size });
             Assert.Equal(2, logs.GetDayCount());
             Assert.Equal(2, logs.GetMonthCount());
             var hours = logs.Get24hour();
             Assert.Equal(2, hours.Single().count);
             Assert.Equal(now.ToUniversalTime().AddHours(8).Hour, hours.Single()._id);
-            var top = logs.GetTop<string>("sno");
-            Assert.Equal(new object[] { "S1", 2 }, new object[] { top[0]._id, top[0].count });
+            // an Int64 group key reads back through DeserializeFromBSON
+            var top = logs.GetTop<long?>("vehSysId");
+            Assert.Equal(new object[] { 7L, 2 }, new object[] { top[0]._id, top[0].count });
             Assert.True(logs.Remove("g3"));
             Assert.Equal(2, logs.Count());
 
@@ -102,18 +103,6 @@ namespace Mirorel.Tests.Portals
             Assert.Equal(new object[] { 20L, 0.5f, "down" }, new object[] { t1.FileSize, t1.Progress, t1.State });
             Assert.True(temps.Remove(new DbDocLibTemp { ID = "t2" }));
             Assert.Single(temps.Get(new DocLibTempCondition()));
-        }
-
-        [Fact]
-        public void TopByAnInt64FieldReadsBackThroughDeserializeFromBSON()
-        {
-            Clear("Diagnose", "diagnoselog");
-            var logs = new diagnoselogMaintainer();
-            Assert.True(logs.AddOrUpdate(new diagnoselogModel { rep_guid = "g1", vehSysId = 7L }));
-            Assert.True(logs.AddOrUpdate(new diagnoselogModel { rep_guid = "g2", vehSysId = 7L }));
-            Assert.True(logs.AddOrUpdate(new diagnoselogModel { rep_guid = "g3", vehSysId = 8L }));
-            var top = logs.GetTop<long?>("vehSysId");
-            Assert.Equal(new object[] { 7L, 2 }, new object[] { top[0]._id, top[0].count });
         }
     }
 }

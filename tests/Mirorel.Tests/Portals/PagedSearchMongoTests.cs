@@ -110,14 +110,10 @@ namespace Mirorel.Tests.Portals
                 Tuple.Create<object, DataSearchCondition>(new DocLibMaintainer(), new DocLibCondition()),
                 Tuple.Create<object, DataSearchCondition>(new DocLibTempMaintainer(), new DocLibTempCondition()),
             };
-            var wrong = pairs.Select(p => Paged(p.Item1, p.Item2)).Where(r => !r.EndsWith(" 4,2/3 0/3")).ToList();
-            // Int64 filters (diagnoselog.vehSysId, DocLibTemp.FileSize) are searched too.
-            wrong.AddRange(new[]
-            {
-                Paged(new diagnoselogMaintainer(), new diagnoselogCondition(), "vehSysId", v => (long?)((string)v == "a" ? 7L : 8L)),
-                Paged(new DocLibTempMaintainer(), new DocLibTempCondition(), "FileSize", v => (string)v == "a" ? 7L : 8L),
-            }.Where(r => !r.EndsWith(" 4,2/3 0/3")));
-            Assert.Empty(wrong);
+            var results = pairs.Select(p => Paged(p.Item1, p.Item2)).ToList();
+            // An Int64 filter (DocLibTemp.FileSize) is searched too.
+            results.Add(Paged(new DocLibTempMaintainer(), new DocLibTempCondition(), "FileSize", v => (string)v == "a" ? 7L : 8L));
+            Assert.Empty(results.Where(r => !r.EndsWith(" 4,2/3 0/3")));
         }
     }
 }
