@@ -15,9 +15,8 @@ namespace Mirorel.Tests.Portals
         /// <summary>Empties the named collections of a database.</summary>
         public static void Clear(string database, params string[] collections)
         {
-            var db = new MongoClient(ConfigurationManager.ConnectionStrings["MongoDB"].ConnectionString).GetServer().GetDatabase(database);
             foreach (var c in collections)
-                db.GetCollection<BsonDocument>(c).Remove(null);
+                Raw(database, c).Remove(null);
         }
 
         public static MongoCollection<BsonDocument> Raw(string database, string collection)
