@@ -82,10 +82,7 @@ namespace Mirorel.ServiceStub
             foreach (var type in typeof(StubMethods).Assembly.GetTypes())
                 foreach (var mi in type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
                     foreach (StubMethodAttribute attr in mi.GetCustomAttributes(typeof(StubMethodAttribute), false))
-                    {
-                        var m = mi;
-                        Table[attr.Name] = req => m.Invoke(null, new object[] { req });
-                    }
+                        Table[attr.Name] = (Func<StubRequest, object>)Delegate.CreateDelegate(typeof(Func<StubRequest, object>), mi);
         }
 
         internal static Func<StubRequest, object> Find(string method, string path)
@@ -133,17 +130,9 @@ namespace Mirorel.ServiceStub
             try
             {
                 var req = ReadRequest(context);
-                object result;
                 var handler = StubMethods.Find(req.Method, req.Path);
-                try
-                {
-                    if (handler == null) throw new StubException(404, "unknown method: " + req.Method);
-                    result = handler(req);
-                }
-                catch (TargetInvocationException ex)
-                {
-                    throw ex.InnerException;
-                }
+                if (handler == null) throw new StubException(404, "unknown method: " + req.Method);
+                object result = handler(req);
                 var raw = result as RawReply;
                 if (raw != null)
                 {
