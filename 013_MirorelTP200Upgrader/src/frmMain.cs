@@ -288,6 +288,7 @@ namespace Mirorel.TP200.Upgrader
         }
         private void toolStripButton1_Click(object sender, EventArgs e)
         {
+            UpdateSelectedNumberInfo();
             // An empty label means no list has been loaded yet.
             if (lblSelected.Text == "" || lblSelected.Text == "0")
             {

@@ -91,14 +91,14 @@ namespace Mirorel.TP200.UpgraderLauncher
                         DeleteDir(otatempdir);
                         // 删除升级包
                         File.Delete(otafilePath);
-                        // 启动主程序
-                        LaunchMainApp();
                     }
                 }
                 catch 
                 {
                     // 有异常跳过这次的OTA
                 }
+                // 启动主程序
+                LaunchMainApp();
             });
         }
 

@@ -75,5 +75,16 @@ namespace Mirorel.Tests.Launcher
             Assert.Equal("fromLauncher", File.ReadAllText(started));
             Assert.Empty(Directory.GetFiles(Path.Combine(dir, "backup")));
         }
+
+        [Fact]
+        public void ABrokenOtaZipIsSkippedAndTheEntryStillStarts()
+        {
+            string dir = PrepareFolder();
+            File.WriteAllText(Path.Combine(dir, "ota.zip"), "not a zip");
+
+            string started = RunLauncher(dir);
+            Assert.Equal("fromLauncher", File.ReadAllText(started));
+            Assert.Empty(Directory.GetFiles(Path.Combine(dir, "backup")));
+        }
     }
 }

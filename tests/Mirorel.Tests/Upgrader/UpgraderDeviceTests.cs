@@ -137,10 +137,13 @@ namespace Mirorel.Tests.Upgrader
                             if (summary != null) counts.Add(F<Label>(summary, "lblCurrentNum").Text + "/" + F<Label>(summary, "lblFailed").Text);
                         };
                         watch.Start();
-                        main.BeginInvoke(new Action(() => UpgraderFixture.Call(main, "toolStripButton1_Click", main, EventArgs.Empty)));
-                        Assert.True(UpgraderFixture.Pump(() => messages.Count == 2 && F<frmUpgradeSummary>(main, "frmSummary") == null
-                            && !Application.OpenForms.OfType<frmUpgradeSummary>().Any(), 60000));
-                        watch.Stop();
+                        Action<int> upgrade = n =>
+                        {
+                            main.BeginInvoke(new Action(() => UpgraderFixture.Call(main, "toolStripButton1_Click", main, EventArgs.Empty)));
+                            Assert.True(UpgraderFixture.Pump(() => messages.Count == n && F<frmUpgradeSummary>(main, "frmSummary") == null
+                                && !Application.OpenForms.OfType<frmUpgradeSummary>().Any(), 60000));
+                        };
+                        upgrade(2);
 
                         Assert.Equal("2/1", counts.Last());
                         Assert.Contains("Upgrade finished.", messages[1]);
@@ -149,6 +152,13 @@ namespace Mirorel.Tests.Upgrader
                         Assert.Equal("Completed", Row(main, "Toyota").Status);
                         Assert.Equal("1.10", Row(main, "Toyota").CurrentVersion);
                         Assert.Equal("Upgrade failed", Row(main, "Broken").Status);
+
+                        // a second run in the same session: only the failed package is still selected
+                        upgrade(3);
+                        watch.Stop();
+                        Assert.Equal("1", F<ToolStripStatusLabel>(main, "lblSelected").Text);
+                        Assert.Equal("0/1", counts.Last());
+                        Assert.True(F<ToolStripButton>(main, "toolStripButton1").Enabled);
                         main.Close();
                     }
                 });
