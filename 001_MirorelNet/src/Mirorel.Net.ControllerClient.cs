@@ -77,7 +77,7 @@ namespace Mirorel.Net
             {
                 try
                 {
-                    foreach (var inner in this.container.Values)
+                    foreach (var inner in new List<SocketControllerClient>(this.container.Values))
                     {
                         inner.Close();
                         inner.Dispose();

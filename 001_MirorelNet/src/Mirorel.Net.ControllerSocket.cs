@@ -173,7 +173,7 @@ namespace Mirorel.Net
 
         private void ProcessRegisterMessage(SocketClient client, MonitorTransportProtocol package)
         {
-            string id = Encoding.ASCII.GetString(package.Data);
+            string id = package.Data == null ? string.Empty : Encoding.ASCII.GetString(package.Data);
             bool ok = !string.IsNullOrEmpty(id);
 
             if (ok)

@@ -82,6 +82,12 @@ namespace Mirorel.Transfer
                 QueueItem qItem = FromDocLibTemp(item);
                 if (qItem != null && !qItem.CheckCompleted())
                 {
+                    // A transfer cut off by a shutdown goes back to pending so the executor
+                    // starts it again.
+                    if (qItem.State == "T")
+                    {
+                        qItem.State = "P";
+                    }
                     // Import adds the item without raising ItemAdded, so loaded records are not
                     // written back as new ones.
                     Queue.Import(qItem);

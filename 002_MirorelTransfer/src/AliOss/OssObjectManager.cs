@@ -145,9 +145,9 @@ namespace Mirorel.Transfer.AliOss
                 {
                     Client.PutObject(req);
                 };
-                // PutObject runs on a thread-pool thread. Progress comes only through
-                // StreamProgressCallback.
-                act.BeginInvoke(new AsyncCallback(TransportAsyncCallback), null);
+                // PutObject runs on a thread-pool thread. Progress comes through
+                // StreamProgressCallback, an error through TransportAsyncCallback.
+                act.BeginInvoke(new AsyncCallback(TransportAsyncCallback), act);
 
                 return true;
             }
@@ -231,13 +231,21 @@ namespace Mirorel.Transfer.AliOss
             {
                 Client.PutObject(req);
             };
-            act.BeginInvoke(new AsyncCallback(TransportAsyncCallback), null);
+            act.BeginInvoke(new AsyncCallback(TransportAsyncCallback), act);
 
             return true;
         }
 
         private void TransportAsyncCallback(IAsyncResult ar)
         {
+            try
+            {
+                ((Action)ar.AsyncState).EndInvoke(ar);
+            }
+            catch (Exception ex)
+            {
+                this.PostOssProgressChangedEvent(new OssProgressChangedEventArgs(100d, ex, this.Path, this.OssKey));
+            }
             // this finalizes handle/registered wait
             if (ar.IsCompleted)
             {
@@ -249,9 +257,8 @@ namespace Mirorel.Transfer.AliOss
         {
             try
             {
-                // Worked example: 512 of 2048 bytes gives 25.0. If TotalBytes is 0 the result is
-                // NaN or infinity rather than an exception.
-                double progress = (double)args.TransferredBytes / (double)args.TotalBytes * 100.0;
+                // Worked example: 512 of 2048 bytes gives 25.0. An empty stream (TotalBytes 0) is done at 100.
+                double progress = args.TotalBytes == 0 ? 100d : (double)args.TransferredBytes / (double)args.TotalBytes * 100.0;
                 this.PostOssProgressChangedEvent(new OssProgressChangedEventArgs(progress, null, this.Path, this.OssKey));
             }
             catch (Exception ex)

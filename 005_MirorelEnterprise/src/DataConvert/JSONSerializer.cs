@@ -794,11 +794,13 @@ namespace Mirorel.Enterprise.DataConvert
                 returnValue = "null";
             else
             {
-                // Any runtime type name containing "string", "datetime" or "char" is quoted. All
-                // other values, booleans included, are written from ToString as they are.
+                // Any runtime type name containing "string", "datetime" or "char" is quoted.
+                // Booleans are written as true/false, all other values from ToString as they are.
                 string s1 = pValue.GetType().ToString().ToLower();
                 if (s1.IndexOf("string") > -1 || s1.IndexOf("datetime")>-1 || s1.IndexOf("char")>-1 )
                     returnValue = "\"" + pValue.ToString() + "\"";
+                else if (pValue is bool)
+                    returnValue = (bool)pValue ? "true" : "false";
                 else
                     returnValue = pValue.ToString();
             }

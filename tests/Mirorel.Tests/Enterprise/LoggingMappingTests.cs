@@ -66,8 +66,9 @@ namespace Mirorel.Tests.Enterprise
         }
 
         [Fact]
-        public void SerializeObjectWritesDatesAsJsonStrings()
+        public void SerializeObjectWritesDatesAsJsonStringsAndBooleansAsJson()
         {
+            Assert.Equal("{\"Ok\":true}", JSONSerializer.SerializeObject(new { Ok = true }));
             var json = JObject.Parse(JSONSerializer.SerializeObject(new HelperTests.Model { Name = "n", Time = new DateTime(2020, 1, 2) }));
             Assert.Equal("2020-01-02 00:00:00", (string)json["Time"]);
             Assert.Equal(JTokenType.Null, json["Note"].Type);

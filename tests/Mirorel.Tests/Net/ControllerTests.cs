@@ -28,9 +28,10 @@ namespace Mirorel.Tests.Net
         [Fact]
         public void ControlGetsTheReplyReportStatusReachesTheClientAndThePoolKeepsOneClient()
         {
-            int port = FreePort();
+            int port = FreePort(), port2 = FreePort();
             ControllerSession session = null;
             using (var ctrl = StartEchoController(port, s => session = s))
+            using (var ctrl2 = StartEchoController(port2))
             using (var client = new SocketControllerClient("ctl-1", Host, port))
             using (var pool = new SocketControllerClientPool("ctl-pool"))
             {
@@ -50,6 +51,12 @@ namespace Mirorel.Tests.Net
                 Assert.NotNull(pooled);
                 Assert.Same(pooled, pool.Get(Host, port));
                 Assert.Equal("7:", Encoding.ASCII.GetString(pooled.Control(7, new byte[0], 5000)));
+
+                // Dispose closes every pooled client, one per controller.
+                var other = pool.Get(Host, port2);
+                Assert.True(other.IsOpened);
+                pool.Dispose();
+                Assert.False(pooled.IsOpened || other.IsOpened);
             }
         }
 
@@ -83,6 +90,15 @@ namespace Mirorel.Tests.Net
                 Assert.Equal("5:", Encoding.ASCII.GetString(second.Control(5, new byte[0], 5000)));
                 Assert.Equal("6:", Encoding.ASCII.GetString(first.Control(6, new byte[0], 5000)));
                 Assert.False(firstLost);
+
+                // an empty id is refused at once, not after the client's 10 s wait
+                using (var nameless = new SocketControllerClient("", Host, port))
+                {
+                    var sw = System.Diagnostics.Stopwatch.StartNew();
+                    nameless.Open();
+                    Assert.False(nameless.IsOpened);
+                    Assert.True(sw.ElapsedMilliseconds < 5000);
+                }
             }
         }
     }

@@ -22,13 +22,15 @@ namespace Mirorel.Tests.Transfer
                 Assert.True(failed.Wait(10000));
                 qm.Executor.Close();
                 Assert.True(qm.Add(new QueueItem { ID = "mq-pending", LocalPath = "/tmp/p.bin", RemotePath = "demo://x/p.bin" }, false));
+                // cut off by a shutdown while it ran
+                Assert.True(qm.Add(new QueueItem { ID = "mq-cut", LocalPath = "/tmp/c.bin", RemotePath = "demo://x/c.bin", State = "T", Progress = 26 }, false));
                 // A finished item is replaced when added again: removed, then added anew.
                 Assert.True(qm.Add(new QueueItem { ID = "mq-done", LocalPath = "/tmp/d.bin", RemotePath = "demo://x/d.bin", State = "C" }, false));
                 Assert.True(qm.Add(new QueueItem { ID = "mq-done", LocalPath = "/tmp/d2.bin", RemotePath = "demo://x/d2.bin" }, false));
             }
 
             var stored = new DocLibTempMaintainer().Get(new DocLibTempCondition()).Where(r => r.ID.StartsWith("mq-")).ToList();
-            Assert.Equal(3, stored.Count);
+            Assert.Equal(4, stored.Count);
             Assert.Equal("E", stored.Single(r => r.ID == "mq-failed").State);
             Assert.Equal("/tmp/d2.bin", stored.Single(r => r.ID == "mq-done").LocalPath);
 
@@ -37,6 +39,11 @@ namespace Mirorel.Tests.Transfer
                 Assert.Equal("demo://x/p.bin", qm.Get("mq-pending").RemotePath);
                 Assert.Equal("/tmp/d2.bin", qm.Get("mq-done").LocalPath);
                 Assert.Null(qm.Get("mq-failed"));
+                var resumed = new ManualResetEventSlim();
+                qm.QueueItemStateChanged += (s, e) => { if (e.Item.ID == "mq-cut" && e.Item.State == "T") resumed.Set(); };
+                Assert.Equal("P", qm.Get("mq-cut").State);
+                qm.Executor.Open();
+                Assert.True(resumed.Wait(10000));
             }
         }
     }
