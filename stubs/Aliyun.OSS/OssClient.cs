@@ -65,7 +65,7 @@ namespace Aliyun.OSS
         }
 
         /// <summary>
-        /// Reads the request stream from its position to the end; StreamTransferProgress is raised
+        /// Reads the request stream from its position for the length it had at the start, no further; StreamTransferProgress is raised
         /// after each block and, the last time, with TransferredBytes equal to TotalBytes.
         /// </summary>
         public PutObjectResult PutObject(PutObjectRequest request)
@@ -78,7 +78,7 @@ namespace Aliyun.OSS
             using (var fs = new FileStream(GetObjectPath(request.BucketName, request.Key), FileMode.Create, FileAccess.Write))
             {
                 int n;
-                while ((n = content.Read(buffer, 0, buffer.Length)) > 0)
+                while (transferred < total && (n = content.Read(buffer, 0, buffer.Length)) > 0)
                 {
                     fs.Write(buffer, 0, n);
                     transferred += n;

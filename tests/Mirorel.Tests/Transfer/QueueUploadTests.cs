@@ -34,6 +34,8 @@ namespace Mirorel.Tests.Transfer
             byte[] data = Enumerable.Range(0, 5000).Select(i => (byte)i).ToArray();
             string local = Path.Combine(dir, "up.bin");
             File.WriteAllBytes(local, data);
+            string plain = Path.Combine(dir, "plain.bin");
+            File.WriteAllBytes(plain, data);
             string empty = Path.Combine(dir, "empty.bin");
             File.WriteAllBytes(empty, new byte[0]);
             var events = new ConcurrentQueue<Tuple<string, string, float>>();
@@ -43,6 +45,7 @@ namespace Mirorel.Tests.Transfer
                 qm.QueueItemStateChanged += (s, e) => events.Enqueue(Tuple.Create(e.Item.ID, e.Item.State, e.Item.Progress));
                 Assert.True(qm.Add(new QueueItem { ID = "oss", LocalPath = local, FileStream = new SlowStream(data),
                     RemotePath = "oss://oss-cn-shanghai.aliyuncs.com/secret@kid/queue-bkt/docs/up.bin" }, true));
+                Assert.True(qm.Add(new QueueItem { ID = "plain", LocalPath = plain, RemotePath = "oss://oss-cn-shanghai.aliyuncs.com/secret@kid/queue-bkt/docs/plain.bin" }, true));
                 Assert.True(qm.Add(new QueueItem { ID = "empty", LocalPath = empty, RemotePath = "oss://oss-cn-shanghai.aliyuncs.com/secret@kid/queue-bkt/docs/empty.bin" }, true));
                 Assert.True(qm.Add(new QueueItem { ID = "nobucket", LocalPath = local, RemotePath = "oss://oss-cn-shanghai.aliyuncs.com/secret@kid/no-such-bkt/up.bin" }, true));
                 Assert.True(qm.Add(new QueueItem { ID = "demo", LocalPath = local, RemotePath = "demo://any/up.bin" }, true));
@@ -50,7 +53,7 @@ namespace Mirorel.Tests.Transfer
                 Assert.True(qm.Add(new QueueItem { ID = "ftp", LocalPath = local, RemotePath = "ftp://localhost/up.bin" }, true));
 
                 var sw = Stopwatch.StartNew();
-                while (!new[] { "oss", "empty", "nobucket", "demo", "http", "ftp" }.All(id => events.Any(e => e.Item1 == id && (e.Item2 == "C" || e.Item2 == "E"))) && sw.Elapsed.TotalSeconds < 30)
+                while (!new[] { "oss", "plain", "empty", "nobucket", "demo", "http", "ftp" }.All(id => events.Any(e => e.Item1 == id && (e.Item2 == "C" || e.Item2 == "E"))) && sw.Elapsed.TotalSeconds < 30)
                 {
                     Thread.Sleep(100);
                 }
@@ -64,6 +67,8 @@ namespace Mirorel.Tests.Transfer
                 Assert.Contains(running, p => p > 0 && p < 100);
                 Assert.Equal(running.OrderBy(p => p), running);
                 Assert.Equal(Tuple.Create("oss", "C", 100f), ossEvents.Last());
+                Assert.Equal(Tuple.Create("plain", "C", 100f), events.Last(e => e.Item1 == "plain"));
+                Assert.Equal(data, File.ReadAllBytes(OssClient.GetObjectPath("queue-bkt", "docs/plain.bin")));
                 Assert.Equal(Tuple.Create("C", 100f), Tuple.Create(qm.Get("empty").State, qm.Get("empty").Progress));
                 Assert.Empty(File.ReadAllBytes(OssClient.GetObjectPath("queue-bkt", "docs/empty.bin")));
                 Assert.Equal("E", qm.Get("nobucket").State);
