@@ -20,10 +20,11 @@ namespace Mirorel.Tests.Launcher
                 File.Copy(Path.Combine(bin, f), Path.Combine(dir, f));
             foreach (var f in Directory.GetFiles(bin, "System.*.dll"))
                 File.Copy(f, Path.Combine(dir, Path.GetFileName(f)));
-            // the entry the launcher starts: a small exe that writes down its arguments
+            // the entry the launcher starts: a small exe that writes down its arguments (whole, by a move, so no one reads it half written)
             var result = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(
                 new CompilerParameters { GenerateExecutable = true, OutputAssembly = Path.Combine(dir, "Mirorel.TP200.Upgrader.exe") },
-                "class P { static void Main(string[] a) { System.IO.File.WriteAllText(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, \"started.txt\"), string.Join(\" \", a)); } }");
+                "class P { static void Main(string[] a) { string f = System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, \"started.txt\");"
+                + " System.IO.File.WriteAllText(f + \".tmp\", string.Join(\" \", a)); System.IO.File.Move(f + \".tmp\", f); } }");
             Assert.False(result.Errors.HasErrors);
             return dir;
         }

@@ -8,7 +8,15 @@ namespace Mirorel.Tests.Web
         private readonly string site;
         public SiteHost Host { get; private set; }
         public SiteFixture() { Host = SiteHost.Create(out site); }
-        public void Dispose() { try { System.IO.Directory.Delete(site, true); } catch (System.IO.IOException) { } }
+        /// <summary>
+        /// Unloads the application first: deleting its files under a live System.Web starts an unload of its own,
+        /// which can still be running when the test run ends and keep mono from exiting.
+        /// </summary>
+        public void Dispose()
+        {
+            AppDomain.Unload(Host.Domain);
+            try { System.IO.Directory.Delete(site, true); } catch (System.IO.IOException) { }
+        }
     }
 
     /// <summary>

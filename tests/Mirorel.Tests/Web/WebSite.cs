@@ -95,6 +95,9 @@ namespace Mirorel.Tests.Web
 
         public override object InitializeLifetimeService() { return null; }
 
+        /// <summary>The ASP.NET application domain, for the fixture to unload before it deletes the site.</summary>
+        public AppDomain Domain { get { return AppDomain.CurrentDomain; } }
+
         private class CaptureWorkerRequest : SimpleWorkerRequest
         {
             private readonly string[][] headers;
