@@ -561,28 +561,20 @@ namespace Mirorel.Enterprise
                 return default(targetType);
             }
             int start = 0;
-            while (true)
+            // ObjectId("…") keeps its quoted text, NumberLong(…) its number
+            foreach (var wrapper in new[] { "ObjectId(\"", "NumberLong(" })
             {
-                start = bsonString.IndexOf("ObjectId(\"");
-                if (start <= -1)
+                while (true)
                 {
-                    break;
+                    start = bsonString.IndexOf(wrapper);
+                    if (start <= -1)
+                    {
+                        break;
+                    }
+                    bsonString = bsonString.Remove(start, wrapper.IndexOf('(') + 1);
+                    start = bsonString.IndexOf(")", start);
+                    bsonString = bsonString.Remove(start, 1);
                 }
-                bsonString = bsonString.Remove(start, 9);
-                start = bsonString.IndexOf(")", start);
-                bsonString = bsonString.Remove(start, 1);
-            }
-
-            while (true)
-            {
-                start = bsonString.IndexOf("NumberLong(");
-                if (start <= -1)
-                {
-                    break;
-                }
-                bsonString = bsonString.Remove(start, 11);
-                start = bsonString.IndexOf(")", start);
-                bsonString = bsonString.Remove(start, 1);
             }
 
             var flag = false;
