@@ -119,6 +119,7 @@ namespace Mirorel.Net
             {
                 innerSocket.Dispose();
                 innerSocket = null;
+                this.innerStarted = false;
                 return false;
             }
             
