@@ -55,9 +55,12 @@ namespace Mirorel.Net
                 {
                     try
                     {
-                        this.WorkSocket.Disconnect(false);
+                        if (this.WorkSocket.Connected) { this.WorkSocket.Disconnect(false); }
                         this.WorkSocket.Close(3);
-                        if (this.Server != null) { this.Server.OnConnectionClosed(this); }
+                        // Taken off first, so a Close that the handler makes again does not notify twice.
+                        var server = this.Server;
+                        this.Server = null;
+                        if (server != null) { server.OnConnectionClosed(this); }
                     }
                     catch { }
                     finally
@@ -346,7 +349,7 @@ namespace Mirorel.Net
                 {
                     NetworkStream ns = new NetworkStream(sc.WorkSocket, true);
                     sc.CertStream = new SslStream(ns);
-                    sc.CertStream.AuthenticateAsServer(cert, false, System.Security.Authentication.SslProtocols.Tls, false);
+                    sc.CertStream.AuthenticateAsServer(cert, false, System.Security.Authentication.SslProtocols.Tls | System.Security.Authentication.SslProtocols.Tls11 | System.Security.Authentication.SslProtocols.Tls12, false);
 
                     if (receiver != null) { receiver.OnConnectionOpened(sc); }
 
@@ -441,16 +444,19 @@ namespace Mirorel.Net
 
                 if (StatisticsContext != null) { StatisticsContext.Add(SocketClient.STATISTICS_CLIENTS_NAME, 0); }
 
-                innerSocket.BeginAccept(new AsyncCallback(OnAccept), innerSocket);
-
                 innerStarted = true;
 
                 innerClientManager = new SocketClientManager(this.ReceiveBufferSize);
+
+                innerSocket.BeginAccept(new AsyncCallback(OnAccept), innerSocket);
             }
             catch
             {
-                innerSocket.Dispose();
+                innerStarted = false;
+                innerClientManager = null;
+                if (innerSocket != null) { innerSocket.Dispose(); }
                 innerSocket = null;
+                throw;
             }
         }
 
@@ -485,7 +491,11 @@ namespace Mirorel.Net
                 Socket client = innerSocket.EndAccept(ar);
 
                 innerClientManager.Accept(client, this.Server, StatisticsContext, EnableTls, ServerCertificate);
+            }
+            catch { }
 
+            try
+            {
                 if (innerStarted && innerSocket != null) { innerSocket.BeginAccept(new AsyncCallback(OnAccept), innerSocket); }
             }
             catch { }
