@@ -26,8 +26,8 @@ namespace Mirorel.OA.InterfaceService.Maintainer
 
         public formtable_main_112 GetSupplierApplayInfo(int id)
         {
-            // Returns the first row with id at or above the given one, not only an exact match.
-            string sql = "select * from formtable_main_112 where id >= @id order by id asc";
+            // Returns the row with exactly the given id, or null when none exists.
+            string sql = "select * from formtable_main_112 where id = @id order by id asc";
             var data = conn.QueryFirstOrDefault<formtable_main_112>(sql, new
             {
                 id
