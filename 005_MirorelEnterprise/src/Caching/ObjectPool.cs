@@ -203,13 +203,14 @@ namespace Mirorel.Enterprise.Caching
                 // all racing on the event.
                 lock (this.innerEventSyncRoot)
                 {
+                    innerEvent.Reset();
                     ObjectPoolItem<T> item = Get();
                     while (item == null)
                     {
-                        // Resetting before waiting makes the thread sleep until a later Put calls
-                        // Set.
-                        innerEvent.Reset();
+                        // Resetting before each Get means a Put after that Get leaves the event
+                        // set, so the wait returns.
                         innerEvent.WaitOne();
+                        innerEvent.Reset();
                         item = Get();
                     }
                     return item;
