@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 
@@ -171,39 +172,39 @@ namespace Mirorel.Enterprise.Data
             switch (condition.ComparePattern)
             {
                 case ComparePatterns.Between:
-                    return condition.Field + " BETWEEN " + condition.Values[0].ToString() + " AND " + condition.Values[1].ToString();
+                    return condition.Field + " BETWEEN " + condition.Values[0].ToString(CultureInfo.InvariantCulture) + " AND " + condition.Values[1].ToString(CultureInfo.InvariantCulture);
                 case ComparePatterns.EQ:
-                    return condition.Field + "=" + condition.Values[0].ToString();
+                    return condition.Field + "=" + condition.Values[0].ToString(CultureInfo.InvariantCulture);
                 case ComparePatterns.GE:
-                    return condition.Field + ">=" + condition.Values[0].ToString();
+                    return condition.Field + ">=" + condition.Values[0].ToString(CultureInfo.InvariantCulture);
                 case ComparePatterns.GT:
-                    return condition.Field + ">" + condition.Values[0].ToString();
+                    return condition.Field + ">" + condition.Values[0].ToString(CultureInfo.InvariantCulture);
                 case ComparePatterns.In:
                     {
                         String inStr = "";
                         for (int i = 0; i < condition.Values.Length; i++)
                         {
-                            inStr += "," + condition.Values[i].ToString();
+                            inStr += "," + condition.Values[i].ToString(CultureInfo.InvariantCulture);
                         }
                         inStr = inStr.Substring(1);
                         return condition.Field + " IN (" + inStr + ")";
                     }
                 case ComparePatterns.LE:
-                    return condition.Field + "<=" + condition.Values[0].ToString();
+                    return condition.Field + "<=" + condition.Values[0].ToString(CultureInfo.InvariantCulture);
                 case ComparePatterns.LT:
-                    return condition.Field + "<" + condition.Values[0].ToString();
+                    return condition.Field + "<" + condition.Values[0].ToString(CultureInfo.InvariantCulture);
                 case ComparePatterns.NotIn:
                     {
                         String notInStr = "";
                         for (int i = 0; i < condition.Values.Length; i++)
                         {
-                            notInStr += "," + condition.Values[i].ToString();
+                            notInStr += "," + condition.Values[i].ToString(CultureInfo.InvariantCulture);
                         }
                         notInStr = notInStr.Substring(1);
                         return condition.Field + " NOT IN (" + notInStr + ")";
                     }
                 case ComparePatterns.NEQ:
-                    return condition.Field + "<>" + condition.Values[0].ToString();
+                    return condition.Field + "<>" + condition.Values[0].ToString(CultureInfo.InvariantCulture);
                 default:
                     break;
             }
@@ -215,39 +216,39 @@ namespace Mirorel.Enterprise.Data
             switch (condition.ComparePattern)
             {
                 case ComparePatterns.Between:
-                    return condition.Field + " BETWEEN " + condition.Values[0].ToString() + " AND " + condition.Values[1].ToString();
+                    return condition.Field + " BETWEEN " + condition.Values[0].ToString(CultureInfo.InvariantCulture) + " AND " + condition.Values[1].ToString(CultureInfo.InvariantCulture);
                 case ComparePatterns.EQ:
-                    return condition.Field + "=" + condition.Values[0].ToString();
+                    return condition.Field + "=" + condition.Values[0].ToString(CultureInfo.InvariantCulture);
                 case ComparePatterns.GE:
-                    return condition.Field + ">=" + condition.Values[0].ToString();
+                    return condition.Field + ">=" + condition.Values[0].ToString(CultureInfo.InvariantCulture);
                 case ComparePatterns.GT:
-                    return condition.Field + ">" + condition.Values[0].ToString();
+                    return condition.Field + ">" + condition.Values[0].ToString(CultureInfo.InvariantCulture);
                 case ComparePatterns.In:
                     {
                         String inStr = "";
                         for (int i = 0; i < condition.Values.Length; i++)
                         {
-                            inStr += "," + condition.Values[i].ToString();
+                            inStr += "," + condition.Values[i].ToString(CultureInfo.InvariantCulture);
                         }
                         inStr = inStr.Substring(1);
                         return condition.Field + " IN (" + inStr + ")";
                     }
                 case ComparePatterns.LE:
-                    return condition.Field + "<=" + condition.Values[0].ToString();
+                    return condition.Field + "<=" + condition.Values[0].ToString(CultureInfo.InvariantCulture);
                 case ComparePatterns.LT:
-                    return condition.Field + "<" + condition.Values[0].ToString();
+                    return condition.Field + "<" + condition.Values[0].ToString(CultureInfo.InvariantCulture);
                 case ComparePatterns.NotIn:
                     {
                         String notInStr = "";
                         for (int i = 0; i < condition.Values.Length; i++)
                         {
-                            notInStr += "," + condition.Values[i].ToString();
+                            notInStr += "," + condition.Values[i].ToString(CultureInfo.InvariantCulture);
                         }
                         notInStr = notInStr.Substring(1);
                         return condition.Field + " NOT IN (" + notInStr + ")";
                     }
                 case ComparePatterns.NEQ:
-                    return condition.Field + "<>" + condition.Values[0].ToString();
+                    return condition.Field + "<>" + condition.Values[0].ToString(CultureInfo.InvariantCulture);
                 default:
                     break;
             }
@@ -260,35 +261,35 @@ namespace Mirorel.Enterprise.Data
             switch (condition.ComparePattern)
             {
                 case ComparePatterns.Between:
-                    return condition.Field + " BETWEEN " + condition.Values[0].ToString() + " AND " + condition.Values[1].ToString();
+                    return condition.Field + " BETWEEN " + condition.Values[0].ToString(CultureInfo.InvariantCulture) + " AND " + condition.Values[1].ToString(CultureInfo.InvariantCulture);
                 case ComparePatterns.EQ:
-                    return condition.Field + "=" + condition.Values[0].ToString();
+                    return condition.Field + "=" + condition.Values[0].ToString(CultureInfo.InvariantCulture);
                 case ComparePatterns.GE:
-                    return condition.Field + ">=" + condition.Values[0].ToString();
+                    return condition.Field + ">=" + condition.Values[0].ToString(CultureInfo.InvariantCulture);
                 case ComparePatterns.GT:
-                    return condition.Field + ">" + condition.Values[0].ToString();
+                    return condition.Field + ">" + condition.Values[0].ToString(CultureInfo.InvariantCulture);
                 case ComparePatterns.In:
                     String inStr = "";
                     for (int i = 0; i < condition.Values.Length; i++)
                     {
-                        inStr += "," + condition.Values[i].ToString();
+                        inStr += "," + condition.Values[i].ToString(CultureInfo.InvariantCulture);
                     }
                     inStr = inStr.Substring(1);
                     return condition.Field + " IN (" + inStr + ")";
                 case ComparePatterns.LE:
-                    return condition.Field + "<=" + condition.Values[0].ToString();
+                    return condition.Field + "<=" + condition.Values[0].ToString(CultureInfo.InvariantCulture);
                 case ComparePatterns.LT:
-                    return condition.Field + "<" + condition.Values[0].ToString();
+                    return condition.Field + "<" + condition.Values[0].ToString(CultureInfo.InvariantCulture);
                 case ComparePatterns.NotIn:
                     String notInStr = "";
                     for (int i = 0; i < condition.Values.Length; i++)
                     {
-                        notInStr += "," + condition.Values[i].ToString();
+                        notInStr += "," + condition.Values[i].ToString(CultureInfo.InvariantCulture);
                     }
                     notInStr = notInStr.Substring(1);
                     return condition.Field + " NOT IN (" + notInStr + ")";
                 case ComparePatterns.NEQ:
-                    return condition.Field + "<>" + condition.Values[0].ToString();
+                    return condition.Field + "<>" + condition.Values[0].ToString(CultureInfo.InvariantCulture);
                 default:
                     break;
             }
