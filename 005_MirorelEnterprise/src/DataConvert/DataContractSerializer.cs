@@ -178,7 +178,7 @@ namespace Mirorel.Enterprise.DataConvert
                 {
                     dataMapping = obj as DataMappingAttribute;
                     //找到被设置的类映射名即完成搜索
-                    if (dataMapping.MappedClass.ToLower() != "invalid" && !string.IsNullOrEmpty(dataMapping.MappedClass))
+                    if (!string.IsNullOrEmpty(dataMapping.MappedClass) && dataMapping.MappedClass.ToLower() != "invalid")
                     {
                         nameFlag = true;
                         break;
