@@ -31,7 +31,7 @@ namespace Mirorel.Enterprise {
 			lng2 = lng2 * DEGREES_METRE;
 			// Spherical law of cosines: the angle is converted back to degrees and multiplied by
 			// 111120 m per degree. Arguments take longitude before latitude, unlike GetDistance.
-			double metres = 111120 * METRE_DEGREES * Math.Acos(Math.Sin(lat1) * Math.Sin(lat2) + Math.Cos(lat1) * Math.Cos(lat2) * Math.Cos(lng2 - lng1));
+			double metres = 111120 * METRE_DEGREES * Math.Acos(Math.Max(-1.0, Math.Min(1.0, Math.Sin(lat1) * Math.Sin(lat2) + Math.Cos(lat1) * Math.Cos(lat2) * Math.Cos(lng2 - lng1))));
 			return metres;
 		}
 	}
