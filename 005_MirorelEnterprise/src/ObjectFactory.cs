@@ -33,7 +33,7 @@ namespace Mirorel.Enterprise
         private static BusinessType CreateBusinessObjectHelper<BusinessType>() where BusinessType : class, new()
         {
             Type type = typeof(BusinessType);
-            return (BusinessType)Activator.CreateInstance(Type.GetType(type.Namespace + "." + type.Name.Substring(1) + "," + type.Namespace));
+            return (BusinessType)Activator.CreateInstance(Type.GetType(type.Namespace + "." + type.Name.Substring(1) + "," + type.Namespace) ?? type);
         }
     }
 }
