@@ -52,6 +52,7 @@ namespace Mirorel.Enterprise
             {
                 HelperRoutines.DoActionSecurity(action,null);
                 this.ExitResource(index);
+                return true;
             }
             return false;
         }
