@@ -7,7 +7,7 @@ namespace Mirorel.Enterprise
 
 		public override string ToString()
 		{
-			return "{\"errcode\":" + this.ErrorCode + ",\"message\":" + this.Message + "}";
+			return "{\"errcode\":" + this.ErrorCode + ",\"message\":" + (this.Message == null ? "null" : this.Message.ToString()) + "}";
 		}
     }
 }
