@@ -8,6 +8,7 @@ namespace Mirorel.Enterprise
     public class TextLogWriter
     {
         private static string path;
+        private static readonly object writeLock = new object();
         //------------------------------------------------
         static TextLogWriter()
         {
@@ -24,6 +25,8 @@ namespace Mirorel.Enterprise
         //------------------------------------------------
         public static void Write(string filePath, byte[] data, int offset, int count)
         {
+            lock (writeLock)
+            {
             using (FileStream fs = new FileStream(filePath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.Read))
             {
                 if (fs.CanSeek)
@@ -32,6 +35,7 @@ namespace Mirorel.Enterprise
                 fs.Close();
                 fs.Dispose();
             }//end using
+            }
         }
         //------------------------------------------------
         public static void Write(Exception ex)
