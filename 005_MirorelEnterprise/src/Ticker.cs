@@ -147,9 +147,11 @@ namespace Mirorel.Enterprise
                     {
                         DateTime now = DateTime.Now;
                         var IDsToRemove = new List<Int32>();
-                        foreach (Int32 key in this.items.Keys)
+                        foreach (Int32 key in this.items.Keys.ToList())
                         {
-                            var item = this.items[key];
+                            TickerItem item;
+                            if (!this.items.TryGetValue(key, out item))
+                                continue;
 
                             // The comparison is strict, so an item fires on the first 100 ms pass
                             // after its interval has fully passed. Items registered in the same
