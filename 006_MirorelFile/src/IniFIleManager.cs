@@ -44,9 +44,8 @@ namespace Mirorel.File
             {
                 if (!l.StartsWith("#") && !l.StartsWith("["))
                 {
-                    // Splitting on every '=' keeps only the first two pieces, so "a=b=c" is read
-                    // as a=b; the text after the second '=' is lost.
-                    var kv = l.Split('=');
+                    // Splitting on the first '=' only, so "a=b=c" is read as key a with value b=c.
+                    var kv = l.Split(new[] { '=' }, 2);
                     if (kv.Length >= 2)
                     {
                         // Add throws on a repeated key, so a file with the same key twice (even in
