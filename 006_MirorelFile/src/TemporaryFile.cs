@@ -60,9 +60,9 @@ namespace Mirorel.File
             this.innerIsDisposed = false;
             this.innerPath = path;
             this.innerIsCompleted = false;
-            // OpenOrCreate does not truncate, so if an older, longer file exists here, bytes past
-            // the new header stay and later blocks are appended after them.
-            this.innerFileStream = new FileStream(path, FileMode.OpenOrCreate, FileAccess.ReadWrite);
+            // Create truncates any older file here, so nothing past the new header remains and
+            // later blocks are appended right after it.
+            this.innerFileStream = new FileStream(path, FileMode.Create, FileAccess.ReadWrite);
 
             var header = new TemporaryFileHeader();
             header.CurrentContentLength = 0;
