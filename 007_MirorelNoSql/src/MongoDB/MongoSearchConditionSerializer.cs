@@ -389,10 +389,10 @@ namespace Mirorel.NoSql.MongoDB
             // Values must hold that many entries.
             switch (condition.ComparePattern)
             {
-                // Both bounds are inclusive: Values {10, 20} matches 10 through 20.
+                // The lower bound is inclusive and the upper bound exclusive: Values {10, 20} matches 10 up to but not including 20.
                 case ComparePatterns.GreaterEqualLess:
                     return Query.And(Query.GTE(condition.Field, BsonValue.Create(condition.Values[0]))
-                        , Query.LTE(condition.Field, BsonValue.Create(condition.Values[1])));
+                        , Query.LT(condition.Field, BsonValue.Create(condition.Values[1])));
                 case ComparePatterns.Equal: return Query.EQ(condition.Field, BsonValue.Create(condition.Values[0]));
                 case ComparePatterns.GreaterEqualOnly: return Query.GTE(condition.Field, BsonValue.Create(condition.Values[0]));
                 case ComparePatterns.GreaterOnly: return Query.GT(condition.Field, BsonValue.Create(condition.Values[0]));
