@@ -52,8 +52,12 @@ namespace Mirorel.Portals.Data.NoSql.BaseDocRepo
             {
                 return false;
             }
-            // Matches on the string ID, not on the Mongo _id. CreateTime.Value throws when
-            // CreateTime is null.
+            if (data.CreateTime == null)
+            {
+                return false;
+            }
+            // Matches on the string ID, not on the Mongo _id. A record without CreateTime is
+            // not updated.
             var result = Collection.Update(Query.EQ("ID", data.ID), 
                 MongoDB.Driver.Builders.Update.Set("Hash", data.Hash)
                 .Set("CreateTime", data.CreateTime.Value)
