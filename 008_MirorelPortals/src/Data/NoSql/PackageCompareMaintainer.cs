@@ -225,9 +225,9 @@ namespace Mirorel.Portals.Data.NoSql
                 return false;
             }
 
-            // Matches on either the id or the name, so one call can remove several documents that
-            // share the name.
-            var document = Query.Or(Query.EQ("_id", data.Id), Query.EQ("Name", data.Name));
+            // Matches on the id when one is set, otherwise on the name, so one call removes one
+            // entry and a missing name is never queried.
+            var document = data.Id != ObjectId.Empty ? Query.EQ("_id", data.Id) : Query.EQ("Name", data.Name);
             var result = Collection.Remove(document);
 
             // Only when something was removed is the new copy inserted; with no match this returns
