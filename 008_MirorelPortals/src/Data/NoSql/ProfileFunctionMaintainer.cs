@@ -173,11 +173,9 @@ namespace Mirorel.Portals.Data.NoSql
             if (data == null || (data.Id == ObjectId.Empty && string.IsNullOrEmpty(data.Name))) return false;
 
             var collection = this.Collection;
-            // A document is matched by either its id or its name, so this may delete one document
-            // by id and a different one by name.
-            var query = Query.Or(
-                Query.EQ("_id", data.Id),
-                Query.EQ("Name", data.Name));
+            // A document is matched by its id when one is set, otherwise by its name, so only one
+            // document can be deleted.
+            var query = data.Id != ObjectId.Empty ? Query.EQ("_id", data.Id) : Query.EQ("Name", data.Name);
 
             var result = collection.Remove(query);
             // Update fails when nothing was removed, unlike UpdateByName, which inserts anyway.
