@@ -73,13 +73,15 @@ namespace Mirorel.Portals.Data.NoSql.RuleEngine
 
             var collection = this.Collection;
             // The existence check accepts a match on Code, but Save writes by Id. With an empty
-            // Id, Save inserts a new document instead of replacing the one matched by Code.
+            // Id, the Id of the rule with the same Code and Type is taken so that Save replaces it.
             // Because Code is unique only together with Type, a Code match may also belong to
             // another rule.
             var query = Query.Or(
                 Query.EQ("_id", data.Id),
                 Query.EQ("Code", data.Code));
-            if (collection.Count(query) == 0) return false;
+            var existing = collection.Find(data.Id == ObjectId.Empty ? Query.And(Query.EQ("Code", data.Code), Query.EQ("Type", BsonValue.Create(data.Type))) : query).FirstOrDefault();
+            if (existing == null) return false;
+            if (data.Id == ObjectId.Empty) data.Id = existing.Id;
 
             var result = collection.Save(data);
             return !result.HasLastErrorMessage;
