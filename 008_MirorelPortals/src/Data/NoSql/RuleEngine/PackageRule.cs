@@ -252,14 +252,24 @@ namespace Mirorel.Portals.Data.NoSql.RuleEngine
         }
 
         /// <summary>
-        /// Needs an Id or a Code. The existence check matches either one, but Save writes by Id, so
-        /// a rule found only by Code with an empty Id is saved as a new document.
+        /// Needs an Id or a Code. With an empty Id the stored rule is found by Code and Type, and
+        /// its Id is used so that Save replaces it.
         /// </summary>
         public bool Update(PackageRule data)
         {
             if (data == null || (data.Id == ObjectId.Empty && string.IsNullOrEmpty(data.Code)))
             {
                 return false;
+            }
+
+            if (data.Id == ObjectId.Empty)
+            {
+                var existing = Collection.Find(Query.And(Query.EQ("Code", data.Code), Query.EQ("Type", BsonValue.Create(data.Type)))).FirstOrDefault();
+                if (existing == null)
+                {
+                    return false;
+                }
+                data.Id = existing.Id;
             }
 
             if (Collection.Count(Query.Or(Query.EQ("_id", data.Id), Query.EQ("Code", data.Code))) == 0)
