@@ -102,7 +102,7 @@ namespace Mirorel.Portals.Data.NoSql.RuleEngine
             }
 
             //验证Code是否重复
-            if (Collection.Find(Query.And(Query.EQ("Code", data.Code), Query.EQ("Type", data.Type))).Count() > 0)
+            if (Collection.Find(Query.And(Query.EQ("Code", data.Code), Query.EQ("Type", BsonValue.Create(data.Type)))).Count() > 0)
             {
                 return false;
             }
@@ -127,7 +127,7 @@ namespace Mirorel.Portals.Data.NoSql.RuleEngine
             {
                 dataCodes.Add(d.Code);
             }
-            if (Collection.Find(Query.And(Query.EQ("Type", data.First().Type), Query.In("Code", MongoDBHelper.ToBsonValueArray(dataCodes.ToArray())))).Count() > 0)
+            if (Collection.Find(Query.And(Query.EQ("Type", BsonValue.Create(data.First().Type)), Query.In("Code", MongoDBHelper.ToBsonValueArray(dataCodes.ToArray())))).Count() > 0)
             {
                 return false;
             }
@@ -153,8 +153,8 @@ namespace Mirorel.Portals.Data.NoSql.RuleEngine
         }
 
         /// <summary>
-        /// The existence check accepts a match on Code alone, but Save writes by Id, so an empty Id
-        /// inserts a new group instead of replacing the existing one.
+        /// Needs an Id or a Code. With an empty Id the stored group is found by Code and Type, and
+        /// its Id is used so that Save replaces it.
         /// </summary>
         public bool Update(ValueGroup data)
         {
@@ -163,7 +163,17 @@ namespace Mirorel.Portals.Data.NoSql.RuleEngine
                 return false;
             }
 
-            if (Collection.Count(Query.Or(Query.EQ("_id", data.Id), Query.EQ("Code", data.Code))) == 0)
+            if (data.Id == ObjectId.Empty)
+            {
+                var existing = Collection.Find(Query.And(Query.EQ("Code", data.Code), Query.EQ("Type", BsonValue.Create(data.Type)))).FirstOrDefault();
+                if (existing == null)
+                {
+                    return false;
+                }
+                data.Id = existing.Id;
+            }
+
+            if (Collection.Count(data.Code == null ? (IMongoQuery)Query.EQ("_id", data.Id) : Query.Or(Query.EQ("_id", data.Id), Query.EQ("Code", data.Code))) == 0)
             {
                 return false;
             }
