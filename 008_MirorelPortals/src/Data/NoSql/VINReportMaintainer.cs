@@ -1,3 +1,4 @@
+using MongoDB.Bson;
 using MongoDB.Driver;
 using System;
 using Mirorel.Enterprise.Data;
@@ -36,8 +37,9 @@ namespace Mirorel.Portals.Data.NoSql
             {
                 return false;
             }
-            var tmpquery = MongoDB.Driver.Builders.Query.EQ("vin", data.vin);
-            var tmpupdate = MongoDB.Driver.Builders.Update.Set("vin", data.vin);
+            var vinValue = data.vin != null ? (BsonValue)data.vin : BsonNull.Value;
+            var tmpquery = MongoDB.Driver.Builders.Query.EQ("vin", vinValue);
+            var tmpupdate = MongoDB.Driver.Builders.Update.Set("vin", vinValue);
             if (data.carnameplate != null)
                 tmpupdate = tmpupdate.Set("carnameplate", data.carnameplate);
             if (data.carserie != null)
