@@ -46,19 +46,19 @@ namespace Mirorel.Portals.Data.Sql.Material
         {
             var condition = new mate_mapCondition() { PageIndex = 1, PageSize = 1 };
             // The two filters are matched independently, not as pairs. For a batch of (A,X) and
-            // (B,Y), an existing row (A,Y) also matches, so the batch is rejected even though
-            // neither pair exists.
+            // (B,Y), an existing row (A,Y) also matches, so each pair is then checked by its keys.
             condition.p_mate = new FieldCondition<string>() { ComparePattern = ComparePatterns.EqualsAny, Field = "p_mate", Values = data.Select(d => d.p_mate).ToArray() };
 
             condition.c_mate = new FieldCondition<string>() { ComparePattern = ComparePatterns.EqualsAny, Field = "c_mate", Values = data.Select(d => d.c_mate).ToArray() };
 
             // Only the Total set on the condition matters; the rows are discarded.
             Search(condition);
-            if (condition.Total > 0)
+            if (condition.Total > 0 && data.Any(d => this.GetRecords<mate_map>(row => { return (mate_map)row; },
+                ModelAttribute.GetInstanceOf(typeof(mate_map)).TableName, d.ToKeysConditionExpr()).FirstOrDefault() != null))
             {
                 return false;
             }
-            // The batch is inserted only when no existing row matched both filters.
+            // The batch is inserted only when no existing row matches any of its pairs.
             return base.AddRange<mate_map>(data);
         }
 
