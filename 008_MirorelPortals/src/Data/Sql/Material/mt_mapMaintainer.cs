@@ -57,7 +57,9 @@ namespace Mirorel.Portals.Data.Sql.Material
             };
             Search(pagedCondition);
             // Any match refuses the whole batch, so nothing is inserted partially here.
-            if (pagedCondition.Total > 0)
+            if (pagedCondition.Total > 0 && data.Any(d => GetRecords<mt_map>(row => (mt_map)row,
+                ModelAttribute.GetInstanceOf(typeof(mt_map)).TableName,
+                d.ToKeysConditionExpr()).FirstOrDefault() != null))
             {
                 return false;
             }
