@@ -28,12 +28,12 @@ namespace Mirorel.Portals.Data
         }
 		
         /// <summary>
-        /// Returns false when a card with this cid exists. Quotes in cid are doubled for the SQL
+        /// Returns false when a card with this cid exists. Backslashes and quotes in cid are escaped for the SQL
         /// filter.
         /// </summary>
         public bool Add(svcard data)
         {
-            var existed = this.GetRecords<svcard>((row) => (svcard)row, "svcard", "cid='" + (data.cid + string.Empty).Replace("'", "''") + "'").FirstOrDefault();
+            var existed = this.GetRecords<svcard>((row) => (svcard)row, "svcard", "cid='" + (data.cid + string.Empty).Replace("\\", "\\\\").Replace("'", "''") + "'").FirstOrDefault();
             if (existed != null)
             {
                 return false;
