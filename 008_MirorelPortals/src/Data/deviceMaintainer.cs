@@ -35,9 +35,9 @@ namespace Mirorel.Portals.Data
 		
         public bool Add(device data)
         {
-		    // Single quotes are doubled because sno is built into the SQL text; a null sno becomes
+		    // Backslashes and quotes are escaped because sno is built into the SQL text; a null sno becomes
 		    // an empty string.
-		    var existed = this.GetRecords<device>((row) => (device)row, "device", "sno='" + (data.sno + string.Empty).Replace("'", "''") + "'").FirstOrDefault();
+		    var existed = this.GetRecords<device>((row) => (device)row, "device", "sno='" + (data.sno + string.Empty).Replace("\\", "\\\\").Replace("'", "''") + "'").FirstOrDefault();
             if (existed != null)
             {
                 return false;
@@ -82,7 +82,7 @@ namespace Mirorel.Portals.Data
                 return false;
             }
 
-            var where = "sno='" + sno.Replace("'", "''") + "'";
+            var where = "sno='" + sno.Replace("\\", "\\\\").Replace("'", "''") + "'";
             return this.SetFieldsNull("device", fields, where) > 0;
          }
 	}
