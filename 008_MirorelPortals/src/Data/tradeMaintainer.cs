@@ -34,11 +34,11 @@ namespace Mirorel.Portals.Data
         }
 		
         /// <summary>
-        /// Duplicate tid returns false. Quotes are doubled because tid is placed into the SQL text.
+        /// Duplicate tid returns false. Backslashes and quotes are escaped because tid is placed into the SQL text.
         /// </summary>
         public bool Add(trade data)
         {
-            var existed = this.GetRecords<trade>((row) => (trade)row, "trade", "tid='" + (data.tid + string.Empty).Replace("'", "''") + "'").FirstOrDefault();
+            var existed = this.GetRecords<trade>((row) => (trade)row, "trade", "tid='" + (data.tid + string.Empty).Replace("\\", "\\\\").Replace("'", "''") + "'").FirstOrDefault();
             if (existed != null)
             {
                 return false;
