@@ -267,11 +267,12 @@ namespace Mirorel.Portals.NoSql.Diagnosis
             if (data == null)
                 return null;
 
-            // PlateNumber is not copied, so it is lost in the wrap, and also in Unwrap.
+            // PlateNumber is copied along with the other fields, here and in Unwrap.
             DiagnosisRecordWrap wrap = new DiagnosisRecordWrap
             {
                 Client = data.Client,
                 DiagPath = data.DiagPath,
+                PlateNumber = data.PlateNumber,
                 Mileage = data.Mileage,
                 Module = data.Module,
                 Time = data.Time,
@@ -321,6 +322,7 @@ namespace Mirorel.Portals.NoSql.Diagnosis
         {
             data.Client = Client;
             data.DiagPath = DiagPath;
+            data.PlateNumber = PlateNumber;
             data.Mileage = Mileage;
             data.Module = Module;
             data.Time = Time;
