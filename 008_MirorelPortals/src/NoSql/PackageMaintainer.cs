@@ -216,8 +216,8 @@ namespace Mirorel.Portals.NoSql
                 return false;
 
             var coll = Collection;
-            // Matches either the id or the name, so one call can delete two different documents.
-            var query = Query.Or(Query.EQ("_id", data.Id), Query.EQ("Name", data.Name));
+            // Matches the id when one is set, otherwise the name, so one call never deletes two different packages.
+            var query = data.Id != ObjectId.Empty ? Query.EQ("_id", data.Id) : Query.EQ("Name", data.Name);
             var wcrDel = coll.Remove(query);
 
             // Returns false when nothing was removed, so this method never creates a new record.
