@@ -43,20 +43,14 @@ namespace Mirorel.Portals.NoSql
                 var profiles = Get(parents.ToArray(), loadParent);
                 for (int i = 0; i < profiles.Length; i++)
                 {
-                    // Only the first profile naming this parent receives the inheritance; when two
-                    // requested profiles share a parent, the second one is left without it.
-                    ProfileMaster focus = null;
+                    // Every profile naming this parent receives the inheritance.
                     foreach (var l in list)
                     {
                         if (profiles[i].Name == l.Parent)
                         {
-                            focus = l;
-                            break;
+                            l.Inherit(profiles[i]);
                         }
                     }
-
-                    if (focus != null)
-                        focus.Inherit(profiles[i]);
                 }
             }
 
@@ -497,8 +491,7 @@ namespace Mirorel.Portals.NoSql
             if (profile == null)
                 return false;
 
-            // FindPackageProfile dereferences Packages, so a profile without a package tree throws
-            // here instead of returning false.
+            // A profile without a package tree yields null here, so the call returns false.
             var pkg = FindPackageProfile(pkgTree, profile.Packages);
             if (pkg == null)
                 return false;
@@ -603,13 +596,13 @@ namespace Mirorel.Portals.NoSql
         }
 
         /// <summary>
-        /// Walks a dot path by prefix matching. StartsWith means a root "ab" also accepts the path
-        /// "abc", and the Remove then drops one extra character. For example, root "ab" with tree
-        /// "abc.d" gives child "d". The first child whose subtree resolves wins.
+        /// Walks a dot path segment by segment. A root matches only when the path is its whole
+        /// name or its name followed by a dot. A null root gives null. The first child whose
+        /// subtree resolves wins.
         /// </summary>
         private PackageProfile FindPackageProfile(string tree, PackageProfile root)
         {
-            if (!tree.StartsWith(root.Name))
+            if (root == null || (tree != root.Name && !tree.StartsWith(root.Name + ".")))
                 return null;
             var child = tree.Length > root.Name.Length ? tree.Remove(0, root.Name.Length + 1) : string.Empty;
             if (string.IsNullOrEmpty(child))
