@@ -42,19 +42,14 @@ namespace Mirorel.Portals.NoSql
                     ProfileTemplate[] parentProfs = GetProfileTemplates(parents.ToArray(), loadParent);
                     for (int i = 0; i < parentProfs.Length; i++)
                     {
-                        ProfileTemplate tmpProf = null;
-                        // Only the first child naming this parent inherits from it; other children
-                        // with the same parent are left without inheritance.
+                        // Every child naming this parent inherits from it.
                         foreach (var p in profList)
                         {
                             if (parentProfs[i].Name == p.Parent)
                             {
-                                tmpProf = p;
-                                break;
+                                Configuration.Inherit(p, parentProfs[i]);
                             }
                         }
-                        if (tmpProf != null)
-                            Configuration.Inherit(tmpProf, parentProfs[i]);
                     }
                 }
             }
