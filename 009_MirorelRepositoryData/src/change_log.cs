@@ -217,8 +217,8 @@ namespace Mirorel.Repository.Data
 			// read, so PageSize = 1 is enough.
 			var condition = new change_logCondition{PageIndex = 1, PageSize = 1, cmt_id = new FieldCondition<string>(){ComparePattern = ComparePatterns.In, Field = "cmt_id", Values = (from d in data select d.cmt_id).ToArray()},path = new FieldCondition<string>(){ComparePattern = ComparePatterns.In, Field = "path", Values = (from d in data select d.path).ToArray()}};
 			Search( condition );
-			// If any match is found, the whole batch is refused.
-			if(condition.Total > 0) return false;
+			// If any incoming record matches a row on both key parts at once, the whole batch is refused.
+			if(condition.Total > 0 && data.Any(r => GetRecords<change_log>( ( DataRow row )=>{ return (change_log)row; }, change_log.TableName, r.ToKeysConditionExpr() ).FirstOrDefault() != null)) return false;
             return base.AddRange<change_log>(data);
         }
         
