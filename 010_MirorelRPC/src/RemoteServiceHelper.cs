@@ -73,9 +73,9 @@ namespace Mirorel.RPC
 			// postParameters must not be null, or the loop throws.
 			foreach (var k in postParameters.Keys)
 			{
-				// Keys and values are joined without URL encoding, e.g. a=1, b=2 gives "a=1&b=2".
+				// Keys and values are URL encoded and joined, e.g. a=1, b=2 gives "a=1&b=2".
 				// The trailing "&" is trimmed below.
-				postData += String.Format("{0}={1}&", k, postParameters[k.ToString()]);
+				postData += String.Format("{0}={1}&", Uri.EscapeDataString(k.ToString()), Uri.EscapeDataString(postParameters[k.ToString()] ?? ""));
 			}
 			if (!String.IsNullOrEmpty(postData))
 			{
@@ -89,7 +89,7 @@ namespace Mirorel.RPC
 			string postData = "";
 			foreach (var k in postParameters.Keys)
 			{
-				postData += String.Format("{0}={1}&", k, postParameters[k.ToString()]);
+				postData += String.Format("{0}={1}&", Uri.EscapeDataString(k.ToString()), Uri.EscapeDataString(postParameters[k.ToString()] ?? ""));
 			}
 			if (!String.IsNullOrEmpty(postData))
 			{
