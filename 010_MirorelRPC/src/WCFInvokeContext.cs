@@ -47,12 +47,8 @@ namespace Mirorel.RPC
                 return default(T);
             }
 
-            // The channel is created inside the using block, so it is returned after its factory
-            // has been disposed.
-            using (ChannelFactory<T> cf = new ChannelFactory<T>(binding, endpoint))
-            {
-                return cf.CreateChannel();
-            }
+            // The factory is not disposed here, so the returned channel stays usable.
+            return new ChannelFactory<T>(binding, endpoint).CreateChannel();
         }
         /// <summary>
         /// 根据调用协议的名称字符创建一个调用协议类型对象
