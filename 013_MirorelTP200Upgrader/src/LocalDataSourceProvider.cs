@@ -194,9 +194,9 @@ namespace Mirorel.TP200.Upgrader
                 {
                     for (int j = 0; j < allDbs.Length; j++)
                     {
-                        string[] arr = allDbs[j].Split(new char[] { Path.PathSeparator });
+                        string[] arr = allDbs[j].Split(new char[] { Path.DirectorySeparatorChar });
 
-                        string tmp = string.Join(Path.PathSeparator.ToString(), arr, 0, arr.Length - 1);
+                        string tmp = string.Join(Path.DirectorySeparatorChar.ToString(), arr, 0, arr.Length - 1);
 
                         if (!allPaths.Contains(tmp))
                         {
