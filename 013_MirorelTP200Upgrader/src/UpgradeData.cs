@@ -58,6 +58,8 @@ namespace Mirorel.TP200.Upgrader
 
                 g.FillRectangle(innerBrush, 2, 2, Progress, 26);
 
+                g.Dispose();
+
 
                 return innerImage;   
             }
