@@ -277,12 +277,23 @@ namespace Mirorel.TP200.Upgrader
             waitbox = new frmWait();
             waitbox.Owner = this;
             waitbox.Display();
+            frmWait box = waitbox;
             // RefreshData reads the drive and the network off the UI thread. The wait box is
-            // closed when it finishes, even after a caught remote error.
+            // closed when it finishes, even after an error.
             Thread thread = new Thread(() =>
             {
-                RefreshData();
-                waitbox.Cancel();
+                try
+                {
+                    RefreshData();
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show(ex.Message);
+                }
+                finally
+                {
+                    box.Cancel();
+                }
             });
             thread.Start();
         }
@@ -490,6 +501,7 @@ namespace Mirorel.TP200.Upgrader
                             break;
                         }
                     }
+                    if (cmbDrivers.ComboBox.Text != selectValue) toolStripButton2_Click(null, null);
                 }
             }
             else
