@@ -30,7 +30,7 @@ namespace Mirorel.Web
                 var cookie = Request.Cookies.Get(innerCookieName);
                 if(cookie!=null) Culture = cookie.Values["cultureInfo"];
             }
-            else
+            else if (IsKnownCulture(Culture))
             {
                 HttpCookie cook = new HttpCookie(innerCookieName);
                 cook.Expires = DateTime.Now.AddMonths(1);
@@ -39,13 +39,27 @@ namespace Mirorel.Web
                 Response.Cookies.Add(cook);
             }
 
-            if (!string.IsNullOrEmpty(Culture))
+            if (!string.IsNullOrEmpty(Culture) && IsKnownCulture(Culture))
             {
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo(Culture);
                 Thread.CurrentThread.CurrentCulture = CultureInfo.CreateSpecificCulture(Culture);
             }
 
             this.CurrentCulture = Thread.CurrentThread.CurrentUICulture.Name;
+        }
+
+        private static bool IsKnownCulture(string name)
+        {
+            try
+            {
+                new CultureInfo(name);
+                CultureInfo.CreateSpecificCulture(name);
+                return true;
+            }
+            catch (ArgumentException)
+            {
+                return false;
+            }
         }
 
         protected NameValuePair[] Localize(string[] source)
