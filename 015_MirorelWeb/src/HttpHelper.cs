@@ -77,6 +77,7 @@ namespace Mirorel.Web
                     while (start < result.Length)
                     {
                         byteRead = stream.Read(result, start, result.Length - start);
+                        if (byteRead == 0) throw new EndOfStreamException();
                         start += byteRead;
                     }
                     stream.Dispose();
@@ -128,6 +129,7 @@ namespace Mirorel.Web
                     while (start < result.Length)
                     {
                         byteRead = stream.Read(result, start, result.Length - start);
+                        if (byteRead == 0) throw new EndOfStreamException();
                         start += byteRead;
                     }
                     stream.Dispose();
@@ -399,8 +401,14 @@ namespace Mirorel.Web
 
             if (request.Cookies[System.Web.Security.FormsAuthentication.FormsCookieName] != null)
             {
-                FormsAuthenticationTicket ticket = FormsAuthentication.Decrypt(request.Cookies[System.Web.Security.FormsAuthentication.FormsCookieName].Value);
-                args.User = new System.Security.Principal.GenericPrincipal(new System.Security.Principal.GenericIdentity(ticket.Name, "TicketAuth"), new string[] { });
+                FormsAuthenticationTicket ticket = null;
+                try
+                {
+                    ticket = FormsAuthentication.Decrypt(request.Cookies[System.Web.Security.FormsAuthentication.FormsCookieName].Value);
+                }
+                catch { }
+                if (ticket != null && !ticket.Expired)
+                    args.User = new System.Security.Principal.GenericPrincipal(new System.Security.Principal.GenericIdentity(ticket.Name, "TicketAuth"), new string[] { });
             }
             else if (!string.IsNullOrEmpty(request.Params["ticket"]))
             {
@@ -462,7 +470,8 @@ namespace Mirorel.Web
             {
                 result = request.ServerVariables["REMOTE_ADDR"];
             }
-            if (!string.IsNullOrEmpty(result) && IsIP(result))
+            IPAddress parsed;
+            if (!string.IsNullOrEmpty(result) && (IsIP(result) || (IPAddress.TryParse(result, out parsed) && parsed.AddressFamily == System.Net.Sockets.AddressFamily.InterNetworkV6)))
             {
                 return result;
             }
@@ -480,11 +489,13 @@ namespace Mirorel.Web
             if (allowExists && File.Exists(localPath)) return true;
 
             if (File.Exists(localPath)) File.Delete(localPath);
+            FileStream fs = null;
+            Stream stream = null;
             try
             {
-                FileStream fs = new FileStream(localPath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite);
+                fs = new FileStream(localPath, FileMode.OpenOrCreate, FileAccess.Write, FileShare.ReadWrite);
                 HttpWebRequest webrequest = WebRequest.Create(remoteUrl) as HttpWebRequest;
-                Stream stream = (webrequest.GetResponse() as HttpWebResponse).GetResponseStream();
+                stream = (webrequest.GetResponse() as HttpWebResponse).GetResponseStream();
 
                 byte[] bArr = new byte[1024];
                 int iTotalSize = stream.Read(bArr, 0, bArr.Length);
@@ -502,6 +513,9 @@ namespace Mirorel.Web
             }
             catch
             {
+                if (stream != null) stream.Close();
+                if (fs != null) fs.Close();
+                try { if (File.Exists(localPath)) File.Delete(localPath); } catch { }
                 return false;
             }
 
