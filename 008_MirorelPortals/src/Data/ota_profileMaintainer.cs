@@ -35,8 +35,8 @@ namespace Mirorel.Portals.Data
 		
         public bool Add(ota_profile data)
         {
-            // Quotes are doubled for the inline SQL filter, and a null sno becomes empty.
-            var existed = this.GetRecords<ota_profile>((row) => (ota_profile)row, "ota_profile", "sno='" + (data.sno + string.Empty).Replace("'", "''") + "'").FirstOrDefault();
+            // Backslashes and quotes are escaped for the inline SQL filter, and a null sno becomes empty.
+            var existed = this.GetRecords<ota_profile>((row) => (ota_profile)row, "ota_profile", "sno='" + (data.sno + string.Empty).Replace("\\", "\\\\").Replace("'", "''") + "'").FirstOrDefault();
             if (existed != null)
             {
                 return false;
