@@ -113,10 +113,18 @@ namespace Mirorel.Tests.Enterprise
         }
 
         [Fact]
+        public void ObjectFactoryMakesTheRequestedClass()
+        {
+            Assert.IsType<Model>(ObjectFactory.CreateBusinessObject<Model>(false));
+        }
+
+        [Fact]
         public void GpsDistancesAgree()
         {
             Assert.Equal(111.3195, GPSHelper.GetDistance(0, 0, 1, 0));
             Assert.InRange(GPSHelper.DegreesToMetres(0, 0, 0, 1), 111100, 111140);
+            // one point twice: rounding puts the cosine a hair above 1
+            Assert.Equal(0, GPSHelper.DegreesToMetres(10, 0.12, 10, 0.12));
         }
 
         [Fact]

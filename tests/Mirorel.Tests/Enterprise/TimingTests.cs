@@ -20,6 +20,17 @@ namespace Mirorel.Tests.Enterprise
             public void OnTick(TickerItem item) { Interlocked.Increment(ref Ticks); }
         }
 
+        private class Replacer : ITickerCallback
+        {
+            public Ticker Ticker;
+            public readonly TickCounter Next = new TickCounter();
+            public void OnTick(TickerItem item)
+            {
+                Ticker.UnregisterTick(item.ID);
+                Ticker.RegisterTick(new TickerItem { Interval = TimeSpan.FromSeconds(1), TriggerNum = 1, Callback = Next });
+            }
+        }
+
         [Fact]
         public void TickerFiresAnItemItsNumberOfTimesThenDropsIt()
         {
@@ -34,6 +45,10 @@ namespace Mirorel.Tests.Enterprise
                 Thread.Sleep(1300);
                 Assert.Equal(2, counter.Ticks);
                 Assert.True(item.IsDie());
+                // a callback that swaps itself for another item while the ticker walks its items
+                var replacer = new Replacer { Ticker = ticker };
+                Assert.True(ticker.RegisterTick(new TickerItem { Interval = TimeSpan.FromSeconds(1), TriggerNum = 5, Callback = replacer }) > 0);
+                Assert.True(WaitFor(() => replacer.Next.Ticks == 1));
                 ticker.Close();
                 Assert.False(ticker.IsOpened);
             }

@@ -61,6 +61,18 @@ namespace Mirorel.Tests.Net
         }
 
         [Fact]
+        public void AControllerOnATakenPortFailsToOpen()
+        {
+            int port = FreePort();
+            using (var ctrl = StartEchoController(port))
+            using (var second = new SocketController(Host, port))
+            {
+                Assert.ThrowsAny<System.Net.Sockets.SocketException>(() => second.Open());
+                Assert.False(second.IsOpened);
+            }
+        }
+
+        [Fact]
         public void ControlTimesOutWhenTheControllerDoesNotAnswer()
         {
             int port = FreePort();

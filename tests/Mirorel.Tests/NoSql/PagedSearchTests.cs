@@ -71,6 +71,10 @@ namespace Mirorel.Tests.NoSql
             var none = new PagedItemCondition();
             Assert.Equal(6, maintainer.Get(none).Length);
             Assert.Equal(6L, none.Total);
+
+            // the range pattern keeps its lower bound and drops its upper one: 1 <= Score < 7 is b, a, d
+            var range = new PagedItemCondition { Score = new FieldCondition<int> { Field = "Score", ComparePattern = ComparePatterns.GreaterEqualLess, Values = new[] { 1, 7 } } };
+            Assert.Equal(new[] { "a", "b", "d" }, maintainer.Get(range).Select(p => p.Name).OrderBy(n => n).ToArray());
         }
     }
 }

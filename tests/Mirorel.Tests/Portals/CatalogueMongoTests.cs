@@ -44,6 +44,11 @@ namespace Mirorel.Tests.Portals
             Assert.True(packages.RemoveByName("B"));
             Assert.True(packages.Remove(packages.Get("C").Id.ToString()));
             Assert.Equal(new[] { "A" }, packages.Get((string[])null, null).Select(p => p.Name));
+            // an update by id removes that package only, even under another package's name
+            var d = new SoftPackage { Name = "D" };
+            Assert.True(packages.Add(d));
+            Assert.True(packages.Update(new SoftPackage { Id = packages.Get("A").Id, Name = "D" }));
+            Assert.Single(packages.Get(new[] { d.Id }));
 
             var types = new PackageTypeMaintainer();
             Assert.True(types.Add(new PackageType { Code = "T1", Vehicles = new[] { "BMW" }, Folder = "f" }));
@@ -113,7 +118,8 @@ namespace Mirorel.Tests.Portals
             var kid = templates.GetProfileTemplate("kid", true);
             Assert.Equal(new object[] { "AndroidPad", "m1", 3 }, new object[] { kid.Product, kid.Model, kid.Global.ShowVers });
             Assert.Null(templates.GetProfileTemplate("kid").Product);
-            Assert.Equal("AndroidPad", templates.GetProfileTemplates(new[] { "kid" }, true).Single().Product);
+            Assert.True(templates.AddProfileTemplate(new ProfileTemplate { Name = "kid3", Parent = "base" }));
+            Assert.All(templates.GetProfileTemplates(new[] { "kid", "kid3" }, true), t => Assert.Equal("AndroidPad", t.Product));
             Assert.True(templates.Update("kid", new[] { new NameValueObject<object> { name = "Culture", value = "en" } }));
             var copy = templates.Clone("kid", "kid2");
             Assert.NotEqual(kid.Id, copy.Id);
@@ -129,7 +135,9 @@ namespace Mirorel.Tests.Portals
             Assert.False(masters.Add(new ProfileMaster { Name = "leaf" }));
             var leaf = masters.Get("leaf", true);
             Assert.Equal(new object[] { "Product", "cn", 2 }, new object[] { leaf.Type, leaf.Markets.Expr[0], leaf.Packages.LangNum });
-            Assert.Equal("Product", masters.Get(new[] { "leaf", "root" }, true).Single(p => p.Name == "leaf").Type);
+            Assert.True(masters.Add(new ProfileMaster { Name = "leaf3", Parent = "root" }));
+            Assert.All(masters.Get(new[] { "leaf", "leaf3", "root" }, true), p => Assert.Equal("Product", p.Type));
+            Assert.True(masters.Remove("leaf3"));
 
             Assert.True(masters.AddFirmwares("leaf", new[] { new FirmwareProperty { Name = "fw1", File = "a.bin", Version = "1" }, new FirmwareProperty { Name = "fw2", File = "b.bin" } }));
             Assert.True(masters.UpdateFirmware("leaf", new FirmwareProperty { Name = "fw1", File = "a.bin", Version = "2" }));
@@ -150,12 +158,15 @@ namespace Mirorel.Tests.Portals
             Assert.Equal(new object[] { "m9", "en", 2 }, new object[] { leaf.Model, leaf.Culture, leaf.Misc.Length });
 
             Assert.True(masters.AddPackageProfile("root", "pk.a", new PackageProfile { Name = "b", VehNum = 1 }));
+            // "a" is not "ab": no node has that path
+            Assert.False(masters.AddPackageProfile("root", "pk.ab", new PackageProfile { Name = "c" }));
             Assert.True(masters.UpdatePackageProfile("root", "pk.a.b", new PackageProfile { VehNum = 5 }));
             Assert.Equal(5, PackageProfile.FindPackageProfileInTree(masters.Get("root").Packages, "pk.a.b").VehNum);
             Assert.True(masters.RemovePackageProfile("root", "pk.a.b"));
             Assert.Empty(masters.Get("root").Packages.List[0].List);
             Assert.True(masters.RemovePackageProfile("root", "pk"));
             Assert.Null(masters.Get("root").Packages);
+            Assert.False(masters.AddPackageProfile("root", "pk", new PackageProfile { Name = "a" }));
 
             Assert.True(masters.Update("root", new[] { new NameValueObject<object> { name = "Description", value = "d" } }));
             Assert.Equal("d", masters.Get("root").Description);

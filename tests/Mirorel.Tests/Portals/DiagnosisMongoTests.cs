@@ -41,7 +41,7 @@ namespace Mirorel.Tests.Portals
             Assert.Equal(2, logs.Count());
 
             var diags = new DiagnosisRecordMaintainer();
-            var rec = new DbDiagnosisRecord { VehicleName = "BMW", VIN = "V1", Time = now,
+            var rec = new DbDiagnosisRecord { VehicleName = "BMW", VIN = "V1", PlateNumber = "B-1", Time = now,
                 Module = new[] { new VehicleModule { ModuleName = "ECU", TroubleCode = new[] { new TroubleCode { Code = "P1" }, new TroubleCode { Code = "P2" } } }, new VehicleModule { ModuleName = "ABS", TroubleCode = new TroubleCode[0] } } };
             Assert.True(diags.Add(rec));
             Assert.True(diags.AddRange(new[] { new DbDiagnosisRecord { VehicleName = "VW", Module = new[] { new VehicleModule { ModuleName = "ECU", TroubleCode = new[] { new TroubleCode { Code = "P3" } } } } } }));
@@ -50,6 +50,7 @@ namespace Mirorel.Tests.Portals
             Assert.Equal(new[] { "ABS", "ECU" }, diags.GetModules(new[] { "BMW" }).OrderBy(v => v));
             Assert.Equal(3, diags.GetModuleTroubleCodeNum(new[] { "BMW", "VW" }, "ECU"));
             Assert.Equal("V1", diags.Get(rec.Id.ToString()).VIN);
+            Assert.Equal("B-1", DiagnosisRecordWrap.WrapWithId(rec).UnwrapWithId().PlateNumber);
 
             var scans = new ScanRecordMaintainer();
             var scan = new DbScanRecord { VehicleName = "BMW", SN = "S1", Time = now, Modules = new[] {

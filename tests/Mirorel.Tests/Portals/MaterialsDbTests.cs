@@ -61,6 +61,12 @@ namespace Mirorel.Tests.Portals
                 i => new mt_map { p_mt = "P" + i, c_mt = "C" + i, u_num = i }, d => { d.meas_num = 7; return d; }, d => d.meas_num == 7 ? "changed" : d.p_mt,
                 new mt_mapCondition { PageIndex = 2, PageSize = 1, SortFields = By("p_mt") });
 
+            // parents and children that are stored, but never as these pairs
+            using (var maps = DataMaintainerFactory.CreateDataMaintainer<Imate_mapMaintainer>(Name))
+                Assert.True(maps.AddRange(new[] { new mate_map { p_mate = "P", c_mate = "C9" }, new mate_map { p_mate = "Q", c_mate = "C2" } }));
+            using (var maps = DataMaintainerFactory.CreateDataMaintainer<Imt_mapMaintainer>(Name))
+                Assert.True(maps.AddRange(new[] { new mt_map { p_mt = "P2", c_mt = "C3" }, new mt_map { p_mt = "P3", c_mt = "C2" } }));
+
             // mate_type's size column, filtered by mate_typeCondition.size
             using (var types = DataMaintainerFactory.CreateDataMaintainer<Imate_typeMaintainer>(Name))
                 Assert.Equal("T3", types.Search(new mate_typeCondition { size = Eq("size", "s3") }).Single().mt_id);

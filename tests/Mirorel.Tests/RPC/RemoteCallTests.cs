@@ -58,6 +58,8 @@ namespace Mirorel.Tests.RPC
         {
             Assert.Equal("RCC000001", RemoteServiceHelper.CallRestService<string>(Url, "mt_id=RCC&count=1", o => o.ToString()));
             Assert.Equal(1, Assert.Throws<RemoteException>(() => RemoteServiceHelper.CallRestService<string>(Url, NextNo(null, "1"), o => o.ToString())).Code);
+            // form fields are encoded, so "&" and "=" stay inside the value
+            Assert.Equal("R&D=1000001", RemoteServiceHelper.CallRestService<string>(Url, NextNo("R&D=1", "1"), o => o.ToString()));
             var state = RemoteServiceHelper.CallRestServiceForRespState<string>(Url, NextNo("RCC", "0"));
             Assert.Equal(2, state.code);
         }

@@ -99,6 +99,8 @@ namespace Mirorel.Tests.Sql
                 var rows = maintainer.Search(new change_logCondition { cmt_id = new FieldCondition<string> { Field = "cmt_id", ComparePattern = ComparePatterns.EQ, Values = new[] { "k1" } } });
                 Assert.Equal("a", rows.Single().path);
                 Assert.True(rows[0].isfile.Value);
+                // k1 and a are both taken, but only together: neither pair here is
+                Assert.True(maintainer.AddRange(new[] { new change_log { cmt_id = "k1", path = "c" }, new change_log { cmt_id = "k3", path = "a" } }));
             }
         }
     }

@@ -71,6 +71,9 @@ namespace Mirorel.Tests.Web
             Assert.Contains("\"data\": \"en-GB:Hello there\"", Get("page.aspx", "act=Hello&culture=en-GB")[3]);
             // no ?culture=: the culture comes from the cookie an earlier page set
             Assert.Contains("\"data\": \"zh-CN:你好\"", Get("page.aspx", "action=Hello", new[] { "Cookie", "xtweb_infos=cultureInfo=zh-CN" })[3]);
+            // an unknown culture is neither used nor kept in the cookie
+            Assert.Contains("\"code\": 0", Get("page.aspx", "action=Hello&culture=xx-bogus")[3]);
+            Assert.Contains("\"code\": 0", Get("page.aspx", "action=Hello", new[] { "Cookie", "xtweb_infos=cultureInfo=xx-bogus" })[3]);
             Assert.Contains("\"code\": 400", Get("page.aspx", "action=Nope")[3]);
             var boom = Get("page.aspx", "action=Boom");
             Assert.Contains("\"code\": 500", boom[3]);
