@@ -19,7 +19,7 @@ namespace Mirorel.Tests.RPC
     public class ServiceCollection : ICollectionFixture<ServiceFixture> { }
 
     /// <summary>
-    /// Issue 8 jobs 1 and 3: remote calls by name through RPCFactory's caller pools to the stand-in service.
+    /// Remote calls by name through RPCFactory's caller pools to the stand-in service.
     /// </summary>
     [Collection("service")]
     public class RemoteCallTests

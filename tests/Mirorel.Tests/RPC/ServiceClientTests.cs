@@ -11,7 +11,7 @@ using Xunit;
 namespace Mirorel.Tests.RPC
 {
     /// <summary>
-    /// Issue 8 job 2: the 011 service clients against the stand-in service and MariaDB.
+    /// The 011 service clients against the stand-in service and MariaDB.
     /// </summary>
     [Collection("service")]
     public class ServiceClientTests

@@ -7,7 +7,7 @@ namespace Mirorel.Tests.Sql
 {
     public class ModelSqlTests
     {
-        // Job 2: insert/update/delete/keys text from the ModelAttribute (composite key, escaping,
+        // Insert/update/delete/keys text from the ModelAttribute (composite key, escaping,
         // null fields left out of insert and of the null-skipping update).
         [Fact]
         public void MySqlModelWritesSqlFromModelAttribute()
@@ -24,7 +24,7 @@ namespace Mirorel.Tests.Sql
             Assert.Equal("INSERT INTO `commit_history` (`cmt_id`,`acc_id`,`cmt_time`,`add_num`) VALUES ('9','u','2024-01-02 03:04:05',3);", commit.ToInsertSQLString());
         }
 
-        // Job 2: FromHttp reads the JSON "parameters" field, else the plain form fields.
+        // FromHttp reads the JSON "parameters" field, else the plain form fields.
         [Fact]
         public void MySqlModelReadsHttpParameters()
         {

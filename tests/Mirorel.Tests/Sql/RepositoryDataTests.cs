@@ -31,7 +31,7 @@ namespace Mirorel.Tests.Sql
             return DataMaintainerFactory.CreateDataMaintainer<T>(RepoDatabase.Name);
         }
 
-        // Job 3: acc through the factory: Add refuses a duplicate key, AddRange refuses a batch with
+        // acc through the factory: Add refuses a duplicate key, AddRange refuses a batch with
         // any existing key, Update, Delete, and Search with paging and Total.
         [Fact]
         public void AccMaintainerAddsUpdatesDeletesAndPages()
@@ -58,7 +58,7 @@ namespace Mirorel.Tests.Sql
             }
         }
 
-        // Job 3: commit_history round-trips dates and nullable counts; Update leaves null fields as stored.
+        // commit_history round-trips dates and nullable counts; Update leaves null fields as stored.
         [Fact]
         public void CommitHistoryRoundTripsTypedColumns()
         {
@@ -84,7 +84,7 @@ namespace Mirorel.Tests.Sql
             }
         }
 
-        // Job 3: change_log with its composite key (cmt_id, path).
+        // change_log with its composite key (cmt_id, path).
         [Fact]
         public void ChangeLogUsesCompositeKey()
         {

@@ -8,7 +8,7 @@ namespace Mirorel.Tests.Sql
 {
     public class SearchConditionTests
     {
-        // Job 1: where, order and limit text for the patterns and value types ToMySql handles.
+        // Where, order and limit text for the patterns and value types ToMySql handles.
         [Fact]
         public void ToMySqlWritesWhereOrderAndLimit()
         {

@@ -14,7 +14,7 @@ using Xunit;
 namespace Mirorel.Tests.Upgrader
 {
     /// <summary>
-    /// Issue 12: the upgrader starts, signs in, switches language and logs out (forms under Xvfb, stand-in service).
+    /// The upgrader starts, signs in, switches language and logs out (forms under Xvfb, stand-in service).
     /// </summary>
     [Collection("Upgrader")]
     public class UpgraderAppTests

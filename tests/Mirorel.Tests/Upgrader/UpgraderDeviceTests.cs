@@ -9,7 +9,7 @@ using Xunit;
 namespace Mirorel.Tests.Upgrader
 {
     /// <summary>
-    /// Issue 13: the device jobs through frmMain (which joins DiskManager, the providers, UpgradeManager and the
+    /// The device jobs through frmMain (which joins DiskManager, the providers, UpgradeManager and the
     /// Downloader) against the stand-in service and the sample device folder.
     /// </summary>
     [Collection("Upgrader")]

@@ -20,7 +20,7 @@ namespace Mirorel.Tests.Web
     }
 
     /// <summary>
-    /// Issue 8 job 4: Mirorel.Web handlers and pages answering requests in an ASP.NET application hosted in-process
+    /// Mirorel.Web handlers and pages answering requests in an ASP.NET application hosted in-process
     /// (System.Web.Hosting.ApplicationHost + a worker request) under Mono's System.Web.
     /// </summary>
     public class WebHandlerTests : IClassFixture<SiteFixture>
