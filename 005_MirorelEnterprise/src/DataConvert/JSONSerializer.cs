@@ -159,15 +159,14 @@ namespace Mirorel.Enterprise.DataConvert
             int fromIndex = (pageIndex - 1) * pageSize;   //start copy from Index 
             // This value is a count, not an end index. In the 23-item example, the last page takes
             // 3 items.
-            int toIndex = (fromIndex + pageSize > dataContractObjects.Count) ? dataContractObjects.Count - fromIndex : pageSize; //the total count of data pass to rows
-            string serializedStr = Serialize<dataContractType>(dataContractObjects.GetRange(fromIndex, toIndex));
+            int takeCount = (fromIndex + pageSize > dataContractObjects.Count) ? dataContractObjects.Count - fromIndex : pageSize; //the total count of data pass to rows
+            string serializedStr = Serialize<dataContractType>(dataContractObjects.GetRange(fromIndex, takeCount));
             // Looks for the first comma after "{"total":", which ends the page count written by
             // the list serializer.
             int symbleAt = serializedStr.IndexOf(',', 9);
             // Replaces the page count with the full list count, so grids see the overall total.
             // Replace changes every occurrence of the prefix, not only the first.
-            string returnValue = serializedStr.Replace(serializedStr.Substring(0, symbleAt), "{\"total\":" + dataContractObjects.Count.ToString());
-            return returnValue;
+            return serializedStr.Replace(serializedStr.Substring(0, symbleAt), "{\"total\":" + dataContractObjects.Count.ToString());
         }
         /// <summary>
         /// Serialize a <see cref="Tree"/> to json string
@@ -277,12 +276,12 @@ namespace Mirorel.Enterprise.DataConvert
             //set the default pageIndex for the input pageIndex overflow
             pageIndex = pageIndex > maxPageIndex ? maxPageIndex : pageIndex;
             int fromIndex = (pageIndex - 1) * pageSize;   //start copy from Index 
-            int toIndex = (fromIndex + pageSize > dataSource.Count) ? dataSource.Count - fromIndex : pageSize; //the total count of data pass to rows
+            int takeCount = (fromIndex + pageSize > dataSource.Count) ? dataSource.Count - fromIndex : pageSize; //the total count of data pass to rows
 
             Dictionary<keyDataContractType, List<subDataContractType>> targetKV = new Dictionary<keyDataContractType, List<subDataContractType>>();
             // Paging follows the dictionary's enumeration order.
             List<KeyValuePair<keyDataContractType, List<subDataContractType>>> templist = dataSource.ToList();
-            for (int i = fromIndex; i < fromIndex + toIndex; i++)
+            for (int i = fromIndex; i < fromIndex + takeCount; i++)
             {
                 targetKV.Add(templist[i].Key, templist[i].Value);
             }
@@ -290,8 +289,7 @@ namespace Mirorel.Enterprise.DataConvert
             // Offset 9 skips the "{"total":" prefix. The same total swap is used as in the paged
             // list method.
             int symbleAt = serializedStr.IndexOf(',', 9);
-            string returnValue = serializedStr.Replace(serializedStr.Substring(0, symbleAt), "{\"total\":" + dataSource.Count.ToString());
-            return returnValue;
+            return serializedStr.Replace(serializedStr.Substring(0, symbleAt), "{\"total\":" + dataSource.Count.ToString());
         }
         #endregion
         /// <summary>
@@ -524,13 +522,12 @@ namespace Mirorel.Enterprise.DataConvert
             //set the default pageIndex for the input pageIndex overflow
             pageIndex = pageIndex > maxPageIndex ? maxPageIndex : pageIndex;
             int fromIndex = (pageIndex - 1) * pageSize;   //start copy from Index 
-            int toIndex = (fromIndex + pageSize > dataContractObjects.Length) ? dataContractObjects.Length - fromIndex : pageSize; //the total count of data pass to rows
-            string serializedStr = SerializeWS<dataContractType>(dataContractObjects.ToList().GetRange(fromIndex, toIndex).ToArray(), boundStr);
+            int takeCount = (fromIndex + pageSize > dataContractObjects.Length) ? dataContractObjects.Length - fromIndex : pageSize; //the total count of data pass to rows
+            string serializedStr = SerializeWS<dataContractType>(dataContractObjects.ToList().GetRange(fromIndex, takeCount).ToArray(), boundStr);
             int symbleAt = serializedStr.IndexOf(',', 9);
             // The replacement keeps boundStr quoting. Offset 9 assumes a one-character boundStr. A
             // longer one moves where the comma search starts.
-            string returnValue = serializedStr.Replace(serializedStr.Substring(0, symbleAt), "{" + boundStr + "total" + boundStr + ":" + dataContractObjects.Length.ToString());
-            return returnValue;
+            return serializedStr.Replace(serializedStr.Substring(0, symbleAt), "{" + boundStr + "total" + boundStr + ":" + dataContractObjects.Length.ToString());
         }
         /// <summary>
         /// Serialize a <see cref="Tree"/> to json string
@@ -635,10 +632,10 @@ namespace Mirorel.Enterprise.DataConvert
             //set the default pageIndex for the input pageIndex overflow
             pageIndex = pageIndex > maxPageIndex ? maxPageIndex : pageIndex;
             int fromIndex = (pageIndex - 1) * pageSize;   //start copy from Index 
-            int toIndex = (fromIndex + pageSize > dataSource.Count) ? dataSource.Count - fromIndex : pageSize; //the total count of data pass to rows
+            int takeCount = (fromIndex + pageSize > dataSource.Count) ? dataSource.Count - fromIndex : pageSize; //the total count of data pass to rows
             Dictionary<keyDataContractType, List<subDataContractType>> targetKV = new Dictionary<keyDataContractType, List<subDataContractType>>();
             List<KeyValuePair<keyDataContractType, List<subDataContractType>>> templist = dataSource.ToList();
-            for(int i = fromIndex; i < fromIndex + toIndex; i ++)
+            for(int i = fromIndex; i < fromIndex + takeCount; i ++)
             {
                 targetKV.Add(templist[i].Key, templist[i].Value);
             }
@@ -646,8 +643,7 @@ namespace Mirorel.Enterprise.DataConvert
             int symbleAt = serializedStr.IndexOf(',', 9);
             // The rebuilt total uses plain quotes, matching the output of the dictionary WS
             // method.
-            string returnValue = serializedStr.Replace(serializedStr.Substring(0, symbleAt), "{\"total\":" + dataSource.Count.ToString());
-            return returnValue;
+            return serializedStr.Replace(serializedStr.Substring(0, symbleAt), "{\"total\":" + dataSource.Count.ToString());
         }
         /// <summary>
         /// 树结构json序列化
