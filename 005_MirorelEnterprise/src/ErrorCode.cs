@@ -135,7 +135,7 @@ namespace Mirorel.Enterprise {
         }
 
         public UInt32 ToUInt32(IFormatProvider provider) {
-            return (UInt32)this.ToCode();
+            return this.ToCode();
         }
 
         public UInt64 ToUInt64(IFormatProvider provider) {

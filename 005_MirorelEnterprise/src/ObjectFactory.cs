@@ -11,22 +11,21 @@ namespace Mirorel.Enterprise
             if (enableCache)
             {
                 Type type = typeof(BusinessType);
-                object d = MemoryCache.Default.Get(type.FullName);
-                if (d == null)
+                object cached = MemoryCache.Default.Get(type.FullName);
+                if (cached == null)
                 {
                     businessObject = ObjectFactory.CreateBusinessObjectHelper<BusinessType>();
                     CacheItemPolicy policy = new CacheItemPolicy();
                     policy.Priority = CacheItemPriority.Default;
                     policy.SlidingExpiration = new TimeSpan(0, 30, 0);
-                    MemoryCache.Default.Add(type.FullName, (BusinessType)businessObject, policy);
+                    MemoryCache.Default.Add(type.FullName, businessObject, policy);
                 }
-                else businessObject = (BusinessType)d;
+                else businessObject = (BusinessType)cached;
                 return businessObject;
             }
             else
             {
-                businessObject = ObjectFactory.CreateBusinessObjectHelper<BusinessType>();
-                return businessObject;
+                return ObjectFactory.CreateBusinessObjectHelper<BusinessType>();
             }
         }
 
