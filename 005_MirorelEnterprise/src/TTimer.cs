@@ -55,10 +55,10 @@ namespace Mirorel.Enterprise
             this.TimeSpan = span;
             this.innerIsDisposed = false;
 
-            // Due time -1 creates the timer stopped, so nothing fires until Start is called. The
+            // An infinite due time creates the timer stopped, so nothing fires until Start is called. The
             // period is read from TimeSpan only here and in Start, so changing the property takes
             // effect on the next Start.
-            this.innerTimer = new Timer(this.PostTick, null, -1, this.TimeSpan);
+            this.innerTimer = new Timer(this.PostTick, null, Timeout.Infinite, this.TimeSpan);
         }
         #endregion
 
@@ -74,9 +74,9 @@ namespace Mirorel.Enterprise
 
         public void Stop()
         {
-            // -1 for both due time and period disables the timer without disposing it, so Start
+            // Infinite for both due time and period disables the timer without disposing it, so Start
             // can be called again.
-            this.innerTimer.Change(-1, -1);
+            this.innerTimer.Change(Timeout.Infinite, Timeout.Infinite);
         }
 
         public void Reset()
