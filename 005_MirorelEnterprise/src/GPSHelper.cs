@@ -21,17 +21,16 @@ namespace Mirorel.Enterprise {
 		}
 
 		public static double DegreesToMetres(double lng1, double lat1, double lng2, double lat2) {
-			// Despite its name, this is the degrees-to-radians factor.
-			const double DEGREES_METRE = 0.017453292;
-			double METRE_DEGREES = 1 / DEGREES_METRE;
+			const double RADIANS_PER_DEGREE = 0.017453292;
+			double DEGREES_PER_RADIAN = 1 / RADIANS_PER_DEGREE;
 			//转换为弧度
-			lat1 = lat1 * DEGREES_METRE;
-			lng1 = lng1 * DEGREES_METRE;
-			lat2 = lat2 * DEGREES_METRE;
-			lng2 = lng2 * DEGREES_METRE;
+			lat1 = lat1 * RADIANS_PER_DEGREE;
+			lng1 = lng1 * RADIANS_PER_DEGREE;
+			lat2 = lat2 * RADIANS_PER_DEGREE;
+			lng2 = lng2 * RADIANS_PER_DEGREE;
 			// Spherical law of cosines: the angle is converted back to degrees and multiplied by
 			// 111120 m per degree. Arguments take longitude before latitude, unlike GetDistance.
-			double metres = 111120 * METRE_DEGREES * Math.Acos(Math.Max(-1.0, Math.Min(1.0, Math.Sin(lat1) * Math.Sin(lat2) + Math.Cos(lat1) * Math.Cos(lat2) * Math.Cos(lng2 - lng1))));
+			double metres = 111120 * DEGREES_PER_RADIAN * Math.Acos(Math.Max(-1.0, Math.Min(1.0, Math.Sin(lat1) * Math.Sin(lat2) + Math.Cos(lat1) * Math.Cos(lat2) * Math.Cos(lng2 - lng1))));
 			return metres;
 		}
 	}
