@@ -1794,12 +1794,12 @@ namespace Mirorel.Enterprise
         /// <returns></returns>
         public static string ToHttp(this NameValueCollection param)
         {
-            var sb = new List<string>();
+            var pairs = new List<string>();
             foreach (var key in param.AllKeys)
             {
-                sb.Add(key + "=" + param[key]);
+                pairs.Add(key + "=" + param[key]);
             }
-            return String.Join("&", sb);
+            return String.Join("&", pairs);
         }
 
         public static byte[] AESEncrypt(byte[] source, CipherMode cipherMode, PaddingMode paddingMode, string key,

@@ -30,17 +30,17 @@ namespace Mirorel.Enterprise
         /// <returns></returns>
         public override string ToString()
         {
-            string g;
+            string json;
             if (this.Encrypted)
             {
-                string t = HelperRoutines.DESEncrypt(HelperRoutines.SerializeToJSONEx(this.Data, true, false));
-                g = "{\"Version\":" + this.Version + ",\"DataType\":\"" + this.DataType + "\",\"Encrypted\":" + this.Encrypted.ToString().ToLower() + ",\"Data\":\"" + t + "\"}";
+                string encryptedData = HelperRoutines.DESEncrypt(HelperRoutines.SerializeToJSONEx(this.Data, true, false));
+                json = "{\"Version\":" + this.Version + ",\"DataType\":\"" + this.DataType + "\",\"Encrypted\":" + this.Encrypted.ToString().ToLower() + ",\"Data\":\"" + encryptedData + "\"}";
             }
             else
             {
-                g = HelperRoutines.SerializeToJSONEx(this, true, false);
+                json = HelperRoutines.SerializeToJSONEx(this, true, false);
             }
-            return g;
+            return json;
         }
 
         public static ServiceParameters<T> FromString(string source)

@@ -53,17 +53,17 @@ namespace Mirorel.Enterprise
         /// <returns></returns>
         public override string ToString()
         {
-            string g;
+            string json;
             if (this.Encrypted)
             {
-                string t = HelperRoutines.DESEncrypt(HelperRoutines.SerializeToJSONEx(this.Data, true, false));
-                g = "{\"Version\":" + this.Version + ",\"DataType\":\"" + this.DataType + "\",\"Status\":" + this.Status.ToString().ToLower() + ",\"ErrorCode\":" + this.ErrorCode + ",\"Message\":" + (string.IsNullOrEmpty(this.Message) ? "\"\"" : "\"" + this.Message.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"") + ",\"Encrypted\":" + this.Encrypted.ToString().ToLower() + ",\"Data\":\"" + t + "\"}";
+                string encryptedData = HelperRoutines.DESEncrypt(HelperRoutines.SerializeToJSONEx(this.Data, true, false));
+                json = "{\"Version\":" + this.Version + ",\"DataType\":\"" + this.DataType + "\",\"Status\":" + this.Status.ToString().ToLower() + ",\"ErrorCode\":" + this.ErrorCode + ",\"Message\":" + (string.IsNullOrEmpty(this.Message) ? "\"\"" : "\"" + this.Message.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"") + ",\"Encrypted\":" + this.Encrypted.ToString().ToLower() + ",\"Data\":\"" + encryptedData + "\"}";
             }
             else
             {
-                g = HelperRoutines.SerializeToJSONEx(this, true, false);
+                json = HelperRoutines.SerializeToJSONEx(this, true, false);
             }
-            return g;
+            return json;
         }
 
         public static ServiceResult<T> FromString(string source)

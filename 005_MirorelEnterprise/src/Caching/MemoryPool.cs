@@ -137,14 +137,13 @@ namespace Mirorel.Enterprise.Caching
 
                     //释放所有链条占用结点的资源（从链条的头部开始释放）
                     p = innerBusyRoot;
-                    MemoryPoolItem<TItem> prev;
                     while (p.Next != null)
                     {
-                        prev = p.Next;
-                        prev.Prev = null;  //第一个链条表头的跳转指针Prev应该被先设置为空
-                        prev.Data = default(TItem);
+                        next = p.Next;
+                        next.Prev = null;  //第一个链条表头的跳转指针Prev应该被先设置为空
+                        next.Data = default(TItem);
                         p.Next = null;
-                        p = prev;
+                        p = next;
                     }
                     // Dropping the roots after the walk removes the last references to the
                     // sentinels.

@@ -15,7 +15,7 @@ namespace Mirorel.Enterprise.Caching
         /// <summary>
         /// 缓存项字典
         /// </summary>
-        private HybridDictionary innerRequests;
+        private HybridDictionary innerItems;
         #endregion
 
         #region functions
@@ -24,7 +24,7 @@ namespace Mirorel.Enterprise.Caching
         /// </summary>
         public MemoryTimeoutCacheProvider()
         {
-            innerRequests = new HybridDictionary();
+            innerItems = new HybridDictionary();
         }
 
         /// <summary>
@@ -34,9 +34,9 @@ namespace Mirorel.Enterprise.Caching
         {
             get
             {
-                lock (innerRequests.SyncRoot)
+                lock (innerItems.SyncRoot)
                 {
-                    return innerRequests.Count;
+                    return innerItems.Count;
                 }
             }
         }
@@ -46,11 +46,11 @@ namespace Mirorel.Enterprise.Caching
         /// </summary>
         public override bool Add(object key, object value, TimeoutCacheItemPolicy policy, TimeoutCacheItemRemovedCallback callback)
         {
-            lock (innerRequests.SyncRoot)
+            lock (innerItems.SyncRoot)
             {
                 // A duplicate key or a null policy rejects the add without changing the existing
                 // entry.
-                if (innerRequests.Contains(key) || policy == null)
+                if (innerItems.Contains(key) || policy == null)
                 {
                     return false;
                 }
@@ -62,7 +62,7 @@ namespace Mirorel.Enterprise.Caching
                     Policy = policy,
                     RemovedCallback = callback
                 };
-                innerRequests.Add(key, item);
+                innerItems.Add(key, item);
                 return true;
             }
         }
@@ -72,13 +72,13 @@ namespace Mirorel.Enterprise.Caching
         /// </summary>
         public override object Get(object key)
         {
-            lock (innerRequests.SyncRoot)
+            lock (innerItems.SyncRoot)
             {
-                if (!innerRequests.Contains(key))
+                if (!innerItems.Contains(key))
                 {
                     return null;
                 }
-                TimeoutCacheItem item = innerRequests[key] as TimeoutCacheItem;
+                TimeoutCacheItem item = innerItems[key] as TimeoutCacheItem;
                 // Reading a sliding entry pushes its expiry a full interval forward; absolute
                 // entries keep their time.
                 if (item.Policy.Refresh == TimeoutCacheItemRefreshPolicy.Sliding)
@@ -100,11 +100,11 @@ namespace Mirorel.Enterprise.Caching
             }
             // If the key is missing, the lock is released before Add, so another thread may insert
             // the key in between and Add then returns false.
-            lock (innerRequests.SyncRoot)
+            lock (innerItems.SyncRoot)
             {
-                if (innerRequests.Contains(key))
+                if (innerItems.Contains(key))
                 {
-                    TimeoutCacheItem item = innerRequests[key] as TimeoutCacheItem;
+                    TimeoutCacheItem item = innerItems[key] as TimeoutCacheItem;
                     item.Value = value;
                     item.Policy = policy;
                     item.RemovedCallback = callback;
@@ -123,11 +123,11 @@ namespace Mirorel.Enterprise.Caching
             bool result = false;
             // This overload keeps the existing policy and only refreshes the expiry for sliding
             // entries.
-            lock (innerRequests.SyncRoot)
+            lock (innerItems.SyncRoot)
             {
-                if (innerRequests.Contains(key))
+                if (innerItems.Contains(key))
                 {
-                    TimeoutCacheItem item = innerRequests[key] as TimeoutCacheItem;
+                    TimeoutCacheItem item = innerItems[key] as TimeoutCacheItem;
                     result = true;
                     item.Value = value;
                     if (item.Policy.Refresh == TimeoutCacheItemRefreshPolicy.Sliding)
@@ -145,12 +145,12 @@ namespace Mirorel.Enterprise.Caching
         public override TimeoutCacheItem Remove(object key)
         {
             TimeoutCacheItem item = null;
-            lock (innerRequests.SyncRoot)
+            lock (innerItems.SyncRoot)
             {
-                if (innerRequests.Contains(key))
+                if (innerItems.Contains(key))
                 {
-                    item = innerRequests[key] as TimeoutCacheItem;
-                    innerRequests.Remove(key);
+                    item = innerItems[key] as TimeoutCacheItem;
+                    innerItems.Remove(key);
                 }
             }
             // The item's callback runs outside the lock, so it may call back into the provider
@@ -187,14 +187,14 @@ namespace Mirorel.Enterprise.Caching
         {
             TimeoutCacheItem item = null;
             long count = 0;
-            lock (innerRequests.SyncRoot)
+            lock (innerItems.SyncRoot)
             {
-                count = innerRequests.Count;
+                count = innerItems.Count;
                 // Keys are copied first because the dictionary cannot be changed while it is
                 // enumerated.
-                foreach (object key in new ArrayList(innerRequests.Keys))
+                foreach (object key in new ArrayList(innerItems.Keys))
                 {
-                    item = innerRequests[key] as TimeoutCacheItem;
+                    item = innerItems[key] as TimeoutCacheItem;
                     if (beforeRemove != null)
                     {
                         try
@@ -204,7 +204,7 @@ namespace Mirorel.Enterprise.Caching
                         catch { }
                     }
 
-                    innerRequests.Remove(key);
+                    innerItems.Remove(key);
 
                     // Unlike Remove, callbacks here run while the lock is held.
                     if (item.RemovedCallback != null)
@@ -234,9 +234,9 @@ namespace Mirorel.Enterprise.Caching
         /// </summary>
         public override bool Contains(object key)
         {
-            lock (innerRequests.SyncRoot)
+            lock (innerItems.SyncRoot)
             {
-                return innerRequests.Contains(key);
+                return innerItems.Contains(key);
             }
         }
 
@@ -246,20 +246,20 @@ namespace Mirorel.Enterprise.Caching
         public override TimeoutCacheItem[] GetRange(int maxNum)
         {
             List<TimeoutCacheItem> result = new List<TimeoutCacheItem>();
-            lock (innerRequests.SyncRoot)
+            lock (innerItems.SyncRoot)
             {
-                if (innerRequests.Count > 0)
+                if (innerItems.Count > 0)
                 {
                     // Seeded from the current tick count; samples are picked uniformly, and
                     // duplicates are retried until num distinct items are found.
                     Random random = new Random(DateTime.Now.Ticks.ToString().GetHashCode());
-                    IEnumerable<TimeoutCacheItem> items = innerRequests.Values.Cast<TimeoutCacheItem>();
-                    int num = Math.Min(maxNum, innerRequests.Count);
+                    IEnumerable<TimeoutCacheItem> items = innerItems.Values.Cast<TimeoutCacheItem>();
+                    int num = Math.Min(maxNum, innerItems.Count);
                     for (int i = 0; i < num; i++)
                     {
                         // ElementAt walks the sequence each time, so sampling costs about O(num ×
                         // Count).
-                        TimeoutCacheItem item = items.ElementAt(random.Next(0, innerRequests.Count));
+                        TimeoutCacheItem item = items.ElementAt(random.Next(0, innerItems.Count));
                         if (result.Contains(item))
                         {
                             //重复的元素需要重新选取
@@ -289,10 +289,10 @@ namespace Mirorel.Enterprise.Caching
         {
             // Clear runs the removal callbacks before the dictionary is dropped.
             Clear();
-            lock (innerRequests.SyncRoot)
+            lock (innerItems.SyncRoot)
             {
-                innerRequests.Clear();
-                innerRequests = null;
+                innerItems.Clear();
+                innerItems = null;
             }
         }
 
@@ -306,11 +306,11 @@ namespace Mirorel.Enterprise.Caching
                 return null;
             }
             T[] result = null;
-            lock (innerRequests.SyncRoot)
+            lock (innerItems.SyncRoot)
             {
                 // The query is materialised inside the lock, so the returned array holds a
                 // snapshot.
-                result = innerRequests.Values.Cast<TimeoutCacheItem>().Where(where).Select(expr).ToArray();
+                result = innerItems.Values.Cast<TimeoutCacheItem>().Where(where).Select(expr).ToArray();
             }
             return result;
         }

@@ -92,11 +92,11 @@ namespace Mirorel.Enterprise.Data
             List<T> list = new List<T>();
             totalRecords = 0;
 
-            string mySql = "SELECT COUNT(*) FROM " + fromSentence + " WHERE " + whereSql + "; " + Environment.NewLine;
+            string sql = "SELECT COUNT(*) FROM " + fromSentence + " WHERE " + whereSql + "; " + Environment.NewLine;
 
-            mySql += this.BuildLimitSQL(pageSize, pageIndex, orderBy, fromSentence, projectionSentence, whereSql);
+            sql += this.BuildLimitSQL(pageSize, pageIndex, orderBy, fromSentence, projectionSentence, whereSql);
 
-            DataSet ds = this.DataAccesser.ExecuteDataSet(mySql, false);
+            DataSet ds = this.DataAccesser.ExecuteDataSet(sql, false);
             totalRecords = int.Parse(ds.Tables[0].Rows[0][0].ToString());
 
             DataTable dt = RemoveNumColumn(ds.Tables[1], 0);
@@ -122,7 +122,7 @@ namespace Mirorel.Enterprise.Data
                 fromString = "(" + fromSql + ")";
             }
 
-            string mySql = ";with cte as("
+            string sql = ";with cte as("
                             + "SELECT * FROM (SELECT Top(" + (pageSize * pageIndex).ToString() + ") "
                             + "row_number() OVER (Order By " + orderBy + ") as resultNum,"
                             + projectionSentence + " FROM "
@@ -132,7 +132,7 @@ namespace Mirorel.Enterprise.Data
            
             
 
-            return mySql + @" Select * from cte";
+            return sql + @" Select * from cte";
 
         }
 

@@ -332,16 +332,16 @@ namespace Mirorel.Enterprise.DataConvert
         /// 树节点数据序列化
         /// </summary>
         /// <typeparam name="TreeNodeDataType">树节点数据类型</typeparam>
-        /// <param name="treeNodeDate">树节点数据实例</param>
+        /// <param name="treeNodeData">树节点数据实例</param>
         /// <returns>序列化后的字符串</returns>
-        private static string SerializeTreeNodeData<TreeNodeDataType>(TreeNodeDataType treeNodeDate)
+        private static string SerializeTreeNodeData<TreeNodeDataType>(TreeNodeDataType treeNodeData)
             where TreeNodeDataType : class
         {
-            if (treeNodeDate == null)
+            if (treeNodeData == null)
                 return string.Empty;
 
             // reflection type
-            Type dataType = treeNodeDate.GetType();
+            Type dataType = treeNodeData.GetType();
             // 获取原对象映射属性
             object[] mappings = dataType.GetCustomAttributes(typeof(DataMappingAttribute), true);
             // 获取原对象属性
@@ -397,7 +397,7 @@ namespace Mirorel.Enterprise.DataConvert
                     if (dataMember != null)
                     {
                         #region serialize node
-                        object pValue = prop.GetValue(treeNodeDate, null);
+                        object pValue = prop.GetValue(treeNodeData, null);
                         string proStr;
                         if (pValue is DateTime? && pValue != null)
                             proStr = ((DateTime?)pValue).Value.ToString("yyyy-MM-dd HH:mm:ss");
@@ -681,16 +681,16 @@ namespace Mirorel.Enterprise.DataConvert
         /// 树节点数据序列化
         /// </summary>
         /// <typeparam name="TreeNodeDataType">树节点数据类型</typeparam>
-        /// <param name="treeNodeDate">树节点数据实例</param>
+        /// <param name="treeNodeData">树节点数据实例</param>
         /// <returns>序列化后的字符串</returns>
-        private static string SerializeTreeNodeDataWS<TreeNodeDataType>(TreeNodeDataType treeNodeDate)
+        private static string SerializeTreeNodeDataWS<TreeNodeDataType>(TreeNodeDataType treeNodeData)
             where TreeNodeDataType : class
         {
-            if (treeNodeDate == null)
+            if (treeNodeData == null)
                 return string.Empty;
 
             // reflection type
-            Type dataType = treeNodeDate.GetType();
+            Type dataType = treeNodeData.GetType();
             // 获取原对象属性
             PropertyInfo[] dataProperties = dataType.GetProperties();
             bool flagSetedKeyID = false;
@@ -711,7 +711,7 @@ namespace Mirorel.Enterprise.DataConvert
             foreach (PropertyInfo prop in dataProperties)
             {
                 #region serialize node
-                object pValue = prop.GetValue(treeNodeDate, null);
+                object pValue = prop.GetValue(treeNodeData, null);
                 string proStr;
                 if (pValue is DateTime? && pValue != null)
                     proStr = ((DateTime?)pValue).Value.ToString("yyyy-MM-dd HH:mm:ss");
