@@ -254,8 +254,6 @@ namespace Mirorel.Net
                 return false;
             }
 
-            int dataLen = (data == null ? 0 : data.Length);
-
             MonitorTransportProtocol pack = new MonitorTransportProtocol()
             {
                 Data = data,

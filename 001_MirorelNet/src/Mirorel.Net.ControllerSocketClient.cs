@@ -189,7 +189,7 @@ namespace Mirorel.Net
                 return false;
             }
 
-            if (this.WaitSignal(10000))
+            if (this.WaitSignalTimedOut(10000))
             {
                 //超时
                 this.registerOk = false;
@@ -215,7 +215,7 @@ namespace Mirorel.Net
             }
         }
 
-        private bool WaitSignal(int timeout)
+        private bool WaitSignalTimedOut(int timeout)
         {
             bool ret = !this.mre.WaitOne(timeout);
 

@@ -173,7 +173,7 @@ namespace Mirorel.Net {
                 return false;
             }
 
-            if (this.WaitSignal(10000))
+            if (this.WaitSignalTimedOut(10000))
             {
                 //超时
                 this.registerOk = false;
@@ -199,7 +199,7 @@ namespace Mirorel.Net {
             }
         }
 
-        private bool WaitSignal(int timeout)
+        private bool WaitSignalTimedOut(int timeout)
         {
             bool ret = !this.mre.WaitOne(timeout);
 
@@ -252,7 +252,7 @@ namespace Mirorel.Net {
                 return false;
             }
 
-            if (this.WaitSignal(10000))
+            if (this.WaitSignalTimedOut(10000))
             {
                 //超时
                 this.optok = false;

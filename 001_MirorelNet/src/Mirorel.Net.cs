@@ -107,7 +107,7 @@ namespace Mirorel.Net
                 this.innerStarted = true;
 
                 if (this.StatisticsContext != null)
-                    this.StatisticsContext.Add("Clients", 0);
+                    this.StatisticsContext.Add(SocketClient.STATISTICS_CLIENTS_NAME, 0);
 
                 this.innerClientManager = new SocketClientManager(this.ReceiveBufferSize);
                 this.innerClientManager.Accept(innerSocket,this,this.StatisticsContext,this.EnableTls,this.ServerCertificate);
@@ -148,7 +148,7 @@ namespace Mirorel.Net
                 this.Session = null;
 
                 if (this.StatisticsContext != null)
-                    this.StatisticsContext.Remove("Clients");
+                    this.StatisticsContext.Remove(SocketClient.STATISTICS_CLIENTS_NAME);
             }
         }
 

@@ -208,9 +208,7 @@ namespace Mirorel.Net
                 MsgNo = NextUint32SerialNo()
             };
 
-            var reply = registerReply;
-
-            SendPackage(client, reply);
+            SendPackage(client, registerReply);
         }
 
         protected abstract void ProcessControlMessage(SocketClient client, MonitorTransportProtocol package);

@@ -12,7 +12,7 @@ namespace Mirorel.Transfer
     public class MongoDBQueueManager : QueueManager, IHeartbeatAction
     {
         private HeartbeatProvider hbp;
-        private DocLibTempMaintainer m;
+        private DocLibTempMaintainer maintainer;
 
         public MongoDBQueueManager()
             : base()
@@ -20,7 +20,7 @@ namespace Mirorel.Transfer
             // Cleanup runs every 20 minutes; saving is done per event, not by the heartbeat.
             hbp = new HeartbeatProvider(20 * 60 * 1000);
             hbp.Action = this;
-            m = new DocLibTempMaintainer();
+            maintainer = new DocLibTempMaintainer();
             Load();
             hbp.Reset();
 
@@ -77,7 +77,7 @@ namespace Mirorel.Transfer
             Queue queue = new Queue();
             BuildQueue(queue);
 
-            foreach (var item in m.Get(new DocLibTempCondition()))
+            foreach (var item in maintainer.Get(new DocLibTempCondition()))
             {
                 QueueItem qItem = FromDocLibTemp(item);
                 if (qItem != null && !qItem.CheckCompleted())
@@ -141,17 +141,17 @@ namespace Mirorel.Transfer
 
         protected override void OnQueueItemUpdated(Queue sender, OnQueueItemUpdatedEventArgs e)
         {
-            m.Update(ToDbDocLibTemp(e.NewItem));
+            maintainer.Update(ToDbDocLibTemp(e.NewItem));
         }
 
         protected override void OnQueueItemRemoved(Queue sender, OnQueueItemRemovedEventArgs e)
         {
-            m.Remove(ToDbDocLibTemp(e.RemovedItem));
+            maintainer.Remove(ToDbDocLibTemp(e.RemovedItem));
         }
 
         protected override void OnQueueItemAdded(Queue sender, OnQueueItemAddEventArgs e)
         {
-            m.Add(ToDbDocLibTemp(e.NewItem));
+            maintainer.Add(ToDbDocLibTemp(e.NewItem));
         }
 
         protected override void DisposeManagedResource()

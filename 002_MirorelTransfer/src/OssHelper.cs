@@ -27,14 +27,13 @@ namespace Mirorel.Transfer
             // Takes the dictionary named after the repository; it must have AccessKeyId,
             // AccessKeySecret, Endpoint and BucketName items.
             DictionaryConfigElement e = section.Dictionaries[repoName];
-            OssUri oss = new OssUri
+            return new OssUri
             {
                 AccessKeyId = e.Items["AccessKeyId"].Value,
                 AccessKeySecret = e.Items["AccessKeySecret"].Value,
                 Endpoint = e.Items["Endpoint"].Value,
                 BucketName = e.Items["BucketName"].Value
             };
-            return oss;
         }
 
         public static OssDirectParam GetOssDirectParam(string repoName)
@@ -75,12 +74,12 @@ namespace Mirorel.Transfer
 
         public static OssDirectParam GetOssDirectParam(string accessKeyId, string accessKeySecret)
         {
-            OssClient oe = new OssClient("http://oss-cn-shenzhen.aliyuncs.com", accessKeyId, accessKeySecret);
+            OssClient client = new OssClient("http://oss-cn-shenzhen.aliyuncs.com", accessKeyId, accessKeySecret);
             PolicyConditions conds = new PolicyConditions();
             // Browser uploads may be from 0 to 1048576000 bytes, which is 1000 MiB.
             conds.AddConditionItem("content-length-range", 0, 1048576000);
             // The policy is valid for one hour from now.
-            string policyText = oe.GeneratePostPolicy(DateTime.Now.AddHours(1), conds);                
+            string policyText = client.GeneratePostPolicy(DateTime.Now.AddHours(1), conds);                
             string policy = Convert.ToBase64String(Encoding.UTF8.GetBytes(policyText));
             System.Security.Cryptography.HMACSHA1 hash = new System.Security.Cryptography.HMACSHA1(Encoding.UTF8.GetBytes(accessKeySecret));
             // The signature is an HMAC-SHA1 of the Base64 policy, keyed with the secret, then

@@ -53,7 +53,7 @@ namespace Mirorel.Transfer
         {
             cancelTokenSource = new CancellationTokenSource();
             // A long-running task keeps the polling loop off the shared thread pool.
-            var task = Task.Factory.StartNew(Dispatch, cancelTokenSource.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
+            Task.Factory.StartNew(Dispatch, cancelTokenSource.Token, TaskCreationOptions.LongRunning, TaskScheduler.Default);
 
             return true;
         }
@@ -110,7 +110,7 @@ namespace Mirorel.Transfer
                     trans.TransportProgressChanged -= trans_TransportProgressChanged;
                     trans.TransportProgressChanged += trans_TransportProgressChanged;
                     // OssUploader reads the item back from this key.
-                    trans.Properties.Add("queue_item", item);
+                    trans.Properties.Add(Uploader.PROPERTY_KEY_QUEUE_ITEM, item);
                     trans.UserState = item;
 
                     lock (syncroot)

@@ -33,7 +33,7 @@ namespace Mirorel.Transfer
 
         private int lastPercentage;
 
-        private AsyncOperation aopt;
+        private AsyncOperation asyncOperation;
 
         protected Transporter()
         {
@@ -122,9 +122,9 @@ namespace Mirorel.Transfer
         {
             // This captures the current SynchronizationContext, so handlers run on the calling UI
             // thread when there is one.
-            this.aopt = AsyncOperationManager.CreateOperation(this.UserState);
+            this.asyncOperation = AsyncOperationManager.CreateOperation(this.UserState);
             TransportDelegate worker = new TransportDelegate(this.DoTransport);
-            worker.BeginInvoke(this.aopt, TransportAsyncCallback, null);
+            worker.BeginInvoke(this.asyncOperation, TransportAsyncCallback, null);
         }
 
         private void CancelTask()
@@ -175,7 +175,7 @@ namespace Mirorel.Transfer
                             break;
                         }
 
-                        operation.Post(new SendOrPostCallback(this.PostTransportProgressChangedEventWrap), new OnTransportProgressChangedEventArgs((int)percentage, this.UserState));
+                        operation.Post(new SendOrPostCallback(this.PostTransportProgressChangedEventWrap), new OnTransportProgressChangedEventArgs(percentage, this.UserState));
                     } else {
                         // This throttles polling when a step reports no change, 100 ms per idle
                         // pass.

@@ -12,9 +12,9 @@ namespace Mirorel.Transfer
                 return null;
             }
 
-            string project = url.Split(new string[] { "://" }, StringSplitOptions.RemoveEmptyEntries)[0].ToLower();
+            string scheme = url.Split(new string[] { "://" }, StringSplitOptions.RemoveEmptyEntries)[0].ToLower();
 
-            switch (project)
+            switch (scheme)
             {
                 case "http":
                 case "https":

@@ -14,7 +14,7 @@ namespace Mirorel.RPC
         /// Holds requests being sent or awaiting a result (a failed send is taken out); an entry is removed when its result, or a
         /// timeout result, is delivered.
         /// </summary>
-        private Dictionary<uint, Request> requestions;//解耦装载池
+        private Dictionary<uint, Request> pendingRequests;//解耦装载池
         private uint reqid;
         /// <summary>
         /// A separate lock for ID generation, so taking a new ID never waits on the request table
@@ -27,7 +27,7 @@ namespace Mirorel.RPC
         protected AsyncRequestHandler()
         {
             this.syncroot = new object();
-            this.requestions = new Dictionary<uint, Request>();
+            this.pendingRequests = new Dictionary<uint, Request>();
             this.reqid = 0;
             this.reqidSyncroot = new object();
         }
@@ -37,8 +37,8 @@ namespace Mirorel.RPC
         {
             lock (this.syncroot)
             {
-                if (this.requestions.ContainsKey(id))
-                    return this.requestions[id];
+                if (this.pendingRequests.ContainsKey(id))
+                    return this.pendingRequests[id];
             }
 
             return null;
@@ -51,10 +51,10 @@ namespace Mirorel.RPC
         {
             lock (this.syncroot)
             {
-                if (this.requestions.ContainsKey(id))
+                if (this.pendingRequests.ContainsKey(id))
                     return false;
 
-                this.requestions.Add(id, request);
+                this.pendingRequests.Add(id, request);
 
                 return true;
             }
@@ -64,8 +64,8 @@ namespace Mirorel.RPC
         {
             lock (this.syncroot)
             {
-                if (this.requestions.ContainsKey(id))
-                    this.requestions.Remove(id);
+                if (this.pendingRequests.ContainsKey(id))
+                    this.pendingRequests.Remove(id);
             }
         }
         #endregion

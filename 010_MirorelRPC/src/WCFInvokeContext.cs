@@ -30,9 +30,9 @@ namespace Mirorel.RPC
         /// </summary>
         /// <typeparam name="T">代理类型</typeparam>
         /// <param name="url">URL地址</param>
-        /// <param name="bing">调用协议 如 BasicHttpBinding, NetNamedPipeBinding, NetPeerTcpBinding, NetTcpBinding, WSDualHttpBinding, WSFederationHttpBinding, WSHttpBinding </param>
+        /// <param name="bindingName">调用协议 如 BasicHttpBinding, NetNamedPipeBinding, NetPeerTcpBinding, NetTcpBinding, WSDualHttpBinding, WSFederationHttpBinding, WSHttpBinding </param>
         /// <returns>返回一个代理类</returns>
-        internal static T CreateWCFServiceObject<T>(string url, string bing)
+        internal static T CreateWCFServiceObject<T>(string url, string bindingName)
         {
             // An empty URL throws; an unknown binding name returns default(T) instead.
             if (String.IsNullOrEmpty(url))
@@ -41,7 +41,7 @@ namespace Mirorel.RPC
             }
 
             EndpointAddress endpoint = new EndpointAddress(url);
-            Binding binding = CreateBinding(bing);
+            Binding binding = CreateBinding(bindingName);
             if (binding == null)
             {
                 return default(T);
@@ -258,7 +258,7 @@ namespace Mirorel.RPC
 
             CSharpCodeProvider cscprovider = new CSharpCodeProvider();
             string codeStr = DynamicClassCodeString(tinfo);
-            CompilerResults rstlt = cscprovider.CompileAssemblyFromSource(new CompilerParameters()
+            CompilerResults compilerResults = cscprovider.CompileAssemblyFromSource(new CompilerParameters()
             {
                 ReferencedAssemblies = { "System.dll", "System.Core.dll", "Microsoft.CSharp.dll", "System.Configuration.dll", "System.Data.dll", "System.Data.DataSetExtensions.dll", "System.Runtime.Caching.dll", "System.ServiceModel.dll", "System.Xml.dll", "System.Xml.Linq.dll" },
                 GenerateInMemory = true,
@@ -270,18 +270,18 @@ namespace Mirorel.RPC
             }, codeStr);
 
             string compileMessage = "";
-            foreach (string str in rstlt.Output)
+            foreach (string str in compilerResults.Output)
             {
                 compileMessage += str + Environment.NewLine;
             }
 
             // Any compiler error throws with all of the compiler output; warnings alone do not.
-            if (rstlt.Errors.Count > 0)
+            if (compilerResults.Errors.Count > 0)
             {
                 throw new Exception("error:" + Environment.NewLine + compileMessage);
             }
 
-            return rstlt.CompiledAssembly;
+            return compilerResults.CompiledAssembly;
         }
 
         /// <summary>

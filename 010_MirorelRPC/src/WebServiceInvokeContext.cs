@@ -88,7 +88,7 @@ namespace Mirorel.RPC
             string str;
             if (postParameters != null && postParameters.Count != 0)
             {
-                StringBuilder sbHtml = new StringBuilder();
+                StringBuilder formBody = new StringBuilder();
                 //提交form参数.
                 int i = 0;
 
@@ -98,16 +98,16 @@ namespace Mirorel.RPC
                     {
                         // Keys are written unescaped and only values are escaped; a null or empty
                         // value is sent as "key=".
-                        sbHtml.AppendFormat("&{0}={1}", key, string.IsNullOrEmpty(postParameters[key]) ? "" : Uri.EscapeDataString(postParameters[key]));
+                        formBody.AppendFormat("&{0}={1}", key, string.IsNullOrEmpty(postParameters[key]) ? "" : Uri.EscapeDataString(postParameters[key]));
                     }
                     else
                     {
-                        sbHtml.AppendFormat("{0}={1}", key, string.IsNullOrEmpty(postParameters[key]) ? "" : Uri.EscapeDataString(postParameters[key]));
+                        formBody.AppendFormat("{0}={1}", key, string.IsNullOrEmpty(postParameters[key]) ? "" : Uri.EscapeDataString(postParameters[key]));
                         i++;
                     }
                 }
 
-                byte[] data = Encoding.UTF8.GetBytes(sbHtml.ToString());
+                byte[] data = Encoding.UTF8.GetBytes(formBody.ToString());
                 objRequest.ContentLength = data.Length;
                 using (Stream requestStream = objRequest.GetRequestStream())
                 {
@@ -182,48 +182,48 @@ namespace Mirorel.RPC
         public static string CallService(string url, string apiName, NameValueCollection postParameters, string culture = "")
         {
             string errMessage = "";
-            string rstXml = null;
-            int errAlarm = 0;
+            string result = null;
+            int errorCode = 0;
             try
             {
-                rstXml = RemoteCall(url, apiName, postParameters, culture);
+                result = RemoteCall(url, apiName, postParameters, culture);
                 // RemoteCall returns null only if it reads an XML document with no root element.
-                if (rstXml == null)
+                if (result == null)
                 {
                     errMessage = "ErrorResultNullOrEmpty";
-                    errAlarm = -1;
+                    errorCode = -1;
                 }
                 else
                 {
-                    if (IsExceptionMessage(rstXml))//WebService方法抛出异常时
+                    if (IsExceptionMessage(result))//WebService方法抛出异常时
                     {
                         // 10001 marks an exception raised by the remote method; -1 marks a failure
                         // of the call itself.
-                        errAlarm = 10001;
-                        errMessage = WebServiceInvokeContext.GetExceptionMessage(rstXml);
+                        errorCode = 10001;
+                        errMessage = WebServiceInvokeContext.GetExceptionMessage(result);
                     }
                 }
             }
             catch (RemoteCallException ex)
             {
                 errMessage = ex.Message;
-                rstXml = ex.OrigResult;
-                errAlarm = -1;
+                result = ex.OrigResult;
+                errorCode = -1;
             }
             catch (Exception ex)
             {
                 errMessage = ex.Message;
-                errAlarm = -1;
+                errorCode = -1;
             }
 
-            if (errAlarm != 0)
+            if (errorCode != 0)
             {
                 // Any failure comes back as CallServiceException with its code; a normal reply is
                 // returned as text.
-                throw new CallServiceException(errMessage, errAlarm);
+                throw new CallServiceException(errMessage, errorCode);
             }
 
-            return rstXml;
+            return result;
         }
     }
 }
