@@ -24,7 +24,7 @@ namespace Mirorel.Web
 
             if (!string.IsNullOrEmpty(Culture))
             {
-                if (!Culture.ToLower().StartsWith("zh")) Culture = "en-US";
+                if (!Culture.ToLower().StartsWith("zh") || !CulturePage.IsKnownCulture(Culture)) Culture = "en-US";
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo(Culture);
                 Thread.CurrentThread.CurrentCulture = CultureInfo.CreateSpecificCulture(Culture);
             }

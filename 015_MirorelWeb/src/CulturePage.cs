@@ -48,7 +48,7 @@ namespace Mirorel.Web
             this.CurrentCulture = Thread.CurrentThread.CurrentUICulture.Name;
         }
 
-        private static bool IsKnownCulture(string name)
+        internal static bool IsKnownCulture(string name)
         {
             try
             {
