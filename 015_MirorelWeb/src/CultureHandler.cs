@@ -20,13 +20,13 @@ namespace Mirorel.Web
 
         private void InitializeCulture(HttpContext context)
         {
-            string Culture = context.Request.Params["culture"];
+            string requestedCulture = context.Request.Params["culture"];
 
-            if (!string.IsNullOrEmpty(Culture))
+            if (!string.IsNullOrEmpty(requestedCulture))
             {
-                if (!Culture.ToLower().StartsWith("zh") || !CulturePage.IsKnownCulture(Culture)) Culture = "en-US";
-                Thread.CurrentThread.CurrentUICulture = new CultureInfo(Culture);
-                Thread.CurrentThread.CurrentCulture = CultureInfo.CreateSpecificCulture(Culture);
+                if (!requestedCulture.ToLower().StartsWith("zh") || !CulturePage.IsKnownCulture(requestedCulture)) requestedCulture = "en-US";
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo(requestedCulture);
+                Thread.CurrentThread.CurrentCulture = CultureInfo.CreateSpecificCulture(requestedCulture);
             }
 
             this.Culture = Thread.CurrentThread.CurrentUICulture.Name;

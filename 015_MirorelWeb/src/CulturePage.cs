@@ -24,25 +24,25 @@ namespace Mirorel.Web
 
             SetCultureCookieName(GetCultureCookieName());
 
-            string Culture = Request.Params["culture"];
-            if (string.IsNullOrEmpty(Culture))
+            string requestedCulture = Request.Params["culture"];
+            if (string.IsNullOrEmpty(requestedCulture))
             {
                 var cookie = Request.Cookies.Get(innerCookieName);
-                if(cookie!=null) Culture = cookie.Values["cultureInfo"];
+                if(cookie!=null) requestedCulture = cookie.Values["cultureInfo"];
             }
-            else if (IsKnownCulture(Culture))
+            else if (IsKnownCulture(requestedCulture))
             {
                 HttpCookie cook = new HttpCookie(innerCookieName);
                 cook.Expires = DateTime.Now.AddMonths(1);
                 cook.Path = "/";
-                cook.Values.Add("cultureInfo", Culture);
+                cook.Values.Add("cultureInfo", requestedCulture);
                 Response.Cookies.Add(cook);
             }
 
-            if (!string.IsNullOrEmpty(Culture) && IsKnownCulture(Culture))
+            if (!string.IsNullOrEmpty(requestedCulture) && IsKnownCulture(requestedCulture))
             {
-                Thread.CurrentThread.CurrentUICulture = new CultureInfo(Culture);
-                Thread.CurrentThread.CurrentCulture = CultureInfo.CreateSpecificCulture(Culture);
+                Thread.CurrentThread.CurrentUICulture = new CultureInfo(requestedCulture);
+                Thread.CurrentThread.CurrentCulture = CultureInfo.CreateSpecificCulture(requestedCulture);
             }
 
             this.CurrentCulture = Thread.CurrentThread.CurrentUICulture.Name;
