@@ -119,9 +119,8 @@ namespace Mirorel.Portals.Data
 
         /// <summary>
         /// All settings must pass, and no settings means allowed. Only the first setting of each
-        /// name is used, and later duplicates are ignored. The variable names are swapped against
-        /// their settings: all holds the device allow list and alld the group allow list. Both
-        /// allow lists must pass, so a device needs to be listed and also be in a listed group.
+        /// name is used, and later duplicates are ignored. Both allow lists must pass, so a device
+        /// needs to be listed and also be in a listed group.
         /// </summary>
         public static bool Pass(OTASetting[] settings, string sno, string group, int? curnum)
         {
@@ -129,20 +128,20 @@ namespace Mirorel.Portals.Data
                 return true;
 
             var per = settings.Where(item => (item.name == OTASetting.OTASETTING_PERDAY)).FirstOrDefault();
-            var nall = settings.Where(item => (item.name == OTASetting.OTASETTING_NALLOWGRPS)).FirstOrDefault();
-            var nalld = settings.Where(item => (item.name == OTASetting.OTASETTING_NALLOWDEVS)).FirstOrDefault();
-            var all = settings.Where(item => (item.name == OTASetting.OTASETTING_ALLOWDEVS)).FirstOrDefault();
-            var alld = settings.Where(item => (item.name == OTASetting.OTASETTING_ALLOWGRPS)).FirstOrDefault();
+            var denyGroups = settings.Where(item => (item.name == OTASetting.OTASETTING_NALLOWGRPS)).FirstOrDefault();
+            var denyDevs = settings.Where(item => (item.name == OTASetting.OTASETTING_NALLOWDEVS)).FirstOrDefault();
+            var allowDevs = settings.Where(item => (item.name == OTASetting.OTASETTING_ALLOWDEVS)).FirstOrDefault();
+            var allowGroups = settings.Where(item => (item.name == OTASetting.OTASETTING_ALLOWGRPS)).FirstOrDefault();
 
             if (per != null && !per.Pass(sno, group, curnum))
                 return false;
-            if (nall != null && !nall.Pass(sno, group, curnum))
+            if (denyGroups != null && !denyGroups.Pass(sno, group, curnum))
                 return false;
-            if (nalld != null && !nalld.Pass(sno, group, curnum))
+            if (denyDevs != null && !denyDevs.Pass(sno, group, curnum))
                 return false;
-            if (alld != null && !alld.Pass(sno, group, curnum))
+            if (allowGroups != null && !allowGroups.Pass(sno, group, curnum))
                 return false;
-            if (all != null && !all.Pass(sno, group, curnum))
+            if (allowDevs != null && !allowDevs.Pass(sno, group, curnum))
                 return false;
             return true;
         }
