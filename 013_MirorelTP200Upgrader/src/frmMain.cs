@@ -171,7 +171,7 @@ namespace Mirorel.TP200.Upgrader
             {
                 // The window state is saved and restored around ChangeCulture because reapplying
                 // resources can reset it.
-                FormWindowState wState = this.WindowState; //fix Bug 2635
+                FormWindowState wState = this.WindowState;
                 this.ChangeCulture(p.Key);
                 this.WindowState = wState;
                 Context.Default.Store();
@@ -227,7 +227,7 @@ namespace Mirorel.TP200.Upgrader
                 if ((e.State & DataGridViewElementStates.Selected) != DataGridViewElementStates.Selected)
                 {
                     for (int j = 1; j < dataGridView1.ColumnCount; j++)
-                    { //Bug #2706 [升级工具][UI]  计算单元格显示大小位置
+                    { //计算单元格显示大小位置
                         rctHeader = dataGridView1.GetCellDisplayRectangle(j, e.RowIndex, true);
                         DataGridViewTextBoxCell dtc = dataGridView1.Rows[e.RowIndex].Cells[j] as DataGridViewTextBoxCell;
                         if (dtc != null && dtc.Value != null) //只设置有内容的单元格的背景颜色，可防止出现空白条纹
