@@ -77,16 +77,16 @@ namespace Mirorel.Portals
         /// <summary>
         /// 转换数据为 DiagnosisRecordWrap 列表
         /// </summary>
-        /// <param name="packages"></param>
+        /// <param name="records"></param>
         /// <returns>
         /// DiagnosisRecordWrap 列表
         /// </returns>
-        public static List<DiagnosisRecordWrap> ToDiagnosisRecordWrapList(this IEnumerable<DbDiagnosisRecord> packages)
+        public static List<DiagnosisRecordWrap> ToDiagnosisRecordWrapList(this IEnumerable<DbDiagnosisRecord> records)
         {
             List<DiagnosisRecordWrap> ret = new List<DiagnosisRecordWrap>();
-            if (packages != null)
+            if (records != null)
             {
-                foreach (var item in packages)
+                foreach (var item in records)
                 {
                     ret.Add(DiagnosisRecordWrap.WrapWithId(item));
                 }
@@ -97,13 +97,13 @@ namespace Mirorel.Portals
         /// <summary>
         /// 转换数据为 DiagnosisRecordWrap 数组
         /// </summary>
-        /// <param name="packages"></param>
+        /// <param name="records"></param>
         /// <returns>
         /// DiagnosisRecordWrap 数组
         /// </returns>
-        public static DiagnosisRecordWrap[] ToDiagnosisRecordWrapArray(this IEnumerable<DbDiagnosisRecord> packages)
+        public static DiagnosisRecordWrap[] ToDiagnosisRecordWrapArray(this IEnumerable<DbDiagnosisRecord> records)
         {
-            return packages.ToDiagnosisRecordWrapList().ToArray();
+            return records.ToDiagnosisRecordWrapList().ToArray();
         }
 
         /// <summary>

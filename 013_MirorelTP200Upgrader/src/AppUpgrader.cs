@@ -19,8 +19,8 @@ namespace Mirorel.TP200.Upgrader
         private Thread t;
         public AppUpgrader(string targetPath)
         {
-            string temp = Workspace.EnsureAppDownloadWorkspace(null);
-            downloader = new Downloader(5, temp);
+            string workingDir = Workspace.EnsureAppDownloadWorkspace(null);
+            downloader = new Downloader(5, workingDir);
             downloader.BlockSize = 8192;
             downloader.KeepAlive = true;
             downloader.HttpProtocolVersion = "1.1";
@@ -101,8 +101,7 @@ namespace Mirorel.TP200.Upgrader
                 NameValueCollection postParameters = new NameValueCollection();
                 postParameters.Add("token", Context.Default.AccessToken);
                 postParameters.Add("ver", currentVersion);
-                string lastestVersion = Mirorel.RPC.RemoteServiceHelper.CallRemoteService<string>(postParameters, "PCCheckVersion", (object obj) => { return obj.ToString(); });
-                return lastestVersion;
+                return Mirorel.RPC.RemoteServiceHelper.CallRemoteService<string>(postParameters, "PCCheckVersion", (object obj) => { return obj.ToString(); });
             }
             catch
             {

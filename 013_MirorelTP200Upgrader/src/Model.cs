@@ -32,7 +32,7 @@ namespace Mirorel.TP200.Upgrader
                     model.DisplayPackageCode = "X300P_DISPLAY";
                     break;
                 case "PRO2":
-                    model.Name = MDOEL_X100PRO2;
+                    model.Name = MODEL_X100PRO2;
                    model.DisplayPackageCode = "X100PRO2_DISPLAY";
                     break;
                 case "SUPER2":
@@ -57,7 +57,7 @@ namespace Mirorel.TP200.Upgrader
 
         public const string MODEL_TP200 = "TP200";
         public const string MODEL_X300P = "X300P";
-        public const string MDOEL_X100PRO2 = "X100PRO2";
+        public const string MODEL_X100PRO2 = "X100PRO2";
         public const string MODEL_X100SUPER2 = "X100SUPER2";
         public const string MODEL_TP150 = "TP150";
     }

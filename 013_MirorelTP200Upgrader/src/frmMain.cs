@@ -88,7 +88,7 @@ namespace Mirorel.TP200.Upgrader
         /// <summary>
         /// 用来测试的虚拟数据
         /// </summary>
-        private UpgradeData[] DunmyData()
+        private UpgradeData[] DummyData()
         {
             // Builds 100 rows with progress 0 to 99 for layout testing.
             UpgradeData[] items = new UpgradeData[100];
@@ -466,7 +466,7 @@ namespace Mirorel.TP200.Upgrader
             // The previous drive text and item count are kept so the selection can be restored
             // after the list is rebuilt.
             string selectValue = cmbDrivers.ComboBox.Text;
-            int oldValue = cmbDrivers.ComboBox.Items.Count;
+            int oldCount = cmbDrivers.ComboBox.Items.Count;
             // The DataSource is cleared first, because Items.Clear is not allowed while a
             // DataSource is bound.
             cmbDrivers.ComboBox.DataSource = null;
@@ -485,7 +485,7 @@ namespace Mirorel.TP200.Upgrader
                     cmbDrivers.ComboBox.SelectedIndex = 0;
                     toolStripButton2_Click(null, null);
                 }
-                else if (oldValue <= cmbDrivers.ComboBox.Items.Count)
+                else if (oldCount <= cmbDrivers.ComboBox.Items.Count)
                 {
                     cmbDrivers.ComboBox.Text = selectValue;
                     toolStripButton2_Click(null, null);

@@ -172,15 +172,13 @@ namespace Mirorel.Portals.NoSql
             string parameterString = data["parameters"];
             // Renames every "Id" key to "Ignored", so a client-supplied id never binds to the
             // model's Id. Nested objects with an "Id" key are renamed as well.
-            string temp = parameterString.Replace("\"Id\":", "\"Ignored\":");
-            return HelperRoutines.DeserializeFromJSONEx<PackageType>(temp);
+            return HelperRoutines.DeserializeFromJSONEx<PackageType>(parameterString.Replace("\"Id\":", "\"Ignored\":"));
         }
 
         public static PackageType[] ArrayFromNameValueCollection(System.Collections.Specialized.NameValueCollection data)
         {
             string parameterString = data["parameters"];
-            string temp = parameterString.Replace("\"Id\":", "\"Ignored\":");
-            return HelperRoutines.DeserializeFromJSONEx<PackageType[]>(temp);
+            return HelperRoutines.DeserializeFromJSONEx<PackageType[]>(parameterString.Replace("\"Id\":", "\"Ignored\":"));
         }
     }
 }

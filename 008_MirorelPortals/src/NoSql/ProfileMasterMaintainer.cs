@@ -435,18 +435,18 @@ namespace Mirorel.Portals.NoSql
                 }
                 else
                 {
-                    var hs = new System.Collections.Generic.List<NameValueObject<string>>(pf.Misc);
-                    foreach (var h in data.Misc)
+                    var ms = new System.Collections.Generic.List<NameValueObject<string>>(pf.Misc);
+                    foreach (var m in data.Misc)
                     {
-                        var hp = System.Linq.Enumerable.Where(pf.Misc, d => d.name == h.name).FirstOrDefault();
-                        if (hp != null)
+                        var mp = System.Linq.Enumerable.Where(pf.Misc, d => d.name == m.name).FirstOrDefault();
+                        if (mp != null)
                         {
-                            hp.value = h.value;
+                            mp.value = m.value;
                         }
                         else
-                            hs.Add(h);
+                            ms.Add(m);
                     }
-                    pf.Misc = hs.ToArray();
+                    pf.Misc = ms.ToArray();
                 }
                 u = u.SetWrapped("Misc", pf.Misc);
             }

@@ -37,10 +37,10 @@ namespace Mirorel.Portals.SearchCondition
         /// </summary>
         public static DeviceCondition FromHttp(NameValueCollection parameters, string name = "condition")
         {
-            string condition = parameters[name];
-            if (string.IsNullOrEmpty(condition)) { return null; }
+            string conditionJson = parameters[name];
+            if (string.IsNullOrEmpty(conditionJson)) { return null; }
 
-            return HelperRoutines.DeserializeFromJSONEx<DeviceCondition>(condition);
+            return HelperRoutines.DeserializeFromJSONEx<DeviceCondition>(conditionJson);
         }
 
         /// <summary>

@@ -29,8 +29,8 @@ namespace Mirorel.Portals.Data.NoSql
         {
             if (names == null || names.Length == 0) return new ProfileFunction[] { };
 
-            var _ids = MongoDBHelper.ToBsonValueArray(names);
-            var query = Query.In("Name", _ids);
+            var _names = MongoDBHelper.ToBsonValueArray(names);
+            var query = Query.In("Name", _names);
             return Collection.Find(query).ToArray();
         }
         /// <summary>

@@ -108,15 +108,13 @@ namespace Mirorel.Portals.NoSql.Diagnosis
         public static DbDiagnosisRecord FromNameValueCollection(System.Collections.Specialized.NameValueCollection data)
         {
             string parameterString = data["parameters"];
-            string temp = parameterString.Replace("\"Id\":", "\"Ignored\":");
-            return HelperRoutines.DeserializeFromJSONEx<DbDiagnosisRecord>(temp);
+            return HelperRoutines.DeserializeFromJSONEx<DbDiagnosisRecord>(parameterString.Replace("\"Id\":", "\"Ignored\":"));
         }
 
         public static DbDiagnosisRecord[] ArrayFromNameValueCollection(System.Collections.Specialized.NameValueCollection data)
         {
             string parameterString = data["parameters"];
-            string temp = parameterString.Replace("\"Id\":", "\"Ignored\":");
-            return HelperRoutines.DeserializeFromJSONEx<DbDiagnosisRecord[]>(temp);
+            return HelperRoutines.DeserializeFromJSONEx<DbDiagnosisRecord[]>(parameterString.Replace("\"Id\":", "\"Ignored\":"));
         }
     }
 

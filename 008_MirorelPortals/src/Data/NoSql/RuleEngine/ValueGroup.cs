@@ -173,7 +173,7 @@ namespace Mirorel.Portals.Data.NoSql.RuleEngine
                 data.Id = existing.Id;
             }
 
-            if (Collection.Count(data.Code == null ? (IMongoQuery)Query.EQ("_id", data.Id) : Query.Or(Query.EQ("_id", data.Id), Query.EQ("Code", data.Code))) == 0)
+            if (Collection.Count(data.Code == null ? Query.EQ("_id", data.Id) : Query.Or(Query.EQ("_id", data.Id), Query.EQ("Code", data.Code))) == 0)
             {
                 return false;
             }
