@@ -31,37 +31,37 @@ namespace Mirorel.Portals.Data
 
         public DateTime? LastModificationTime { get; set; }
 
-        public static ProfileFunctionWrap Wrap(ProfileFunction package)
+        public static ProfileFunctionWrap Wrap(ProfileFunction function)
         {
-            if (package == null)
+            if (function == null)
             {
                 return null;
             }
 
             return new ProfileFunctionWrap
             {
-                Name = package.Name,
-                SerialNos = package.SerialNos,
-                LanguageCodes = package.LanguageCodes,
-                FunctionCodes = package.FunctionCodes,
-                Description = package.Description,
-                EnableFlag = package.EnableFlag,
-                Creator = package.Creator,
-                CreatedTime = package.CreatedTime,
-                LastModifier = package.LastModifier,
-                LastModificationTime = package.LastModificationTime
+                Name = function.Name,
+                SerialNos = function.SerialNos,
+                LanguageCodes = function.LanguageCodes,
+                FunctionCodes = function.FunctionCodes,
+                Description = function.Description,
+                EnableFlag = function.EnableFlag,
+                Creator = function.Creator,
+                CreatedTime = function.CreatedTime,
+                LastModifier = function.LastModifier,
+                LastModificationTime = function.LastModificationTime
             };
         }
 
-        public static ProfileFunctionWrap WrapWithId(ProfileFunction package)
+        public static ProfileFunctionWrap WrapWithId(ProfileFunction function)
         {
-            var dto = Wrap(package);
+            var dto = Wrap(function);
             if (dto == null)
             {
                 return null;
             }
 
-            dto.Id = package.Id == ObjectId.Empty ? null : package.Id.ToString();
+            dto.Id = function.Id == ObjectId.Empty ? null : function.Id.ToString();
             return dto;
         }
 
@@ -75,40 +75,40 @@ namespace Mirorel.Portals.Data
             return HelperRoutines.DeserializeFromJSONEx<ProfileFunctionWrap[]>(data["parameters"]);
         }
 
-        public void Unwrap(ProfileFunction package)
+        public void Unwrap(ProfileFunction function)
         {
-            package.Name = this.Name;
+            function.Name = this.Name;
 
-            package.SerialNos = this.SerialNos;
+            function.SerialNos = this.SerialNos;
 
-            package.LanguageCodes = this.LanguageCodes;
+            function.LanguageCodes = this.LanguageCodes;
 
-            package.FunctionCodes = this.FunctionCodes;
+            function.FunctionCodes = this.FunctionCodes;
 
-            package.Description = this.Description;
+            function.Description = this.Description;
 
-            package.EnableFlag = this.EnableFlag;
+            function.EnableFlag = this.EnableFlag;
 
-            package.Creator = this.Creator;
+            function.Creator = this.Creator;
 
-            package.CreatedTime = this.CreatedTime;
+            function.CreatedTime = this.CreatedTime;
 
-            package.LastModifier = this.LastModifier;
+            function.LastModifier = this.LastModifier;
 
-            package.LastModificationTime = this.LastModificationTime;
+            function.LastModificationTime = this.LastModificationTime;
             
         }
 
         public ProfileFunction UnwrapWithId()
         {
-            ProfileFunction package = new ProfileFunction();
-            this.Unwrap(package);
+            ProfileFunction function = new ProfileFunction();
+            this.Unwrap(function);
             if (!string.IsNullOrEmpty(this.Id))
             {
-                package.Id = ObjectId.Parse(this.Id);
+                function.Id = ObjectId.Parse(this.Id);
             }
 
-            return package;
+            return function;
         }
     }
 }

@@ -286,13 +286,13 @@ namespace Mirorel.Portals.Data.NoSql
                 }
             }
 
-            var codes = base.Get(condition);
+            var result = base.Get(condition);
 
             // The temporary filter is cleared so the caller's condition is not left changed for
             // later use.
             condition.PackageCode = null;
 
-            return codes;
+            return result;
         }
 
         public PackageCompareData[] Get(PackageCompareInputDto[] searchInputs)
