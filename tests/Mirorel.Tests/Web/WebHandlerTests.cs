@@ -41,6 +41,7 @@ namespace Mirorel.Tests.Web
             Assert.Equal("{\"code\":0,\"msg\":null,\"data\":\"zh-CN:Ann\"}", Compact(Get("handler.ashx", "action=Hello&name=Ann&culture=zh-CN")[3]));
             // CultureHandler: any culture not starting with "zh" becomes en-US
             Assert.Contains("en-US:Bob", Get("handler.ashx", "act=Hello&name=Bob&culture=fr-FR")[3]);
+            Assert.Contains("en-US:Eve", Get("handler.ashx", "act=Hello&name=Eve&culture=zh-bogus")[3]);
             Assert.Equal("cb({\"code\":0,\"msg\":null,\"data\":\"en-US:Cy\"})", Compact(Get("handler.ashx", "act=Hello&name=Cy&culture=en&callback=cb")[3]));
             Assert.Contains("en-US:Dee", Get("api/Hello/Dee", "culture=en-GB")[3]);
             Assert.Contains("\"code\": 406", Get("handler.ashx", "action=Nope")[3]);
