@@ -1049,7 +1049,7 @@ namespace Mirorel.Enterprise
                 }
                 catch
                 {
-                    return source;
+                    throw;
                 }
             }
         }
