@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization.Json;
@@ -79,10 +80,10 @@ namespace Mirorel.Enterprise.DataConvert
                                 proStr = ((DateTime)pValue).ToString("yyyy-MM-dd HH:mm:ss");
                             else
                                 proStr = pValue == null ? "" : pValue.ToString();
-                            // Property names and values are inserted without escaping, and every
-                            // value, numbers included, is quoted. The output key is prop.Name, not
+                            // Backslashes and quotes in values are escaped, and every value,
+                            // numbers included, is quoted. The output key is prop.Name, not
                             // MappedField.
-                            returnValue += "\"" + prop.Name + "\":\"" + proStr + "\",";
+                            returnValue += "\"" + prop.Name + "\":\"" + proStr.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",";
                         }
                     }
                 }
@@ -408,7 +409,7 @@ namespace Mirorel.Enterprise.DataConvert
                         // DBID is written unquoted as "id". The whole output is malformed if the
                         // DBID value is not numeric or is null, which gives an empty string.
                         if (prop.Name == "DBID") returnValue += "\"id\":" + proStr + ",";
-                        else returnValue += "\"" + prop.Name + "\":\"" + proStr + "\",";
+                        else returnValue += "\"" + prop.Name + "\":\"" + proStr.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",";
                         #endregion
                     }
                 }
@@ -454,7 +455,7 @@ namespace Mirorel.Enterprise.DataConvert
                     proStr = pValue == null ? "" : pValue.ToString();
                 // boundStr replaces every quote character, for example "\\\"" for a string
                 // embedded in another JSON string.
-                returnValue += boundStr + prop.Name + boundStr + ":" + boundStr + proStr + boundStr + ",";
+                returnValue += boundStr + prop.Name + boundStr + ":" + boundStr + proStr.Replace("\\", "\\\\").Replace("\"", "\\\"") + boundStr + ",";
             }
             if (!string.IsNullOrEmpty(returnValue))
             {
@@ -722,7 +723,7 @@ namespace Mirorel.Enterprise.DataConvert
                 // Only the DBID check applies here, with no mapping attributes needed. DBID is
                 // still written unquoted as "id".
                 if (prop.Name == "DBID") returnValue += "\"id\":" + proStr + ",";
-                else returnValue += "\"" + prop.Name + "\":\"" + proStr + "\",";
+                else returnValue += "\"" + prop.Name + "\":\"" + proStr.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",";
                 #endregion
             }
 
@@ -790,15 +791,18 @@ namespace Mirorel.Enterprise.DataConvert
                 returnValue = "null";
             else
             {
-                // Any runtime type name containing "string", "datetime" or "char" is quoted.
-                // Booleans are written as true/false, all other values from ToString as they are.
+                // Any runtime type name containing "string", "datetime" or "char" is quoted and
+                // escaped, as are enum names. Booleans are written as true/false, numbers in the
+                // invariant culture, and other objects and lists as nested JSON.
                 string s1 = pValue.GetType().ToString().ToLower();
-                if (s1.IndexOf("string") > -1 || s1.IndexOf("datetime")>-1 || s1.IndexOf("char")>-1 )
-                    returnValue = "\"" + pValue.ToString() + "\"";
+                if (s1.IndexOf("string") > -1 || s1.IndexOf("datetime")>-1 || s1.IndexOf("char")>-1 || pValue is Enum)
+                    returnValue = "\"" + pValue.ToString().Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
                 else if (pValue is bool)
                     returnValue = (bool)pValue ? "true" : "false";
+                else if (pValue is IConvertible)
+                    returnValue = Convert.ToString(pValue, CultureInfo.InvariantCulture);
                 else
-                    returnValue = pValue.ToString();
+                    returnValue = HelperRoutines.SerializeToJSONEx(pValue, true, true);
             }
             return returnValue;
         }
