@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Threading;
 
 namespace Mirorel.Enterprise.Caching
@@ -191,8 +192,11 @@ namespace Mirorel.Enterprise.Caching
         /// 释放内存计时器回调函数
         /// </summary>
         /// <param name="state"></param>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void OnTimeout(object state)
         {
+            // A sweep queued before Dispose finds the cache already released.
+            if (innerTimer == null) return;
             // 停止定时器，再这个扫描过程中不接受其他的操作
             innerTimer.Change(System.Threading.Timeout.Infinite, System.Threading.Timeout.Infinite);
 
@@ -413,10 +417,11 @@ namespace Mirorel.Enterprise.Caching
         /// <summary>
         /// 释放托管资源
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         protected override void DisposeManagedResource()
         {
-            // The provider is disposed before the timer, so a sweep already running may touch a
-            // null provider.
+            // Synchronized with OnTimeout, so a sweep already running ends before the provider and
+            // the timer are released.
             innerProvider.Dispose();
             innerProvider = null;
             innerTimer.Dispose();
