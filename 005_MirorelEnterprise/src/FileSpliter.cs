@@ -58,10 +58,10 @@ namespace Mirorel.Enterprise {
 		private byte[] ReadBlock(int index) {
 			var size = this.BlockSize;
 			// The last block is shorter when the length is not a multiple of BlockSize.
-			if(index == (this.BlockCount - 1)) { size = (int)(this.innerFile.Length - index * this.BlockSize); }
+			if(index == (this.BlockCount - 1)) { size = (int)(this.innerFile.Length - (long)index * this.BlockSize); }
 			var result = new byte[size];
 			// Seek and Read share the stream position, so they must stay together under the lock.
-			this.innerFile.Seek(index * this.BlockSize, SeekOrigin.Begin);
+			this.innerFile.Seek((long)index * this.BlockSize, SeekOrigin.Begin);
 			this.innerFile.Read(result, 0, size);
 			return result;
 		}
