@@ -144,7 +144,7 @@ namespace Mirorel.Enterprise.Data
                     {
                         inStr += "," + condition.Values[i].ToString();
                     }
-                    inStr = inStr.Substring(1);
+                    inStr = inStr.Length > 0 ? inStr.Substring(1) : "NULL";
                     return condition.Field + " IN (" + inStr + ")";
                 case ComparePatterns.LE:
                     return condition.Field + "<=" + condition.Values[0].ToString();
@@ -156,6 +156,7 @@ namespace Mirorel.Enterprise.Data
                     {
                         notInStr += "," + condition.Values[i].ToString();
                     }
+                    if (notInStr.Length == 0) return null;
                     notInStr = notInStr.Substring(1);
                     return condition.Field + " NOT IN (" + notInStr + ")";
                 case ComparePatterns.NEQ:
@@ -186,7 +187,7 @@ namespace Mirorel.Enterprise.Data
                         {
                             inStr += "," + condition.Values[i].ToString(CultureInfo.InvariantCulture);
                         }
-                        inStr = inStr.Substring(1);
+                        inStr = inStr.Length > 0 ? inStr.Substring(1) : "NULL";
                         return condition.Field + " IN (" + inStr + ")";
                     }
                 case ComparePatterns.LE:
@@ -200,6 +201,7 @@ namespace Mirorel.Enterprise.Data
                         {
                             notInStr += "," + condition.Values[i].ToString(CultureInfo.InvariantCulture);
                         }
+                        if (notInStr.Length == 0) return null;
                         notInStr = notInStr.Substring(1);
                         return condition.Field + " NOT IN (" + notInStr + ")";
                     }
@@ -230,7 +232,7 @@ namespace Mirorel.Enterprise.Data
                         {
                             inStr += "," + condition.Values[i].ToString(CultureInfo.InvariantCulture);
                         }
-                        inStr = inStr.Substring(1);
+                        inStr = inStr.Length > 0 ? inStr.Substring(1) : "NULL";
                         return condition.Field + " IN (" + inStr + ")";
                     }
                 case ComparePatterns.LE:
@@ -244,6 +246,7 @@ namespace Mirorel.Enterprise.Data
                         {
                             notInStr += "," + condition.Values[i].ToString(CultureInfo.InvariantCulture);
                         }
+                        if (notInStr.Length == 0) return null;
                         notInStr = notInStr.Substring(1);
                         return condition.Field + " NOT IN (" + notInStr + ")";
                     }
@@ -274,7 +277,7 @@ namespace Mirorel.Enterprise.Data
                     {
                         inStr += "," + condition.Values[i].ToString(CultureInfo.InvariantCulture);
                     }
-                    inStr = inStr.Substring(1);
+                    inStr = inStr.Length > 0 ? inStr.Substring(1) : "NULL";
                     return condition.Field + " IN (" + inStr + ")";
                 case ComparePatterns.LE:
                     return condition.Field + "<=" + condition.Values[0].ToString(CultureInfo.InvariantCulture);
@@ -286,6 +289,7 @@ namespace Mirorel.Enterprise.Data
                     {
                         notInStr += "," + condition.Values[i].ToString(CultureInfo.InvariantCulture);
                     }
+                    if (notInStr.Length == 0) return null;
                     notInStr = notInStr.Substring(1);
                     return condition.Field + " NOT IN (" + notInStr + ")";
                 case ComparePatterns.NEQ:
@@ -342,7 +346,7 @@ namespace Mirorel.Enterprise.Data
                     {
                         inStr += ",'" + HelperRoutines.ToDateTimeString(condition.Values[i], "en") + "'";
                     }
-                    inStr = inStr.Substring(1);
+                    inStr = inStr.Length > 0 ? inStr.Substring(1) : "NULL";
                     return condition.Field + " IN (" + inStr + ")";
                 case ComparePatterns.LE:
                     return condition.Field + "<= '" + HelperRoutines.ToDateTimeString(condition.Values[0], "en") + "'";
@@ -354,6 +358,7 @@ namespace Mirorel.Enterprise.Data
                     {
                         notInStr += ",'" + HelperRoutines.ToDateTimeString(condition.Values[i], "en") + "'";
                     }
+                    if (notInStr.Length == 0) return null;
                     notInStr = notInStr.Substring(1);
                     return condition.Field + " NOT IN (" + notInStr + ")";
                 case ComparePatterns.NEQ:
@@ -392,7 +397,7 @@ namespace Mirorel.Enterprise.Data
                     {
                         inStr += ",'" + EscapeString(condition.Values[i]) + "'";
                     }
-                    inStr = inStr.Substring(1);
+                    inStr = inStr.Length > 0 ? inStr.Substring(1) : "NULL";
                     return condition.Field + " IN (" + inStr + ")";
                 case ComparePatterns.LE:
                     return condition.Field + "<= '" + EscapeString(condition.Values[0]) + "'";
@@ -404,6 +409,7 @@ namespace Mirorel.Enterprise.Data
                     {
                         notInStr += ",'" + EscapeString(condition.Values[i]) + "'";
                     }
+                    if (notInStr.Length == 0) return null;
                     notInStr = notInStr.Substring(1);
                     return condition.Field + " NOT IN (" + notInStr + ")";
                 case ComparePatterns.Matchs:
