@@ -35,7 +35,8 @@ namespace Mirorel.Portals.NoSql
                 if (idIndex < 0)
                     return HelperRoutines.DeserializeFromJSONEx<Profile>(json);
                 int commaIndex = json.IndexOf(',', idIndex);
-                return HelperRoutines.DeserializeFromJSONEx<Profile>(json.Substring(0, idIndex) + json.Substring(commaIndex + 1));
+                // With Id last no comma follows it, so the object is closed after the key before it.
+                return HelperRoutines.DeserializeFromJSONEx<Profile>(json.Substring(0, idIndex) + (commaIndex < 0 ? "}" : json.Substring(commaIndex + 1)));
                 #endregion
             }
             return null;
