@@ -190,7 +190,7 @@ namespace Mirorel.Portals
                 return false;
 
             // Each named entry here must exist in the parent and be a subset of it; the check is
-            // skipped when either side has no entries.
+            // skipped when either side has no entries, or the entry has no value on either side.
             if (this.PackageVers != null && this.PackageVers.Length > 0 && parent.PackageVers != null && parent.PackageVers.Length > 0)
             {
                 foreach (var pv in this.PackageVers)
@@ -198,7 +198,7 @@ namespace Mirorel.Portals
                     var found = parent.PackageVers.Where(d => d.name == pv.name).FirstOrDefault();
                     if (found == null)
                         return false;
-                    if (!pv.value.IsSubsetOf(found.value))
+                    if (pv.value != null && found.value != null && !pv.value.IsSubsetOf(found.value))
                         return false;
                 }
             }
@@ -209,7 +209,7 @@ namespace Mirorel.Portals
                     var found = parent.PackageLangs.Where(d => d.name == pv.name).FirstOrDefault();
                     if (found == null)
                         return false;
-                    if (!pv.value.IsSubsetOf(found.value))
+                    if (pv.value != null && found.value != null && !pv.value.IsSubsetOf(found.value))
                         return false;
                 }
             }
@@ -306,9 +306,9 @@ namespace Mirorel.Portals
                 {
                     if (child.Name == curToken)
                     {
-                        // Only the first-level child is cloned. Inheriting then changes that clone
-                        // and, below it, nodes that came from it, not the stored tree.
-                        PackageProfile child2 = (i == 1 && inherited) ? child.Clone() : child;
+                        // Each child on the path is cloned, so inheriting changes the clones and not
+                        // the stored tree, even where a clone took its parent's children.
+                        PackageProfile child2 = inherited ? child.Clone() : child;
                         if (inherited)
                             child2.Inherit(ret);
                         ret = child2;
@@ -361,7 +361,7 @@ namespace Mirorel.Portals
                 {
                     if (child.Name == curToken)
                     {
-                        PackageProfile child2 = (i == 1 && inherited) ? child.Clone() : child;
+                        PackageProfile child2 = inherited ? child.Clone() : child;
                         if (inherited)
                             child2.Inherit(ret);
                         ret = child2;
