@@ -30,9 +30,9 @@ namespace Mirorel.Portals
             //根(节点)
             if (string.IsNullOrEmpty(propertyPath) || propertyPath == "this")
             {
-                // A null or empty path, or "this" alone, returns the root value cast to T and
-                // ignores the default, so a null root with a value-type T throws here.
-                return (T)value;
+                // A null or empty path, or "this" alone, returns the root value cast to T, or the
+                // default when the root value is null.
+                return value == null ? defaultValule : (T)value;
             }
 
             string[] valuePath = propertyPath.Split('.');
@@ -65,8 +65,9 @@ namespace Mirorel.Portals
                 if (path.Length == cursor)
                 {
                     // The cast is unchecked against T, so a stored value of another type throws
-                    // InvalidCastException instead of returning the default.
-                    return (T)currentProperty.value;
+                    // InvalidCastException instead of returning the default. A null value gives the
+                    // default.
+                    return currentProperty.value == null ? defaultValue : (T)currentProperty.value;
                 }
 
                 if (currentProperty.value is Property[] || currentProperty.value is Property)
@@ -289,13 +290,13 @@ namespace Mirorel.Portals
 
         /// <summary>
         /// The element type is taken from the first item only, and every item is read as that type.
-        /// Mixed arrays throw or convert, and an empty array throws on array[0].
+        /// Mixed arrays throw or convert, and an empty array gives null.
         /// </summary>
         private static object ParseArray(JToken valToken)
         {
             int index = 0;
             JArray array = valToken as JArray;
-            JTokenType firstType = array[0].Type;
+            JTokenType firstType = array.Count == 0 ? JTokenType.None : array[0].Type;
 
 
             switch (firstType)
@@ -457,8 +458,8 @@ namespace Mirorel.Portals
         {
             JArray array = valToken as JArray;
             BsonArray bsonArray = new BsonArray(array.Count);
-            // As in ParseArray, the first element decides the type, and an empty array throws
-            // here.
+            // As in ParseArray, the first element decides the type; an empty array stays empty.
+            if (array.Count == 0) return bsonArray;
             JTokenType firstType = array[0].Type;
 
 
