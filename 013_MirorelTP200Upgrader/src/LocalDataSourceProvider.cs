@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 
 using System.IO;
 
@@ -65,9 +67,9 @@ namespace Mirorel.TP200.Upgrader
                 paths = Directory.GetFiles(languagePath, language + "_V*.VER", SearchOption.AllDirectories);
                 if (paths != null && paths.Length > 0)
                 {
-                    // Names are compared as text, so "US_V9.VER" sorts above "US_V10.VER". Only
-                    // the top entry's version is reported.
-                    paths = paths.OrderByDescending((item) => Path.GetFileName(item)).ToArray();
+                    // Names are compared by their version number, so "US_V10.VER" sorts above
+                    // "US_V9.VER". Only the top entry's version is reported.
+                    paths = paths.OrderByDescending((item) => VersionOf(Path.GetFileName(item))).ToArray();
                     var data = ParseDisplayModel(Path.GetFileName(paths[0]));
 
                     if (data != null)
@@ -164,6 +166,17 @@ namespace Mirorel.TP200.Upgrader
             return culture.ToUpper();
         }
 
+        /// <summary>
+        /// The version number in a folder or file name, read as UpgradeData.IsVersionGT reads
+        /// versions: "V10" gives 10 and "US_V1.05.VER" gives 1.05. A name without one gives 0.
+        /// </summary>
+        private static float VersionOf(string name)
+        {
+            float ver;
+            float.TryParse(Regex.Match(name, @"\d+(\.\d+)?").Value, NumberStyles.Float, CultureInfo.InvariantCulture, out ver);
+            return ver;
+        }
+
 
 
         /// <summary>
@@ -205,8 +218,8 @@ namespace Mirorel.TP200.Upgrader
                     }
                 }
 
-                // This is plain text order, so a "V9" folder outranks "V10" and is the one kept.
-                allPaths = allPaths.OrderByDescending((item) => item).ToList();
+                // Ordered by version number, so a "V10" folder outranks "V9" and is the one kept.
+                allPaths = allPaths.OrderByDescending((item) => VersionOf(Path.GetFileName(item))).ToList();
 
                 for (int k = 1; k < allPaths.Count; k++)
                 {
@@ -254,7 +267,7 @@ namespace Mirorel.TP200.Upgrader
                     }
                 }
 
-                allPaths = allPaths.OrderByDescending((item) => item).ToList();
+                allPaths = allPaths.OrderByDescending((item) => VersionOf(Path.GetFileName(item))).ToList();
 
                 for (int k = 1; k < allPaths.Count; k++)
                 {
