@@ -125,7 +125,7 @@ namespace Mirorel.Transfer.AliOss
                 {
                     // Stream takes precedence over Path. The file is opened only when no stream is
                     // given, and it is kept until completion so the request can read it.
-                    this.FileStream = System.IO.File.Open(Path, FileMode.Open);
+                    this.FileStream = System.IO.File.Open(Path, FileMode.Open, FileAccess.Read, FileShare.Read);
                 }
 
                 var req = new PutObjectRequest(BucketName, OssKey, this.Stream == null ? this.FileStream : this.Stream);
@@ -189,7 +189,7 @@ namespace Mirorel.Transfer.AliOss
 
                 if (this.Stream == null)
                 {
-                    this.FileStream = System.IO.File.Open(Path, FileMode.Open);
+                    this.FileStream = System.IO.File.Open(Path, FileMode.Open, FileAccess.Read, FileShare.Read);
                 }
 
                 var req = new PutObjectRequest(BucketName, OssKey, this.Stream == null ? this.FileStream : this.Stream);
