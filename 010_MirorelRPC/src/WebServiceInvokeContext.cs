@@ -44,16 +44,17 @@ namespace Mirorel.RPC
         /// <param name="postParameters">POST的参数列表.</param>
         public static string HttpPost(string url, string method, NameValueCollection postParameters, CookieCollection cookies = null)
         {
-            //判断URL最后有没有 /, 拼装URL.
+            //判断URL最后有没有 /, 拼装URL. A URL with a query (e.g. ".../handler?m=") takes the
+            // method at its end, with no slash.
             string url2 = url;
             url2 = url2.TrimEnd(new char[] { '?' });
-            if (!url2.EndsWith("/"))
+            if (!url2.EndsWith("/") && url2.IndexOf('?') < 0)
             {
                 url2 += "/";
             }
 
             // A method starting with "?" is a query, so the slash added above is removed again.
-            if (method.StartsWith("?"))
+            if (method.StartsWith("?") && url2.EndsWith("/"))
             {
                 url2 = url2.Substring(0, url2.Length - 1);
             }
@@ -125,9 +126,9 @@ namespace Mirorel.RPC
             }
             catch (Exception ex)
             {
-                // Network errors are returned as text, not thrown, so callers cannot tell them
-                // apart from a real reply.
-                str = ex.Message;
+                // Network and HTTP errors are thrown, so callers do not take their text for a
+                // reply.
+                throw new RemoteCallException(ex, ex.Message, null);
             }
             return str;
         }
@@ -163,8 +164,7 @@ namespace Mirorel.RPC
             }
             catch (Exception)
             {
-                // A reply that is not XML, such as an error message from HttpPost, is returned
-                // unchanged.
+                // A reply that is not XML, such as a JSON reply, is returned unchanged.
                 return rstXml;//异常原始未解析的信息
             }
 
