@@ -48,9 +48,8 @@ namespace Mirorel.File
                     var kv = l.Split(new[] { '=' }, 2);
                     if (kv.Length >= 2)
                     {
-                        // Add throws on a repeated key, so a file with the same key twice (even in
-                        // different sections) fails to load.
-                        inifile.keyvals.Add(kv[0].Trim(), kv[1].Trim());
+                        // A repeated key (even in another section) takes the value of its last line.
+                        inifile.keyvals[kv[0].Trim()] = kv[1].Trim();
                     }
                 }
             }
