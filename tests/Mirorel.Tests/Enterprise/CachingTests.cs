@@ -68,6 +68,24 @@ namespace Mirorel.Tests.Enterprise
         }
 
         [Fact]
+        public void DisposeWaitsForASweepThatIsRunning()
+        {
+            var cache = new TimeoutCache(new MemoryTimeoutCacheProvider(), 100);
+            var inSweep = new ManualResetEventSlim();
+            var release = new ManualResetEventSlim();
+            cache.ItemRemoved += (s, e) => { inSweep.Set(); release.Wait(5000); };
+            var policy = new TimeoutCacheItemPolicy { Interval = TimeSpan.FromMilliseconds(50), Refresh = TimeoutCacheItemRefreshPolicy.Sliding };
+            cache.Add("a", 1, policy);
+            cache.Add("b", 2, policy);
+            Assert.True(inSweep.Wait(5000));
+            var disposing = new Thread(cache.Dispose);
+            disposing.Start();
+            Thread.Sleep(200);
+            release.Set();
+            Assert.True(disposing.Join(5000));
+        }
+
+        [Fact]
         public void TimeoutBufferLoadsOnceThenServesFromCache()
         {
             var buffer = new TimeoutBuffer(60);

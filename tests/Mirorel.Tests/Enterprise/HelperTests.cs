@@ -54,6 +54,8 @@ namespace Mirorel.Tests.Enterprise
             string des = HelperRoutines.DESEncrypt("机密 text", "12345678", "87654321");
             Assert.NotEqual("机密 text", des);
             Assert.Equal("机密 text", HelperRoutines.DESDecrypt(des, "12345678", "87654321"));
+            // a key of 8 characters but more than 8 bytes fails, instead of giving back the plain text
+            Assert.Throws<System.Security.Cryptography.CryptographicException>(() => HelperRoutines.DESEncrypt("机密 text", "密钥密钥密钥密钥", "87654321"));
             string aes = HelperRoutines.AESEncrypt("机密 text", "0123456789abcdef");
             Assert.Equal("机密 text", HelperRoutines.AESDecrypt(aes, "0123456789abcdef"));
             var bytes = HelperRoutines.AESEncrypt(new byte[] { 1, 2, 3 }, "0123456789abcdef");
@@ -147,6 +149,16 @@ namespace Mirorel.Tests.Enterprise
                 Assert.Equal(88, s2.GetBlock(1).Length);
             }
             Assert.Throws<FileNotFoundException>(() => new FileSpliter(Path.Combine(dir, "none"), 512, false));
+            // a block past 2 GB (the file is sparse)
+            string big = Path.Combine(dir, "big.bin");
+            using (var fs = File.Create(big))
+            {
+                fs.SetLength((2L << 30) + 512);
+                fs.Seek(2L << 30, SeekOrigin.Begin);
+                fs.WriteByte(9);
+            }
+            using (var s3 = new FileSpliter(big, 1 << 20, false))
+                Assert.Equal(9, s3.GetBlock(2048)[0]);
             Directory.Delete(dir, true);
         }
     }

@@ -45,6 +45,7 @@ namespace Mirorel.Tests.Enterprise
             var m = new Menu { DBID = 1, Name = "root", Hidden = "h", Untagged = "u" };
             var json = JObject.Parse(JSONSerializer.Serialize(m));
             Assert.Equal("root", (string)json["Name"]);
+            Assert.Equal("say \"hi\" \\", (string)JObject.Parse(JSONSerializer.Serialize(new Menu { Name = "say \"hi\" \\" }))["Name"]);
             Assert.Null(json["Untagged"]);
             Assert.Throws<NoDataMappingAttributeException>(() => JSONSerializer.Serialize(new HelperTests.Model()));
 
@@ -72,6 +73,20 @@ namespace Mirorel.Tests.Enterprise
             var json = JObject.Parse(JSONSerializer.SerializeObject(new HelperTests.Model { Name = "n", Time = new DateTime(2020, 1, 2) }));
             Assert.Equal("2020-01-02 00:00:00", (string)json["Time"]);
             Assert.Equal(JTokenType.Null, json["Note"].Type);
+
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                var mixed = JObject.Parse(JSONSerializer.SerializeObject(new { Day = DayOfWeek.Monday, Price = 1.5m, Inner = new { A = 1 } }));
+                Assert.Equal("Monday", (string)mixed["Day"]);
+                Assert.Equal(1.5m, (decimal)mixed["Price"]);
+                Assert.Equal(1, (int)mixed["Inner"]["A"]);
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
         }
 
         [Fact]

@@ -36,5 +36,13 @@ namespace Mirorel.Tests.Files
             IniFileManager.FromIniFile(path).Store();
             Assert.Equal("http://host/?a=1&b=2", IniFileManager.FromIniFile(path).GetValue("url"));
         }
+
+        [Fact]
+        public void AKeyInTwoSectionsTakesItsLastValue()
+        {
+            string path = Path.Combine(NewFolder(), "a.ini");
+            System.IO.File.WriteAllText(path, "[a]\nk=1\n[b]\nk=2\n");
+            Assert.Equal("2", IniFileManager.FromIniFile(path).GetValue("k"));
+        }
     }
 }

@@ -82,5 +82,12 @@ namespace Mirorel.Tests.Portals
             }
             Assert.Empty(wrong);
         }
+
+        [Fact]
+        public void AProfileFormIsReadWithItsIdLeftOut()
+        {
+            var form = new NameValueCollection { { "parameters", "{\"SerialNo\":\"S1\",\"Id\":\"5f1d7a3e2b3c4d5e6f708192\"}" } };
+            Assert.Equal("S1", Mirorel.Portals.NoSql.Profile.FromNameValueCollection(form).SerialNo);
+        }
     }
 }

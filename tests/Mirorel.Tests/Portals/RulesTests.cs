@@ -64,6 +64,11 @@ namespace Mirorel.Tests.Portals
             Assert.Null(a.LangNum);                 // the stored tree is left as it was
             Assert.Null(a.PackageVers[0].value);
             Assert.Null(PackageProfile.FindPackageProfileInTree(root, "root.a.zz"));
+            // a first-level child without children takes the stored siblings; the next step leaves them as they were
+            var sibling = new PackageProfile { Name = "s" };
+            var flat = new PackageProfile { Name = "root", LangNum = 5, List = new[] { new PackageProfile { Name = "e" }, sibling } };
+            Assert.Equal(5, PackageProfile.FindPackageProfileInTree(flat, "root.e.s", true).LangNum);
+            Assert.Null(sibling.LangNum);
             var leaf = new PackageProfile { Name = "root" };
             Assert.Same(leaf, leaf.GetNodeValidProfile("root.x"));
             Assert.Equal(5, root.GetNodeValidProfile("root.a", true).LangNum);
@@ -74,6 +79,7 @@ namespace Mirorel.Tests.Portals
             Assert.True(new PackageProfile { Name = "p", LangNum = 1, Langs = C(ConditionType.EQ, "en") }
                 .IsSubsetOf(new PackageProfile { Name = "p", LangNum = 2, Langs = C(ConditionType.IN, "en", "zh") }));
             Assert.False(new PackageProfile { Name = "p", LangNum = 3 }.IsSubsetOf(new PackageProfile { Name = "p", LangNum = 2 }));
+            Assert.True(new PackageProfile { Name = "p", PackageVers = a.PackageVers }.IsSubsetOf(new PackageProfile { Name = "p", PackageVers = root.PackageVers }));
         }
 
         [Fact]
@@ -110,6 +116,9 @@ namespace Mirorel.Tests.Portals
             Assert.Equal("x", parent.GetValue<string>("this.b.c", null));
             Assert.Equal(7, parent.GetValue("this.zz", 7));
             Assert.Throws<InvalidOperationException>(() => parent.GetValue("a", 0));
+            var sparse = Property.BuildFromJson("{\"name\":\"cfg\",\"value\":[{\"name\":\"e\",\"value\":[]},{\"name\":\"n\",\"value\":null}]}");
+            Assert.Equal(4, sparse.GetValue("this.n", 4));
+            Assert.Empty(sparse.GetValue("this.e", new string[0]));
 
             var child = Property.BuildFromJson("{\"name\":\"child\",\"value\":[{\"name\":\"a\",\"value\":2}]}");
             var merged = parent.Override(child, false);

@@ -1,7 +1,10 @@
 using System;
 using System.Collections.Specialized;
 using System.Linq;
+using System.Net;
+using System.Security;
 using System.ServiceModel;
+using System.Text;
 using System.Threading;
 using Mirorel.RPC;
 using Xunit;
@@ -62,6 +65,27 @@ namespace Mirorel.Tests.RPC
             Assert.Equal("R&D=1000001", RemoteServiceHelper.CallRestService<string>(Url, NextNo("R&D=1", "1"), o => o.ToString()));
             var state = RemoteServiceHelper.CallRestServiceForRespState<string>(Url, NextNo("RCC", "0"));
             Assert.Equal(2, state.code);
+        }
+
+        [Fact]
+        public void CallService_PutsTheMethodAtTheEndOfAQueryAndThrowsWhenTheServerIsGone()
+        {
+            const string url = "http://127.0.0.1:18097/handler?m=";
+            var listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:18097/");
+            listener.Start();
+            var served = new Thread(() =>
+            {
+                var c = listener.GetContext();
+                var body = Encoding.UTF8.GetBytes("<string>" + SecurityElement.Escape(c.Request.Url.PathAndQuery) + "</string>");
+                c.Response.OutputStream.Write(body, 0, body.Length);
+                c.Response.Close();
+            });
+            served.Start();
+            Assert.Equal("/handler?m=Echo&culture=en", WebServiceInvokeContext.CallService(url, "Echo", null, "en"));
+            served.Join();
+            listener.Close();
+            Assert.Equal(-1, Assert.Throws<CallServiceException>(() => WebServiceInvokeContext.CallService(url, "Echo", null, "en")).ErrorCode);
         }
 
         [Fact]

@@ -35,6 +35,11 @@ namespace Mirorel.Tests.Sql
             Assert.Equal(" WHERE 1=1 ", new change_logCondition().ToMySql());
             var flags = new change_logCondition { isfile = new FieldCondition<bool> { Field = "isfile", ComparePattern = ComparePatterns.EQ, Values = new[] { true } } };
             Assert.Equal(" isfile=1", flags.ToMySql(false));
+            // an empty IN list matches no row, an empty NOT IN list leaves every row
+            var none = new accCondition { acc_id = new FieldCondition<string> { Field = "acc_id", ComparePattern = ComparePatterns.In, Values = new string[0] } };
+            Assert.Equal(" WHERE acc_id IN (NULL)", none.ToMySql());
+            none.acc_id.ComparePattern = ComparePatterns.NotIn;
+            Assert.Equal(" WHERE 1=1 ", none.ToMySql());
         }
 
         // The Mongo and 008 names of one pattern must filter like the SQL name; otherwise the

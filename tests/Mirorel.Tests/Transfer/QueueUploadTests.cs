@@ -39,6 +39,7 @@ namespace Mirorel.Tests.Transfer
             string empty = Path.Combine(dir, "empty.bin");
             File.WriteAllBytes(empty, new byte[0]);
             var events = new ConcurrentQueue<Tuple<string, string, float>>();
+            var reader = File.OpenRead(plain);   // another reader holds the plain file open
 
             using (var qm = new FileQueueManager(Path.Combine(dir, "queue.txt")))
             {
@@ -82,6 +83,7 @@ namespace Mirorel.Tests.Transfer
                 Assert.Equal("E", qm.Get("ftp").State);
                 Assert.Equal("cannot build Transporter.", qm.Get("ftp").Error.Message);
             }
+            reader.Dispose();
         }
 
         [Fact]

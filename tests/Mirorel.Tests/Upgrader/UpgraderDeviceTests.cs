@@ -93,6 +93,23 @@ namespace Mirorel.Tests.Upgrader
         }
 
         [Fact]
+        public void TheNewestVersionByNumberIsReportedAndKept()
+        {
+            string toyota = Path.Combine(fx.Device, "Vehicles", "ASIA", "TOYOTA");
+            foreach (var v in new[] { "V9.00", "V10.00" })
+            {
+                Directory.CreateDirectory(Path.Combine(toyota, v));
+                File.WriteAllText(Path.Combine(toyota, v, "EN_DATA.mdb"), v);
+                File.WriteAllText(Path.Combine(fx.Device, "Language", "EN_" + v + ".VER"), v);
+            }
+            Context.Default.CurrentModel = Model.CreateModelFromSerialNo("X300P-123456");
+            Assert.Equal("10.00", new LocalDataSourceProvider(fx.Device).GetDataSource("en").Single(d => d.Folder == "").CurrentVersion);
+            // as after an upgrade: the older folders go and the newest stays
+            LocalDataSourceProvider.RemoveLowerVersions(toyota, "en");
+            Assert.Equal(new[] { "V10.00" }, Directory.GetDirectories(toyota).Select(Path.GetFileName));
+        }
+
+        [Fact]
         public void UpgradesTheSelectedPackagesOntoTheDeviceAndCountsFailures()
         {
             string packages = Path.Combine(fx.Data, "packages.txt");
