@@ -83,7 +83,7 @@ namespace Mirorel.Enterprise.DataConvert
                             // Backslashes and quotes in values are escaped, and every value,
                             // numbers included, is quoted. The output key is prop.Name, not
                             // MappedField.
-                            returnValue += "\"" + prop.Name + "\":\"" + proStr.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",";
+                            returnValue += "\"" + prop.Name + "\":\"" + EscapeValue(proStr) + "\",";
                         }
                     }
                 }
@@ -409,7 +409,7 @@ namespace Mirorel.Enterprise.DataConvert
                         // DBID is written unquoted as "id". The whole output is malformed if the
                         // DBID value is not numeric or is null, which gives an empty string.
                         if (prop.Name == "DBID") returnValue += "\"id\":" + proStr + ",";
-                        else returnValue += "\"" + prop.Name + "\":\"" + proStr.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",";
+                        else returnValue += "\"" + prop.Name + "\":\"" + EscapeValue(proStr) + "\",";
                         #endregion
                     }
                 }
@@ -455,7 +455,7 @@ namespace Mirorel.Enterprise.DataConvert
                     proStr = pValue == null ? "" : pValue.ToString();
                 // boundStr replaces every quote character, for example "\\\"" for a string
                 // embedded in another JSON string.
-                returnValue += boundStr + prop.Name + boundStr + ":" + boundStr + proStr.Replace("\\", "\\\\").Replace("\"", "\\\"") + boundStr + ",";
+                returnValue += boundStr + prop.Name + boundStr + ":" + boundStr + EscapeValue(proStr) + boundStr + ",";
             }
             if (!string.IsNullOrEmpty(returnValue))
             {
@@ -723,7 +723,7 @@ namespace Mirorel.Enterprise.DataConvert
                 // Only the DBID check applies here, with no mapping attributes needed. DBID is
                 // still written unquoted as "id".
                 if (prop.Name == "DBID") returnValue += "\"id\":" + proStr + ",";
-                else returnValue += "\"" + prop.Name + "\":\"" + proStr.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\",";
+                else returnValue += "\"" + prop.Name + "\":\"" + EscapeValue(proStr) + "\",";
                 #endregion
             }
 
@@ -773,6 +773,14 @@ namespace Mirorel.Enterprise.DataConvert
         }
 
         /// <summary>
+        /// Escapes backslashes and quotes, so a value stays one JSON string.
+        /// </summary>
+        private static string EscapeValue(string value)
+        {
+            return value.Replace("\\", "\\\\").Replace("\"", "\\\"");
+        }
+
+        /// <summary>
         /// 包裹属性的值，以使得序列化的值可以适应Json
         /// </summary>
         /// <param name="propType">属性类型</param>
@@ -796,7 +804,7 @@ namespace Mirorel.Enterprise.DataConvert
                 // invariant culture, and other objects and lists as nested JSON.
                 string s1 = pValue.GetType().ToString().ToLower();
                 if (s1.IndexOf("string") > -1 || s1.IndexOf("datetime")>-1 || s1.IndexOf("char")>-1 || pValue is Enum)
-                    returnValue = "\"" + pValue.ToString().Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"";
+                    returnValue = "\"" + EscapeValue(pValue.ToString()) + "\"";
                 else if (pValue is bool)
                     returnValue = (bool)pValue ? "true" : "false";
                 else if (pValue is IConvertible)
