@@ -312,8 +312,8 @@ namespace Mirorel.Transfer.AliOss
 
         /// <summary>
         /// Renames by copy then delete, because storage has no rename. The source is deleted only
-        /// after the copy returns OK. Afterwards every key that starts with the old key is moved
-        /// the same way, one page of 100 at a time.
+        /// after the copy returns OK. Afterwards, with isReKeyChild, every key that starts with the
+        /// old key is moved the same way, one page of 100 at a time.
         /// </summary>
         public static bool ReKey(OssClient client, string bucketName, string key, string newkey, bool isReKeyChild = true)
         {
@@ -335,6 +335,7 @@ namespace Mirorel.Transfer.AliOss
 
                     do
                     {
+                        if (!isReKeyChild) break;
                         var listObjectsRequest = new ListObjectsRequest(bucketName) { MaxKeys = 100, Prefix = key, Marker = marker };
                         result = client.ListObjects(listObjectsRequest);
                         foreach (var summary in result.ObjectSummaries)
@@ -346,9 +347,8 @@ namespace Mirorel.Transfer.AliOss
 
                     foreach (var it in keys)
                     {
-                        // Replace changes every occurrence of the old key within the name, not
-                        // just the prefix.
-                        var s = it.Replace(key, newkey);
+                        // Only the prefix is the old key; the rest of the name is kept.
+                        var s = newkey + it.Substring(key.Length);
 
                         if (client.CopyObject(new CopyObjectRequest(bucketName, it, bucketName, s)).HttpStatusCode.ToString() == "OK")
                         {
@@ -401,9 +401,10 @@ namespace Mirorel.Transfer.AliOss
                             } while (result.IsTruncated);
                         }
 
-                        if (rkeys != null && rkeys.Count > 0)
+                        // One batch delete takes at most 1000 keys.
+                        for (int i = 0; rkeys != null && i < rkeys.Count; i += 1000)
                         {
-                            deleteObjectsRequest = new DeleteObjectsRequest(bucketName, rkeys);
+                            deleteObjectsRequest = new DeleteObjectsRequest(bucketName, rkeys.GetRange(i, Math.Min(1000, rkeys.Count - i)));
 
                             client.DeleteObjects(deleteObjectsRequest);
                         }
