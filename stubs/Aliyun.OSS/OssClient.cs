@@ -113,8 +113,15 @@ namespace Aliyun.OSS
             File.Delete(GetObjectPath(bucketName, key));
         }
 
+        /// <summary>
+        /// As on OSS, one request takes at most 1000 keys.
+        /// </summary>
         public void DeleteObjects(DeleteObjectsRequest request)
         {
+            if (request.Keys.Count > 1000)
+            {
+                throw new OssException("MalformedXML", "A delete request takes at most 1000 keys.");
+            }
             foreach (var key in request.Keys)
             {
                 DeleteObject(request.BucketName, key);
