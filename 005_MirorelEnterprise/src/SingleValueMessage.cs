@@ -12,7 +12,7 @@ namespace Mirorel.Enterprise
             string v;
             if (dataTypeString.IndexOf("string") > -1 || dataTypeString.IndexOf("datetime") > -1 || dataTypeString.IndexOf("char") > -1)
             {
-                v = "\"" + this.Data.ToString() + "\"";
+                v = Newtonsoft.Json.JsonConvert.ToString(this.Data.ToString());
             }
             else
             {
@@ -23,7 +23,7 @@ namespace Mirorel.Enterprise
                 }
             }
 
-            return "{\"d\":" + v + ",\"m\":\"" + this.Message + "\"}";
+            return "{\"d\":" + v + ",\"m\":" + Newtonsoft.Json.JsonConvert.ToString(this.Message ?? "") + "}";
 		}
 	}
 }
