@@ -7,7 +7,7 @@ namespace Mirorel.Enterprise
 
         public override string ToString()
         {
-            return "{\"d\":" + HelperRoutines.SerializeToJSONEx(this.Data, true, false) + ",\"m\":\"" + this.Message + "\"}";
+            return "{\"d\":" + HelperRoutines.SerializeToJSONEx(this.Data, true, false) + ",\"m\":" + Newtonsoft.Json.JsonConvert.ToString(this.Message ?? "") + "}";
         }
     }
 }
