@@ -113,8 +113,7 @@ namespace Mirorel.Enterprise
         public static DateTime ConvertFromMillisecond(long ms)
         {
             return
-                new DateTime(new DateTime(1970, 1, 1).Ticks + ms*10000 +
-                             (TimeZone.CurrentTimeZone.GetUtcOffset(DateTime.Now).Hours*3600*10000000L));
+                new DateTime(new DateTime(1970, 1, 1).Ticks + ms*10000, DateTimeKind.Utc).ToLocalTime();
         }
 
         public static long ConvertToMillisecond(DateTime datetime)
@@ -496,7 +495,7 @@ namespace Mirorel.Enterprise
             var listValue = "";
 
             if (!string.IsNullOrEmpty(rootName))
-                format = "{{" + rootName + ":[{0}]}}";
+                format = "{{\"" + rootName + "\":[{0}]}}";
             else
                 format = "[{0}]";
 
@@ -1887,7 +1886,7 @@ namespace Mirorel.Enterprise
 
         public static object To(this string value, Type type)
         {
-            if (type.IsValueType == false) return null;
+            if (type.IsValueType == false && type != typeof(string)) return null;
 
             var originalType = type;
             if (originalType.IsGenericType)
@@ -1899,7 +1898,7 @@ namespace Mirorel.Enterprise
 
             if (value == null || type.IsInstanceOfType(value)) return value;
 
-            var typeCode = (TypeCode) Enum.Parse(typeof (TypeCode), type.Name);
+            var typeCode = Type.GetTypeCode(type);
             switch (typeCode)
             {
                 case TypeCode.Empty:
