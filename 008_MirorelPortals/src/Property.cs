@@ -4,6 +4,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Text;
 using Mirorel.Enterprise;
 using Mirorel.Enterprise.Data;
@@ -252,9 +253,9 @@ namespace Mirorel.Portals
 
                 //int
                 case JTokenType.Integer:
-                    // Integers are read as int, so JSON numbers outside the int range throw
-                    // instead of widening to long.
-                    property.value = valToken.Value<int>();
+                    // Integers are read as int; one outside the int range is read as long.
+                    long number = valToken.Value<long>();
+                    property.value = number >= int.MinValue && number <= int.MaxValue ? (object)(int)number : number;
                     break;
 
                 //null
@@ -321,6 +322,9 @@ namespace Mirorel.Portals
 
 
                 case JTokenType.Integer:
+                    // Items are read as int, or all as long when one is outside the int range.
+                    if (array.Any(t => t.Value<long>() != (int)t.Value<long>()))
+                        return array.Select(t => t.Value<long>()).ToArray();
                     int[] il = new int[array.Count];
 
                     foreach (JToken token in array)
