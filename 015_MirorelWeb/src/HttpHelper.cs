@@ -189,7 +189,7 @@ namespace Mirorel.Web
             catch (Exception ex)
             {
 
-                msg = ex.Message;
+                throw;
             }
 
             return msg;
