@@ -78,6 +78,9 @@ namespace Mirorel.Tests.Enterprise
             var t = new DateTime(2021, 5, 6, 7, 8, 9);
             Assert.Equal(t, HelperRoutines.ConvertFromMillisecond1970(HelperRoutines.ConvertToMillisecond1970(t)));
             Assert.Equal(t, HelperRoutines.ConvertFromMillisecond1970Seconds(HelperRoutines.ConvertToSecond1970(t)));
+
+            Assert.Equal("text", "text".To(typeof(string)));
+            Assert.Equal(DayOfWeek.Monday, (DayOfWeek)"1".To(typeof(DayOfWeek)));
         }
 
         [Fact]

@@ -67,6 +67,18 @@ namespace Mirorel.Tests.Enterprise
         }
 
         [Fact]
+        public void OperatingResultsAndRootedListsAreValidJson()
+        {
+            const string text = "say \"hi\" \\\n";
+            var single = JObject.Parse(OperatingResult<object>.CreateSingleValueOperatingResult(true, text, 0, text).ToString());
+            Assert.Equal(text, (string)single["result"]["message"]["d"]);
+            Assert.Equal(text, (string)single["result"]["message"]["m"]);
+            var obj = JObject.Parse(OperatingResult<object>.CreateSingleObjectValueOperatingResult(false, new { A = 1 }, 3, text).ToString());
+            Assert.Equal(text, (string)obj["result"]["message"]["m"]);
+            Assert.StartsWith("{\"rows\":[{", HelperRoutines.SerializeToJSON(new List<Menu> { new Menu { DBID = 1 } }, "rows"));
+        }
+
+        [Fact]
         public void SerializeObjectWritesDatesAsJsonStringsAndBooleansAsJson()
         {
             Assert.Equal("{\"Ok\":true}", JSONSerializer.SerializeObject(new { Ok = true }));

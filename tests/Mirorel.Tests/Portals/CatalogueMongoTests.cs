@@ -102,6 +102,9 @@ namespace Mirorel.Tests.Portals
             var read = devCfgs.GetConfig("pad");
             Assert.NotEqual(ObjectId.Empty, read.Id);
             Assert.Equal(10, read.GetValue("this.screen", 0));
+            // an integer past the int range, such as a time in milliseconds, is read as long
+            Assert.Equal(1700000000000L, Property.BuildFromJson("{\"name\":\"stamp\",\"value\":1700000000000}").value);
+            Assert.Equal(new[] { 1L, 1700000000000L }, Property.BuildFromJson("{\"name\":\"stamps\",\"value\":[1,1700000000000]}").value);
             Assert.Equal("7.1", devCfgs.GetConfigs(new[] { "pad", "none" }).Single().GetValue<string>("this.os", null));
 #pragma warning restore 612, 618
         }

@@ -65,6 +65,8 @@ namespace Mirorel.Tests.RPC
             Assert.Equal("R&D=1000001", RemoteServiceHelper.CallRestService<string>(Url, NextNo("R&D=1", "1"), o => o.ToString()));
             var state = RemoteServiceHelper.CallRestServiceForRespState<string>(Url, NextNo("RCC", "0"));
             Assert.Equal(2, state.code);
+            // a GET that cannot reach the server fails, instead of reading the error text as the reply
+            Assert.Throws<WebException>(() => RemoteServiceHelper.CallRestService("http://127.0.0.1:18098/svc", new NameValueCollection(), false));
         }
 
         [Fact]

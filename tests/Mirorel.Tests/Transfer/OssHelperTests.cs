@@ -84,6 +84,24 @@ namespace Mirorel.Tests.Transfer
             Assert.True(OssObjectManager.Deletes(client, "objs", new List<string> { "b.txt" }, false));
             Assert.False(client.DoesObjectExist("objs", "b.txt"));
             Assert.False(client.DoesObjectExist("objs", "c.txt"));
+
+            // children move only with isReKeyChild, and only the old prefix of their key changes
+            foreach (var key in new[] { "d", "d/d.txt", "m", "m/m.txt" })
+            {
+                client.PutObject(new PutObjectRequest("objs", key, new MemoryStream(Encoding.UTF8.GetBytes(key))));
+            }
+            Assert.True(OssObjectManager.ReKey(client, "objs", "d", "e", false));
+            Assert.True(client.DoesObjectExist("objs", "d/d.txt"));
+            Assert.True(OssObjectManager.ReKey(client, "objs", "m", "n"));
+            Assert.True(client.DoesObjectExist("objs", "n/m.txt"));
+
+            // a folder of more than 1000 objects is deleted in batches of at most 1000 keys
+            for (int i = 0; i < 1001; i++)
+            {
+                client.PutObject(new PutObjectRequest("objs", "big/" + i, new MemoryStream(new byte[1])));
+            }
+            Assert.True(OssObjectManager.Deletes(client, "objs", new List<string> { "big" }));
+            Assert.False(client.DoesObjectExist("objs", "big/1000"));
         }
     }
 }
