@@ -30,7 +30,7 @@ namespace Mirorel.Tests.Enterprise
             Assert.True(cache.Cache.Add("k", "v", new TimeoutCacheItemPolicy { Interval = TimeSpan.FromMilliseconds(200), Refresh = TimeoutCacheItemRefreshPolicy.Sliding }, item => called = item));
             Assert.Equal("v", cache.Cache.Get("k"));
 
-            Assert.True(WaitFor(() => cache.Removed.Count > 0));
+            Assert.True(WaitFor(() => { lock (cache.Removed) return cache.Removed.Count > 0; }));
             Assert.Equal("k", called.Key);
             Assert.Equal(TimeoutCacheItemRemovedReason.Timeout, cache.Removed[0].Reason);
             Assert.Equal(TimeoutCacheItemRemovedReason.Expire, cache.Removed[0].Reason);
