@@ -323,8 +323,9 @@ namespace Mirorel.Portals
 
                 case JTokenType.Integer:
                     // Items are read as int, or all as long when one is outside the int range.
-                    if (array.Any(t => t.Value<long>() != (int)t.Value<long>()))
-                        return array.Select(t => t.Value<long>()).ToArray();
+                    long[] ll = array.Select(t => t.Value<long>()).ToArray();
+                    if (ll.Any(n => n < int.MinValue || n > int.MaxValue))
+                        return ll;
                     int[] il = new int[array.Count];
 
                     foreach (JToken token in array)
